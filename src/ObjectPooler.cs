@@ -1,0 +1,73 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class ObjectPooler : MonoBehaviour
+{
+    public GameObject pooledObject;
+
+    public int pooledAmount = 5;
+    public bool willGrow = true;
+
+    public bool createContainer = true;
+    GameObject container;
+
+    List<GameObject> pooledObjects;
+
+    private void Awake()
+    {
+        if (createContainer)
+        {
+            // The container is named after the prefab plus "Pool" and sits under this object.
+            container = new GameObject(pooledObject.name + "Pool");
+            container.transform.parent = transform;
+        }
+
+        pooledObjects = new List<GameObject>();
+        // Prewarmed instances count as free only while inactive. Copies of an active prefab are
+        // not handed out until something deactivates them.
+        for (int i = 0; i < pooledAmount; i++)
+        {
+            GameObject obj = (GameObject)Instantiate(pooledObject);
+            if (createContainer)
+            {
+                obj.transform.SetParent(container.transform, false);
+            }
+            else
+            {
+                obj.transform.SetParent(transform, false);
+            }
+            pooledObjects.Add(obj);
+        }
+    }
+
+    public GameObject GetPooledObject()
+    {
+        // Returns the first inactive entry without activating it. Callers must activate it, or the
+        // same object comes back on the next call.
+        for (int i = 0; i < pooledObjects.Count; i++)
+        {
+            if (!pooledObjects[i].activeInHierarchy)
+            {
+                return pooledObjects[i];
+            }
+        }
+
+        if (willGrow)
+        {
+            GameObject obj = (GameObject)Instantiate(pooledObject);
+            pooledObjects.Add(obj);
+            if (createContainer)
+            {
+                obj.transform.SetParent(container.transform, false);
+            }
+            else
+            {
+                obj.transform.SetParent(transform, false);
+            }
+            return obj;
+        }
+
+        // Reached when every object is in use and willGrow is off.
+        return null;
+    }
+}

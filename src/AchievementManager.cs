@@ -16,6 +16,18 @@ public class SavedAchievementsData
     public int WeightedPlatformsUsed;
 }
 
+/// <summary>
+/// Achievement IDs named in code; each value indexes AchievementManager.Achievements.
+/// </summary>
+public enum AchievementTypes
+{
+    NearSighted = 2,
+    UndoPressed = 3,
+    Woooo = 4,
+    APPRENTICE_ARTIST = 6,
+    INJUST_ICE = 7
+}
+
 public class AchievementManager : MonoBehaviour
 {
     public static AchievementManager Instance;
@@ -100,7 +112,7 @@ public class AchievementManager : MonoBehaviour
     /// <summary>
     /// IDs outside the list throw here; use AchievementUnlocked for a bounds-checked query.
     /// </summary>
-    public void UnlockAchievement(int ID, bool SaveData, float Delay, bool ShowUnlock)
+    public void UnlockAchievement(int ID, bool SaveData = true, float Delay = 0f, bool ShowUnlock = true)
     {
         if(!Achievements[ID].Unlocked)
         {

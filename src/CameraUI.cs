@@ -187,8 +187,8 @@ public class CameraUI : MonoBehaviour
             undoAnim.SetBool("Stuck", value);
             if (value == false)
             {
-                if (!AchievementManager.Instance.AchievementUnlocked((int)AchievementManager.Achievements.UndoPressed))
-                    AchievementManager.Instance.UnlockAchievement((int)AchievementManager.Achievements.UndoPressed, true, 1.5f, true);
+                if (!AchievementManager.Instance.AchievementUnlocked((int)AchievementTypes.UndoPressed))
+                    AchievementManager.Instance.UnlockAchievement((int)AchievementTypes.UndoPressed, true, 1.5f, true);
             }
         }
     }
@@ -644,8 +644,8 @@ public class CameraUI : MonoBehaviour
 
             if (currentMessage.messageKey == "Woo")
             {
-                if (!AchievementManager.Instance.AchievementUnlocked((int)AchievementManager.Achievements.Woooo))
-                    AchievementManager.Instance.UnlockAchievement((int)AchievementManager.Achievements.Woooo, true, 2, true);
+                if (!AchievementManager.Instance.AchievementUnlocked((int)AchievementTypes.Woooo))
+                    AchievementManager.Instance.UnlockAchievement((int)AchievementTypes.Woooo, true, 2, true);
             }
 
             messageCharacterCount = currentChatText.Length;
@@ -1073,7 +1073,7 @@ public class CameraUI : MonoBehaviour
 
     //Rewired
     private float allowableInputTime; //to clear input for one frame after exiting pause menu
-    private Player rewiredPlayer;
+    private Rewired.Player rewiredPlayer;
 
     private float nextAllowableSkipTime;
 

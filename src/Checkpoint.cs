@@ -29,7 +29,10 @@ public class Checkpoint : MonoBehaviour
     {
         exitDoor,
         runes,
-        basic
+        basic,
+        HardMode,
+        Enter,
+        Normal
     }
     [Header("Current State")]
     public CheckpointModes checkpointMode;    
@@ -474,7 +477,7 @@ public class Checkpoint : MonoBehaviour
                                 bool appearMessage = true;
                                 if (!GameManager.Instance.Dialogue)
                                 {
-                                    if (messages[i].messageType == UIMessage.MessageType.SpeechBubble)
+                                    if (messages[i].messageType == UIMessage.MessageTypes.Chat)
                                     {
                                         appearMessage = false;
                                     }
@@ -514,7 +517,7 @@ public class Checkpoint : MonoBehaviour
                     {
                         if(levers[i] != null)
                         {
-                            levers[i].ActivateTile();
+                            levers[i].ActivateTile(true);
                         }
                     }
                     for (int i = 0; i < multiGroundButtonEvents.Count; i++)

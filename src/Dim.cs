@@ -5,7 +5,7 @@ using Rewired;
 public class Dim : MonoBehaviour
 {
 	Image image;
-	Player rewiredPlayer;
+	Rewired.Player rewiredPlayer;
 	Color startColor;
 	[SerializeField] string action = "UISubmit";
 

@@ -28,7 +28,7 @@ public class Footsteps : MonoBehaviour
         m_Wood = 0f;
 
         // Any surface type other than Stone is treated as wood.
-        if (myPlayer.currentWaypoint.globals.SurfaceType == Waypoint.LevelGlobals.PlatformType.Stone)
+        if (myPlayer.currentWaypoint.globals.SurfaceType == WaypointGlobals.SurfaceTypes.Stone)
         {
             m_Stone = 1f;
             m_Wood = 0f;

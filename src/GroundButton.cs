@@ -238,7 +238,7 @@ public class GroundButton : MonoBehaviour
     }
 
     #region Switch Button State
-    public void SwitchButtonState(ButtonStates targetState, bool reset)
+    public void SwitchButtonState(ButtonStates targetState, bool reset = false)
     {
         // A one-way button that is already active ignores every later state change, including
         // reset to inactive.

@@ -300,7 +300,7 @@ public class LevelButton : MonoBehaviour, ISelectHandler
                     // Load straight into incomplete levels, unless in exhibitor mode
                     if (!level.complete && GameManager.Instance.GameMode != GameManager.GameModes.Exhibitor)
                     {
-                        mainMenuManager.SwitchMenuState(MainMenuManager.MenuState.ConfirmationPopup);
+                        mainMenuManager.SwitchMenuState(MainMenuManager.MenuStates.LevelSelected);
 
                         // SwitchMenuState runs first, so LoadLevel still passes its CanOpenLevels
                         // and CanInteract check only if that state change leaves both flags set.
@@ -328,7 +328,7 @@ public class LevelButton : MonoBehaviour, ISelectHandler
             // If the continue menu wants to be displayed
             if (showContinueMenu)
             {
-                mainMenuManager.SwitchMenuState(MainMenuManager.MenuState.ConfirmationPopup);
+                mainMenuManager.SwitchMenuState(MainMenuManager.MenuStates.LevelSelected);
                 // Open the images for level selection
                 anim.SetBool("Continue", true);
 

@@ -100,8 +100,8 @@ public class LevelManager : MonoBehaviour
         collectablesFound++;
         // Equality rather than >= means the achievement fires only on the exact collectable that
         // completes the set.
-        if (collectablesFound == collectablesInGame && !AchievementManager.Instance.AchievementUnlocked((int)AchievementManager.Achievements.APPRENTICE_ARTIST)) {
-            AchievementManager.Instance.UnlockAchievement((int)AchievementManager.Achievements.APPRENTICE_ARTIST, true, 1f, true);
+        if (collectablesFound == collectablesInGame && !AchievementManager.Instance.AchievementUnlocked((int)AchievementTypes.APPRENTICE_ARTIST)) {
+            AchievementManager.Instance.UnlockAchievement((int)AchievementTypes.APPRENTICE_ARTIST, true, 1f, true);
         }
     }
 
@@ -214,9 +214,9 @@ public class LevelManager : MonoBehaviour
         }
         if (AchievementManager.Instance != null &&
             levelsCompletedWithoutUndo >= 12 &&
-            !AchievementManager.Instance.AchievementUnlocked((int)AchievementManager.Achievements.INJUST_ICE))
+            !AchievementManager.Instance.AchievementUnlocked((int)AchievementTypes.INJUST_ICE))
         {
-            AchievementManager.Instance.UnlockAchievement((int)AchievementManager.Achievements.INJUST_ICE, true, 0.5f, true);
+            AchievementManager.Instance.UnlockAchievement((int)AchievementTypes.INJUST_ICE, true, 0.5f, true);
         }
     }
 

@@ -212,7 +212,7 @@ public class MainMenuManager : MonoBehaviour
     private StringReplace LegalPageHeader;
     bool canScrollLegal;
     private EventSystem m_EventSystem;
-    private Player rewiredPlayer;
+    private Rewired.Player rewiredPlayer;
     private GameManager gameManager;
     [Header("Secret Codes")]
     [SerializeField]

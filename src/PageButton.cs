@@ -21,7 +21,7 @@ public class PageButton : MonoBehaviour
         // The page is sent by its sibling index, so reordering pages in the hierarchy changes
         // which index is sent. The current page is not reloaded.
         if (pageContainer != mainMenuManager.currentPage)
-            mainMenuManager.SwitchToPage(pageContainer.transform.GetSiblingIndex());
+            mainMenuManager.SwitchToPage(pageContainer.transform.GetSiblingIndex(), pageContainer.transform.GetSiblingIndex() > mainMenuManager.currentPage.transform.GetSiblingIndex(), null, true);
     }
 
     /// <summary>

@@ -74,7 +74,7 @@ public class Parallax : MonoBehaviour
 
 	private GameManager gameManager;
 
-	private Player rewiredPlayer;
+	private Rewired.Player rewiredPlayer;
 
 	private PlayerMouse rewiredMouse;
 

@@ -217,7 +217,7 @@ public class Player : MonoBehaviour
     /// clip is also jumped to directly instead of blending through animator transitions; other
     /// states only store playerState.
     /// </summary>
-    public void SwitchPlayerState(PlayerStates targetState, bool instant)
+    public void SwitchPlayerState(PlayerStates targetState, bool instant = false)
     {
         playerState = targetState;
         bool transferRotation = true;
@@ -229,7 +229,7 @@ public class Player : MonoBehaviour
                 if (currentWaypoint.globals.myButton != null && currentWaypoint.globals.myButton.buttonCheckpoint != null
                     && currentWaypoint.globals.myButton.player == playerNumber)
                     {
-                        if (currentWaypoint.globals.myButton.buttonCheckpoint.currentState != Checkpoint.CheckpointStates.off)
+                        if (currentWaypoint.globals.myButton.buttonCheckpoint.currentState != GroundButton.ButtonStates.inactive)
                         {
                             transferRotation = false;
                             SwitchRotationType(RotationTypes.lookAtTarget, currentWaypoint.globals.myButton.buttonCheckpoint.rune.runeTarget);
@@ -256,7 +256,7 @@ public class Player : MonoBehaviour
                 if (currentWaypoint.globals.myButton != null && currentWaypoint.globals.myButton.buttonCheckpoint != null
                     && currentWaypoint.globals.myButton.player == playerNumber)
                 {
-                    if (currentWaypoint.globals.myButton.buttonCheckpoint.currentState != Checkpoint.CheckpointStates.off)
+                    if (currentWaypoint.globals.myButton.buttonCheckpoint.currentState != GroundButton.ButtonStates.inactive)
                     {
                         transferRotation = false;
                         SwitchRotationType(RotationTypes.lookAtTarget, currentWaypoint.globals.myButton.buttonCheckpoint.rune.runeTarget);
@@ -419,7 +419,7 @@ public class Player : MonoBehaviour
                                 if (currentWaypoint.globals.myButton.buttonCheckpoint != null
                                 && currentWaypoint.globals.myButton.player == playerNumber)
                                 {
-                                    if (currentWaypoint.globals.myButton.buttonCheckpoint.currentState != Checkpoint.CheckpointStates.off)
+                                    if (currentWaypoint.globals.myButton.buttonCheckpoint.currentState != GroundButton.ButtonStates.inactive)
                                     {
                                         SwitchRotationType(RotationTypes.lookAtTarget, currentWaypoint.globals.myButton.buttonCheckpoint.rune.runeTarget);
                                     }
@@ -460,7 +460,7 @@ public class Player : MonoBehaviour
                                     {
                                         StartCoroutine(PlayerManager.Instance.CheckpointReachedRune());
                                     }
-                                    else if (tempCheckpoint.checkpointMode == Checkpoint.CheckpointModes.door)
+                                    else if (tempCheckpoint.checkpointMode == Checkpoint.CheckpointModes.exitDoor)
                                     {
                                         StartCoroutine(tempCheckpoint.transform.GetComponent<Door>().OpenDoor());
                                         //Open Door
@@ -938,7 +938,7 @@ public class Player : MonoBehaviour
     /// Trims the path to its next step. With immediate set and no tile action running, the whole
     /// path is cleared instead.
     /// </summary>
-    public void StopCurrentMove(bool immediate, bool attemptAltPath)
+    public void StopCurrentMove(bool immediate, bool attemptAltPath = false)
     {
         int pathCount = thePath.Count;
         int fixerValue = 1;
@@ -972,7 +972,7 @@ public class Player : MonoBehaviour
                 walkTarget.SwitchState(WalkTarget.States.inactive);
             bool transferRotation = true;
             if (currentWaypoint.globals.myButton != null && currentWaypoint.globals.myButton.buttonCheckpoint != null
-                    && currentWaypoint.globals.myButton.player == playerNumber && currentWaypoint.globals.myButton.buttonCheckpoint.currentState != Checkpoint.CheckpointStates.off)
+                    && currentWaypoint.globals.myButton.player == playerNumber && currentWaypoint.globals.myButton.buttonCheckpoint.currentState != GroundButton.ButtonStates.inactive)
             {
                 {
                     {

@@ -4,6 +4,15 @@ using Sirenix.OdinInspector;
 using UnityEngine.EventSystems;
 
 /**
+ * Which players can be switched to while a popup overrides the controls
+ */
+public enum Players
+{
+    None,
+    All
+}
+
+/**
  * The object that will hold all the details about the player.
  * 
  * The Player Manager can control if the player can even move between checkpoints, but after that, the Checkpoint Manager is in control
@@ -312,7 +321,7 @@ public class PlayerManager : MonoBehaviour
                 for (int i = 1; i < 4; i++)
                 {
                     // Toggle the players that are selected
-                    if (i == activePlayer && CheckpointManager.Instance.CurrentCheckpoint.checkpointMode != Checkpoint.CheckpointMode.Normal)
+                    if (i == activePlayer && CheckpointManager.Instance.CurrentCheckpoint.checkpointMode != Checkpoint.CheckpointModes.Normal)
                     {
                         player[i].playerAppearance.ToggleSelectionHighlight(true);
                     }

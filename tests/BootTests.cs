@@ -1,0 +1,28 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class BootTests : GameTest
+{
+    [Fact]
+    public void J1_SplashFadesAfterThreeSecondsThenTheMainMenuLoadsWithTheManagersKept()
+    {
+        BootScene.AddScenes();
+        SceneManager.LoadScene(0);
+
+        Run(2.9f);
+        Assert.Equal("Boot", SceneManager.GetActiveScene().name);
+        Animator fade = InputHelper.Instance.FadeAnimator;
+        Assert.False(fade.GetBool("FadeOut"));
+
+        Run(0.2f);
+        Assert.True(fade.GetBool("FadeOut"));
+
+        Run(1f);
+        Assert.Equal("LevelManager", SceneManager.GetActiveScene().name);
+        Assert.True(GameManager.Instance && LevelManager.Instance && LanguageManager.Instance && AudioManager.Instance);
+        Assert.True(AchievementManager.Instance && ColorManager.Instance && PlayerManager.Instance && Pathfinder.Instance);
+        Assert.True(InputHelper.Instance);
+        Assert.Equal(BootScene.Worlds, LevelManager.Instance.WorldList.Count);
+    }
+}

@@ -1,0 +1,36 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// The engine stand-in is static, so tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Each test starts from an empty engine with its own data folder, and steps frames at 60 per second.
+/// </summary>
+public abstract class GameTest : IDisposable
+{
+    protected readonly string dataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+
+    protected GameTest()
+    {
+        Application.Reset();
+        Directory.CreateDirectory(dataPath);
+        Application.persistentDataPath = dataPath;
+    }
+
+    /// <summary>Steps frames of 1/60 s for the given seconds of unscaled time.</summary>
+    protected static void Run(float seconds)
+    {
+        int frames = Mathf.RoundToInt(seconds * 60f);
+        for (int i = 0; i < frames; i++)
+            Application.Step(1f / 60f);
+    }
+
+    public void Dispose()
+    {
+        Application.Reset();
+        Directory.Delete(dataPath, true);
+    }
+}

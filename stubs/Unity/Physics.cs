@@ -61,6 +61,11 @@ namespace UnityEngine
             return Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, ~(1 << IgnoreRaycastLayer));
         }
 
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
+        {
+            return Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask);
+        }
+
         /// <summary>The nearest enabled collider on a masked layer that the ray enters within maxDistance; none
         /// when the ray starts inside it.</summary>
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)

@@ -100,25 +100,18 @@ public class TestLevel
     {
         Player player = BootScene.Inactive<Player>("Player " + number);
         player.playerNumber = number;
-        player.playerMovement = Child(player.gameObject, "Movement").transform;
+        player.playerMovement = BootScene.Child(player.gameObject, "Movement").transform;
         player.anim = player.playerMovement.gameObject.AddComponent<Animator>();
-        player.headJoint = Child(player.playerMovement.gameObject, "Head").transform;
-        player.shadowJoint = Child(player.playerMovement.gameObject, "Shadow").transform;
-        player.button = Child(player.gameObject, "Button");
-        GameObject walkTarget = Child(player.gameObject, "WalkTarget");
+        player.headJoint = BootScene.Child(player.playerMovement.gameObject, "Head").transform;
+        player.shadowJoint = BootScene.Child(player.playerMovement.gameObject, "Shadow").transform;
+        player.button = BootScene.Child(player.gameObject, "Button");
+        GameObject walkTarget = BootScene.Child(player.gameObject, "WalkTarget");
         walkTarget.AddComponent<Animator>();
         player.walkTarget = walkTarget.AddComponent<WalkTarget>();
         player.playerAppearance = player.gameObject.AddComponent<PlayerAppearance>();
         Wire(player.playerAppearance);
         BootScene.Wake(player);
         return player;
-    }
-
-    static GameObject Child(GameObject parent, string name)
-    {
-        var child = new GameObject(name);
-        child.transform.SetParent(parent.transform);
-        return child;
     }
 
     /// <summary>Fills each serialized engine reference a script leaves empty (animators, buttons,
@@ -136,11 +129,11 @@ public class TestLevel
                 if (type == typeof(Material))
                     f.SetValue(script, new Material());
                 else if (type == typeof(GameObject))
-                    f.SetValue(script, Child(script.gameObject, f.Name));
+                    f.SetValue(script, BootScene.Child(script.gameObject, f.Name));
                 else if (type == typeof(Transform))
-                    f.SetValue(script, Child(script.gameObject, f.Name).transform);
+                    f.SetValue(script, BootScene.Child(script.gameObject, f.Name).transform);
                 else if (typeof(Component).IsAssignableFrom(type))
-                    f.SetValue(script, Child(script.gameObject, f.Name).AddComponent(type));
+                    f.SetValue(script, BootScene.Child(script.gameObject, f.Name).AddComponent(type));
             }
         }
     }

@@ -178,7 +178,7 @@ namespace UnityEngine
                 }
                 return copy;
             }
-            if (t.IsDefined(typeof(SerializableAttribute), false) && !t.Namespace.StartsWith("System"))
+            if (t.IsDefined(typeof(SerializableAttribute), false) && t.Assembly != typeof(object).Assembly)
             {
                 object copy = CloneShallow(value);
                 if (!t.IsValueType)

@@ -150,7 +150,12 @@ namespace UnityEngine
         {
             if (c is MonoBehaviour mb && mb.m_Awoken && mb.m_Enabled)
                 Call(mb, "OnDisable");
-            coroutines.ForEach(co => { if (co.owner == c) co.Stop(); });
+            StopCoroutines(c);
+        }
+
+        static void StopCoroutines(Component owner)
+        {
+            coroutines.ForEach(co => { if (co.owner == owner) co.Stop(); });
         }
 
         internal static bool Send(Behaviour b, string method, object value)
@@ -351,7 +356,7 @@ namespace UnityEngine
             if (active)
                 Disable(c);
             else
-                coroutines.ForEach(co => { if (co.owner == c) co.Stop(); });
+                StopCoroutines(c);
             if (c.m_Awoken && c is MonoBehaviour mb)
                 Call(mb, "OnDestroy");
             c.m_Destroyed = true;

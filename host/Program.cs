@@ -27,7 +27,7 @@ public static class Program
         BootScene.AddScenes(scene => Print("scene \"" + scene + "\" loaded"));
         SceneManager.LoadScene(0);
 
-        for (int i = 0; !quit && Time.unscaledTime < seconds; i++)
+        while (!quit && Time.unscaledTime < seconds)
         {
             Application.Step(1f / 60f);
             if (InputHelper.Instance != null)

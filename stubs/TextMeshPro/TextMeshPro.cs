@@ -56,7 +56,6 @@ namespace TMPro
     {
         readonly List<string> m_Options = new List<string>();
         int m_Value;
-        internal string m_ShownText = "";
 
         // Host-side: the option strings, in order (a host may also add the options a scene would hold).
         public List<string> options { get { return m_Options; } }
@@ -77,20 +76,15 @@ namespace TMPro
         {
             if (options != null)
                 m_Options.AddRange(options);
-            RefreshShownValue();
         }
 
         public void ClearOptions()
         {
             m_Options.Clear();
             m_Value = 0;
-            RefreshShownValue();
         }
 
-        // The caption is not drawn; the shown option's text is kept.
-        public void RefreshShownValue()
-        {
-            m_ShownText = m_Value >= 0 && m_Value < m_Options.Count ? m_Options[m_Value] : "";
-        }
+        // The caption is not drawn.
+        public void RefreshShownValue() { }
     }
 }

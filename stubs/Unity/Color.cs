@@ -40,8 +40,5 @@ namespace UnityEngine
         public override int GetHashCode() => HashCode.Combine(r, g, b, a);
         public override string ToString() =>
             string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
-
-        // Helper for the rest of the stand-in.
-        internal static Color clear => new Color(0f, 0f, 0f, 0f);
     }
 }

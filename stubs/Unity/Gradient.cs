@@ -45,15 +45,15 @@ namespace UnityEngine
         }
 
         // Helpers for the rest of the stand-in (copies, as Unity's getters give).
-        internal GradientColorKey[] colorKeys => (GradientColorKey[])(m_ColorKeys ?? Array.Empty<GradientColorKey>()).Clone();
-        internal GradientAlphaKey[] alphaKeys => (GradientAlphaKey[])(m_AlphaKeys ?? Array.Empty<GradientAlphaKey>()).Clone();
+        internal GradientColorKey[] colorKeys => (GradientColorKey[])m_ColorKeys.Clone();
+        internal GradientAlphaKey[] alphaKeys => (GradientAlphaKey[])m_AlphaKeys.Clone();
 
         // Colour from the colour keys and alpha from the alpha keys, each linear between the keys
         // around time and held at the first/last key outside them. No keys: white / alpha 1.
         internal Color Evaluate(float time)
         {
-            GradientColorKey[] ck = m_ColorKeys ?? Array.Empty<GradientColorKey>();
-            GradientAlphaKey[] ak = m_AlphaKeys ?? Array.Empty<GradientAlphaKey>();
+            GradientColorKey[] ck = m_ColorKeys;
+            GradientAlphaKey[] ak = m_AlphaKeys;
             Color c = Color.white;
             if (ck.Length > 0)
             {

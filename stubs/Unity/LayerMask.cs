@@ -10,13 +10,6 @@ namespace UnityEngine
         // Host-side: lets a host or test set a LayerMask field from a bit mask, as Unity allows.
         public static implicit operator LayerMask(int intVal) => new LayerMask { m_Mask = intVal };
 
-        // Helper for the rest of the stand-in.
-        internal int value
-        {
-            get => m_Mask;
-            set => m_Mask = value;
-        }
-
         public override bool Equals(object obj) => obj is LayerMask m && m.m_Mask == m_Mask;
         public override int GetHashCode() => m_Mask;
         public override string ToString() => m_Mask.ToString(System.Globalization.CultureInfo.InvariantCulture);

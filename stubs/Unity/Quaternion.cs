@@ -124,13 +124,6 @@ namespace UnityEngine
 
         internal static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
 
-        // Angle in degrees between two rotations.
-        internal static float Angle(Quaternion a, Quaternion b)
-        {
-            float d = Math.Min(Math.Abs(Dot(Normalize(a), Normalize(b))), 1f);
-            return d > 1f - 1e-6f ? 0f : (float)(Math.Acos(d) * 2.0 * Rad2Deg);
-        }
-
         internal static Quaternion AngleAxis(float angle, Vector3 axis)
         {
             Vector3 n = axis.normalized;

@@ -51,7 +51,6 @@ namespace UnityEngine.UI
     public class Selectable : UIBehaviour, ISelectHandler, IDeselectHandler
     {
         bool m_Interactable = true;
-        internal bool m_HasSelection;
 
         public Navigation navigation { get; set; }
 
@@ -70,10 +69,10 @@ namespace UnityEngine.UI
             }
         }
 
-        // Only the selected state is kept (no transitions are drawn).
-        public virtual void OnSelect(BaseEventData eventData) { m_HasSelection = true; }
+        // No selection transitions are drawn.
+        public virtual void OnSelect(BaseEventData eventData) { }
 
-        public virtual void OnDeselect(BaseEventData eventData) { m_HasSelection = false; }
+        public virtual void OnDeselect(BaseEventData eventData) { }
 
         public virtual void Select()
         {

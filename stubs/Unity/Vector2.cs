@@ -22,11 +22,5 @@ namespace UnityEngine
         public override bool Equals(object obj) => obj is Vector2 v && x.Equals(v.x) && y.Equals(v.y);
         public override int GetHashCode() => HashCode.Combine(x, y);
         public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2})", x, y);
-
-        // Helpers for the rest of the stand-in.
-        internal static Vector2 zero => new Vector2(0f, 0f);
-        internal float magnitude => (float)Math.Sqrt(x * x + y * y);
-        internal static Vector2 Sub(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
-        internal static float Distance(Vector2 a, Vector2 b) => Sub(a, b).magnitude;
     }
 }

@@ -84,7 +84,6 @@ namespace UnityEngine
             new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
 
         internal static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
-        internal static Vector3 Div(Vector3 v, float d) => new Vector3(v.x / d, v.y / d, v.z / d);
         internal static Vector3 Min(Vector3 a, Vector3 b) =>
             new Vector3(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Min(a.z, b.z));
         internal static Vector3 Max(Vector3 a, Vector3 b) =>

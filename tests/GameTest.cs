@@ -28,6 +28,13 @@ public abstract class GameTest : IDisposable
             Application.Step(1f / 60f);
     }
 
+    /// <summary>The next run of the game: an empty engine on the same data folder.</summary>
+    protected void Restart()
+    {
+        Application.Reset();
+        Application.persistentDataPath = dataPath;
+    }
+
     public void Dispose()
     {
         Application.Reset();

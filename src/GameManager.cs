@@ -176,6 +176,7 @@ public class GameManager : MonoBehaviour
                 value = resolutions.Length - 1;
 
             resolution = value;
+            PlayerPrefs.SetInt("Resolution", value);
 
             Resolution r = resolutions[value];
             Screen.SetResolution(r.width, r.height, Screen.fullScreen);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
@@ -54,6 +55,11 @@ public class TestLevel
         new GameObject("EventSystem").AddComponent<EventSystem>();
 
         CameraUI cameraUI = BootScene.Inactive<CameraUI>("CameraUI");
+        // The quality dropdown holds its four levels and a label showing the current one
+        TMP_Dropdown qualityDropdown = BootScene.Child(cameraUI.gameObject, "qualityDropdown").AddComponent<TMP_Dropdown>();
+        qualityDropdown.options.AddRange(new[] { "Low", "Medium", "High", "Ultra" });
+        BootScene.SetField(cameraUI, "qualityDropdown", qualityDropdown);
+        BootScene.SetField(cameraUI, "qualityText", BootScene.Text(BootScene.Child(qualityDropdown.gameObject, "Label"), "CurrentQuality"));
         Wire(cameraUI);
         BootScene.Wake(cameraUI);
 

@@ -133,4 +133,73 @@ public class SettingsTests : GameTest
         Assert.Equal(1, PlayerPrefs.GetInt("FullScreen"));
         Assert.Equal(0, PlayerPrefs.GetInt("Invert"));
     }
+
+    /// <summary>Seven resolutions, the first 4:3 (never a drop's choice), the desktop at the last.</summary>
+    static void SetDisplay()
+    {
+        int[,] sizes = { { 1024, 768 }, { 1280, 720 }, { 1366, 768 }, { 1600, 900 }, { 1920, 1080 }, { 2560, 1440 }, { 3840, 2160 } };
+        var resolutions = new Resolution[sizes.GetLength(0)];
+        for (int i = 0; i < resolutions.Length; i++)
+            resolutions[i] = new Resolution { width = sizes[i, 0], height = sizes[i, 1], refreshRate = 60 };
+        Screen.resolutions = resolutions;
+        Screen.currentResolution = resolutions[6];
+    }
+
+    static Animator QualityNotice { get { return Field<Animator>(InputHelper.Instance, "qualityNoticeAnimator"); } }
+
+    static string QualityNoticeText
+    {
+        get { return Field<StringReplace>(InputHelper.Instance, "qualityNoticeText").GetComponent<TextMeshProUGUI>().text; }
+    }
+
+    [Fact]
+    public void J3_AtFiveFramesASecondQualityAndResolutionDropAndTheNoticeShowsLow()
+    {
+        SetDisplay();
+        StartLevel(1f / 5f);
+        Assert.Equal(3, GameManager.Instance.Quality);
+        Assert.Equal(6, GameManager.Instance.Resolution);
+        Assert.False(QualityNotice.GetBool("Show"));
+
+        for (int i = 0; i < 20; i++)
+            Application.Step(1f / 5f);
+
+        Assert.Equal(0, GameManager.Instance.Quality);
+        Assert.Equal(0, QualitySettings.GetQualityLevel());
+        Assert.Equal(4, GameManager.Instance.Resolution);
+        Assert.Equal(1920, Screen.width);
+        Assert.True(QualityNotice.GetBool("Show"));
+        Assert.Equal("Low", QualityNoticeText);
+    }
+
+    [Fact]
+    public void AtFifteenFramesASecondQualityDropsToMedium()
+    {
+        SetDisplay();
+        StartLevel(1f / 15f);
+        for (int i = 0; i < 60; i++)
+            Application.Step(1f / 15f);
+
+        Assert.Equal(1, GameManager.Instance.Quality);
+        Assert.Equal(5, GameManager.Instance.Resolution);
+        Assert.Equal(2560, Screen.width);
+        Assert.Equal("Medium", QualityNoticeText);
+    }
+
+    [Fact]
+    public void NoQualityDropOnceAQualityWasChosenByHand()
+    {
+        SetDisplay();
+        StartLevel(1f / 5f);
+        OpenSettings();
+        ui.SetQuality(2);
+        ui.ChangeUIState((int)CameraUI.UIStates.inGame);
+
+        for (int i = 0; i < 40; i++)
+            Application.Step(1f / 5f);
+
+        Assert.Equal(2, GameManager.Instance.Quality);
+        Assert.Equal(6, GameManager.Instance.Resolution);
+        Assert.False(QualityNotice.GetBool("Show"));
+    }
 }

@@ -1,5 +1,6 @@
 using System.Reflection;
 using FMODUnity;
+using Rewired;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -201,5 +202,82 @@ public class SettingsTests : GameTest
         Assert.Equal(2, GameManager.Instance.Quality);
         Assert.Equal(6, GameManager.Instance.Resolution);
         Assert.False(QualityNotice.GetBool("Show"));
+    }
+
+    /// <summary>Asserts that InputSwap shows the object of the method alone.</summary>
+    static void AssertShown(GameObject[] swapped, GameManager.InputMethods method)
+    {
+        for (int i = 0; i < swapped.Length; i++)
+            Assert.Equal(i == (int)method, swapped[i].activeSelf);
+    }
+
+    /// <summary>Moves the mouse 20 pixels on each of three frames.</summary>
+    static void MoveMouse()
+    {
+        for (int i = 0; i < 3; i++)
+        {
+            Input.mousePosition += new Vector3(20f, 0f, 0f);
+            Application.Step(1f / 60f);
+        }
+    }
+
+    static void Press(string action, ControllerType device)
+    {
+        Rewired.Player input = ReInput.players.GetPlayer(0);
+        input.SetButton(action, true, device);
+        Application.Step(1f / 60f);
+        input.SetButton(action, false, device);
+    }
+
+    [Fact]
+    public void J4_GamepadThenMouseKeyboardAndTouchAreDetectedAndInputSwapFollows()
+    {
+        StartLevel();
+        GameObject[] swapped = TestLevel.InputSwap();
+        Application.Step(1f / 60f);
+        Assert.Equal(GameManager.InputMethods.Gamepad, GameManager.Instance.InputMethod);
+        Assert.False(InputHelper.Instance.UsingCursor);
+        AssertShown(swapped, GameManager.InputMethods.Gamepad);
+
+        MoveMouse();
+        Assert.Equal(GameManager.InputMethods.Mouse, GameManager.Instance.InputMethod);
+        Assert.Equal(GameManager.InputMethods.Gamepad, GameManager.Instance.InputMethodDelta);
+        Assert.True(InputHelper.Instance.UsingCursor);
+        Assert.False(InputHelper.Instance.UsingCursorDelta);
+        AssertShown(swapped, GameManager.InputMethods.Mouse);
+
+        Press("UICancel", ControllerType.Keyboard);
+        Assert.Equal(GameManager.InputMethods.Keyboard, GameManager.Instance.InputMethod);
+        Assert.False(InputHelper.Instance.UsingCursor);
+        Assert.True(InputHelper.Instance.UsingCursorDelta);
+        AssertShown(swapped, GameManager.InputMethods.Keyboard);
+
+        Input.touches = new[] { new Touch { phase = TouchPhase.Began } };
+        Application.Step(1f / 60f);
+        Input.touches = new Touch[0];
+        Assert.Equal(GameManager.InputMethods.Touch, GameManager.Instance.InputMethod);
+        Assert.True(InputHelper.Instance.UsingCursor);
+        AssertShown(swapped, GameManager.InputMethods.Touch);
+
+        Press("UICancel", ControllerType.Joystick);
+        Assert.Equal(GameManager.InputMethods.Gamepad, GameManager.Instance.InputMethod);
+        AssertShown(swapped, GameManager.InputMethods.Gamepad);
+    }
+
+    [Fact]
+    public void InputSwapWaitsWhileThePauseMenuIsOpen()
+    {
+        StartLevel();
+        GameObject[] swapped = TestLevel.InputSwap();
+        ui.PausePressed();
+        Application.Step(1f / 60f);
+
+        MoveMouse();
+        Assert.Equal(GameManager.InputMethods.Mouse, GameManager.Instance.InputMethod);
+        AssertShown(swapped, GameManager.InputMethods.Gamepad);
+
+        ui.PausePressed();
+        Application.Step(1f / 60f);
+        AssertShown(swapped, GameManager.InputMethods.Mouse);
     }
 }

@@ -83,6 +83,23 @@ public class TestLevel
         return tile;
     }
 
+    /// <summary>An InputSwap whose objects, one per input method in the enum's order, are each shown
+    /// for their own method and hidden for the others.</summary>
+    public static GameObject[] InputSwap()
+    {
+        InputSwap swap = BootScene.Inactive<InputSwap>("InputSwap");
+        var shown = new GameObject[4];
+        for (int i = 0; i < shown.Length; i++)
+            shown[i] = BootScene.Child(swap.gameObject, ((GameManager.InputMethods)i).ToString());
+        foreach (GameObject own in shown)
+        {
+            BootScene.SetField(swap, own.name.ToLower() + "Show", new[] { own });
+            BootScene.SetField(swap, own.name.ToLower() + "Hide", Array.FindAll(shown, other => other != own));
+        }
+        BootScene.Wake(swap);
+        return shown;
+    }
+
     /// <summary>A wall on the block layer standing on the edge between two neighbouring tiles.</summary>
     public static void Wall((int x, int z) a, (int x, int z) b)
     {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
@@ -51,6 +52,11 @@ public class TestLevel
         new GameObject("EventSystem").AddComponent<EventSystem>();
 
         CameraUI cameraUI = BootScene.Inactive<CameraUI>("CameraUI");
+        // The quality dropdown holds its four levels and a label showing the current one
+        TMP_Dropdown qualityDropdown = BootScene.Child(cameraUI.gameObject, "qualityDropdown").AddComponent<TMP_Dropdown>();
+        qualityDropdown.options.AddRange(new[] { "Low", "Medium", "High", "Ultra" });
+        BootScene.SetField(cameraUI, "qualityDropdown", qualityDropdown);
+        BootScene.SetField(cameraUI, "qualityText", BootScene.Text(BootScene.Child(qualityDropdown.gameObject, "Label"), "CurrentQuality"));
         Wire(cameraUI);
         BootScene.Wake(cameraUI);
 
@@ -108,6 +114,23 @@ public class TestLevel
         tile.gameObject.AddComponent<WaypointGlobals>();
         BootScene.Wake(tile);
         return tile;
+    }
+
+    /// <summary>An InputSwap whose objects, one per input method in the enum's order, are each shown
+    /// for their own method and hidden for the others.</summary>
+    public static GameObject[] InputSwap()
+    {
+        InputSwap swap = BootScene.Inactive<InputSwap>("InputSwap");
+        var shown = new GameObject[4];
+        for (int i = 0; i < shown.Length; i++)
+            shown[i] = BootScene.Child(swap.gameObject, ((GameManager.InputMethods)i).ToString());
+        foreach (GameObject own in shown)
+        {
+            BootScene.SetField(swap, own.name.ToLower() + "Show", new[] { own });
+            BootScene.SetField(swap, own.name.ToLower() + "Hide", Array.FindAll(shown, other => other != own));
+        }
+        BootScene.Wake(swap);
+        return shown;
     }
 
     /// <summary>A wall on the block layer standing on the edge between two neighbouring tiles.</summary>

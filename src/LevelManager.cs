@@ -427,29 +427,38 @@ public class LevelManager : MonoBehaviour
 
 
             // The counts are rebuilt after loading so the APPRENTICE_ARTIST check compares against
-            // restored progress. The total is the sum of all collectablesFound array lengths.
-            collectablesInGame = 0;
-            collectablesFound = 0;
-
-            foreach (World world in Instance.WorldList)
-            {
-                foreach (Level level in world.LevelList)
-                {
-                    collectablesInGame += level.collectablesFound.Length;
-                    foreach (bool found in level.collectablesFound)
-                    {
-
-                        if (found)
-                        {
-                            collectablesFound++;
-                        }
-                    }
-                }
-            }
+            // restored progress.
+            CountCollectables();
         }
         else
         {
             Destroy(gameObject);
+        }
+    }
+
+    /// <summary>
+    /// Counts the found collectables from the levels' flags. The total is the sum of all
+    /// collectablesFound array lengths.
+    /// </summary>
+    void CountCollectables()
+    {
+        collectablesInGame = 0;
+        collectablesFound = 0;
+
+        foreach (World world in Instance.WorldList)
+        {
+            foreach (Level level in world.LevelList)
+            {
+                collectablesInGame += level.collectablesFound.Length;
+                foreach (bool found in level.collectablesFound)
+                {
+
+                    if (found)
+                    {
+                        collectablesFound++;
+                    }
+                }
+            }
         }
     }
 
@@ -532,6 +541,10 @@ public class LevelManager : MonoBehaviour
     }
     public void SaveData()
     {
+        // Every change of the found flags is saved, so the counter is rebuilt from them here (a
+        // reset clears them all).
+        CountCollectables();
+
         //Creates file or overwrites existing file
         FileStream file = File.Create(filePath);
 

@@ -47,7 +47,7 @@ public class SteamAchievements : MonoBehaviour {
     }
 
     public void ReconcileWithSavedProfile() {
-        for (int i = 0; i < maxAchievements - 1; i++) { // Going through current list of achievements
+        for (int i = 0; i < maxAchievements; i++) { // Going through current list of achievements
             // Pads single digits to two, so i = 3 gives "achievement_03" and i = 12 gives
             // "achievement_12".
             string ID = "achievement_" + (i < 10 ? "0" : "") + i;

@@ -1,0 +1,88 @@
+using System.IO;
+using System.Linq;
+using Rewired;
+using Steamworks;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>Achievements: unlocked in play, given to Steam, saved to Achievements.dat and reconciled at boot.</summary>
+public class AchievementTests : GameTest
+{
+    static bool Unlocked(int id) { return AchievementManager.Instance.Achievements[id].Unlocked; }
+
+    static bool OnSteam(string id)
+    {
+        SteamUserStats.GetAchievement(id, out bool achieved);
+        return achieved;
+    }
+
+    static void Boot()
+    {
+        BootScene.AddScenes();
+        SceneManager.LoadScene(0);
+        Run(0.5f);
+    }
+
+    [Fact]
+    public void J6_ASecretTileUnlocksItsAchievementAfterItsDelayWithPopupSoundSteamAndFile()
+    {
+        // Character 2 (active) on (1,0) steps onto the secret tile (1,1), which it claims as it sets off
+        TestLevel level = TestLevel.Build(new[] { (0, 0), (1, 0), (2, 0), (1, 1) }, (0, 0), (1, 0), (2, 0));
+        WaypointGlobals secret = level.tiles[(1, 1)].globals;
+        BootScene.SetField(secret, "triggersAchievement", true);
+        BootScene.SetField(secret, "achievement", (AchievementTypes)12);
+        BootScene.SetField(secret, "collectionDelay", 1f);
+        Run(1f);
+        InputHelper.Instance.mouse.screenPosition = level.ScreenPoint(secret.transform.position);
+        ReInput.players.GetPlayer(0).SetButton("MouseLeftButton", true, ControllerType.Mouse);
+        Run(0.5f);
+
+        Assert.Equal(2, secret.PlayerUsing);
+        Assert.True(Unlocked(12));
+        Assert.False(OnSteam("achievement_12"));
+        Run(1f);
+
+        Assert.True(OnSteam("achievement_12"));
+        string unlocked = string.Join(",", Enumerable.Range(0, BootScene.Achievements).Select(i => i == 12 ? "true" : "false"));
+        Assert.Equal("{\"Unlocked\":[" + unlocked + "],\"WeightedPlatformsUsed\":0}", File.ReadAllText(Path.Combine(dataPath, "Achievements.dat")));
+        Assert.Contains(FMODUnity.RuntimeManager.CreatedInstances, e => e.path == "event:/SFX/UI/Achievement" && e.isStarted);
+        Transform popup = InputHelper.Instance.transform.GetChild(1);
+        Assert.True(popup.GetComponent<Animator>().GetBool("Show"));
+        Assert.Same(AchievementManager.Instance.Achievements[12].Sprite, popup.GetChild(0).GetComponent<Image>().sprite);
+        Assert.Equal("achievement_12_name", popup.GetChild(1).GetComponent<StringReplace>().key);
+
+        Restart();
+        BootScene.Managers();
+        Assert.True(Unlocked(12));
+        Assert.Equal(1, AchievementManager.Instance.Achievements.Count(a => a.Unlocked));
+    }
+
+    [Fact]
+    public void AMalformedAchievementsFileStartsFromNothing()
+    {
+        File.WriteAllText(Path.Combine(dataPath, "Achievements.dat"), "{\"Unlocked\":[true,");
+        BootScene.Managers();
+
+        Assert.DoesNotContain(AchievementManager.Instance.Achievements, a => a.Unlocked);
+    }
+
+    [Fact]
+    public void AnAchievementUnlockedOnSteamOnlyComesBackOnTheNextBoot()
+    {
+        Boot();
+        SteamUserStats.SetAchievement("achievement_00");
+        SteamUserStats.SetAchievement("achievement_14");
+        Run(1f);
+        Assert.False(Unlocked(0) || Unlocked(14));
+
+        // Steam keeps them; its stand-in is cleared with the engine
+        Restart();
+        SteamUserStats.SetAchievement("achievement_00");
+        SteamUserStats.SetAchievement("achievement_14");
+        Boot();
+        Assert.True(Unlocked(0) && Unlocked(14));
+        Assert.Equal(2, AchievementManager.Instance.Achievements.Count(a => a.Unlocked));
+    }
+}

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
 
 /// <summary>
 /// A small level built in code the way its scene would hold it: the boot scene's managers, tiles one
@@ -136,6 +137,19 @@ public class TestLevel
                     f.SetValue(script, BootScene.Child(script.gameObject, f.Name).AddComponent(type));
             }
         }
+    }
+
+    /// <summary>Names the game's scenes (BootScene.AddScenes), each level scene holding a level of three
+    /// tiles in a row with a character on each (handed to built), and loads the given level.</summary>
+    public static void LoadLevelScene(string scene, Action<TestLevel> built)
+    {
+        BootScene.AddScenes(name =>
+        {
+            if (name.Contains("_"))
+                built(Build(new[] { (0, 0), (1, 0), (2, 0) }, (0, 0), (1, 0), (2, 0)));
+        });
+        SceneManager.LoadScene(scene);
+        Application.Step(1f / 60f);
     }
 
     /// <summary>The screen pixel of a world point, through the level's camera.</summary>

@@ -46,7 +46,7 @@ public class PlayerColors : MonoBehaviour
             }
 
             // Store the profile index to the player prefs
-            PlayerPrefs.SetInt(prayerPrefKey, activeProfile);
+            PlayerPrefs.SetInt("Player" + transform.GetSiblingIndex() + "_Colors", activeProfile);
         }
     }
 

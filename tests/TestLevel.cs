@@ -152,6 +152,12 @@ public class TestLevel
         Application.Step(1f / 60f);
     }
 
+    /// <summary>An animation event of the level's end panel, sent the way its clip would.</summary>
+    public static void PanelEvent(string name)
+    {
+        new GameObject("LevelPanel").AddComponent<CameraLevelPanel>().gameObject.SendMessage(name);
+    }
+
     /// <summary>The screen pixel of a world point, through the level's camera.</summary>
     public Vector2 ScreenPoint(Vector3 world)
     {

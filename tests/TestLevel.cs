@@ -22,9 +22,13 @@ public class TestLevel
     {
         var level = new TestLevel();
         BootScene.Managers();
-        GameManager.Instance.loadedWorld = 1;
-        GameManager.Instance.loadedLevel = 1;
-        GameManager.Instance.CurrentCheckpoint = 1;
+        // A level the game loads again or next keeps the level and checkpoint the game chose
+        if (GameManager.Instance.loadedWorld == 0)
+        {
+            GameManager.Instance.loadedWorld = 1;
+            GameManager.Instance.loadedLevel = 1;
+            GameManager.Instance.CurrentCheckpoint = 1;
+        }
 
         foreach ((int x, int z) spot in tileSpots)
             level.tiles[spot] = Tile(spot.x, spot.z);

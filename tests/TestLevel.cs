@@ -4,6 +4,7 @@ using System.Reflection;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
 
 /// <summary>
 /// A small level built in code the way its scene would hold it: the boot scene's managers, tiles one
@@ -22,9 +23,13 @@ public class TestLevel
     {
         var level = new TestLevel();
         BootScene.Managers();
-        GameManager.Instance.loadedWorld = 1;
-        GameManager.Instance.loadedLevel = 1;
-        GameManager.Instance.CurrentCheckpoint = 1;
+        // A level the game loads again or next keeps the level and checkpoint the game chose
+        if (GameManager.Instance.loadedWorld == 0)
+        {
+            GameManager.Instance.loadedWorld = 1;
+            GameManager.Instance.loadedLevel = 1;
+            GameManager.Instance.CurrentCheckpoint = 1;
+        }
 
         foreach ((int x, int z) spot in tileSpots)
             level.tiles[spot] = Tile(spot.x, spot.z);
@@ -192,6 +197,25 @@ public class TestLevel
                     f.SetValue(script, BootScene.Child(script.gameObject, f.Name).AddComponent(type));
             }
         }
+    }
+
+    /// <summary>Names the game's scenes (BootScene.AddScenes), each level scene holding a level of three
+    /// tiles in a row with a character on each (handed to built), and loads the given level.</summary>
+    public static void LoadLevelScene(string scene, Action<TestLevel> built)
+    {
+        BootScene.AddScenes(name =>
+        {
+            if (name.Contains("_"))
+                built(Build(new[] { (0, 0), (1, 0), (2, 0) }, (0, 0), (1, 0), (2, 0)));
+        });
+        SceneManager.LoadScene(scene);
+        Application.Step(1f / 60f);
+    }
+
+    /// <summary>An animation event of the level's end panel, sent the way its clip would.</summary>
+    public static void PanelEvent(string name)
+    {
+        new GameObject("LevelPanel").AddComponent<CameraLevelPanel>().gameObject.SendMessage(name);
     }
 
     /// <summary>The screen pixel of a world point, through the level's camera.</summary>

@@ -115,8 +115,8 @@ public class TestLevel
     }
 
     /// <summary>Fills each serialized engine reference a script leaves empty (animators, buttons,
-    /// sliders, texts, materials) with a new child object or value, as its scene would.</summary>
-    static void Wire(Component script)
+    /// sliders, texts, localized texts, materials) with a new child object or value, as its scene would.</summary>
+    public static void Wire(Component script)
     {
         for (Type t = script.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
         {
@@ -124,7 +124,7 @@ public class TestLevel
             {
                 Type type = f.FieldType;
                 if (f.GetValue(script) != null || !(f.IsPublic || f.IsDefined(typeof(SerializeField))) || type.IsAbstract
-                    || type.Assembly != typeof(GameObject).Assembly)
+                    || type.Assembly != typeof(GameObject).Assembly && type != typeof(StringReplace))
                     continue;
                 if (type == typeof(Material))
                     f.SetValue(script, new Material());
@@ -132,6 +132,8 @@ public class TestLevel
                     f.SetValue(script, BootScene.Child(script.gameObject, f.Name));
                 else if (type == typeof(Transform))
                     f.SetValue(script, BootScene.Child(script.gameObject, f.Name).transform);
+                else if (type == typeof(StringReplace))
+                    f.SetValue(script, BootScene.Text(BootScene.Child(script.gameObject, f.Name), ""));
                 else if (typeof(Component).IsAssignableFrom(type))
                     f.SetValue(script, BootScene.Child(script.gameObject, f.Name).AddComponent(type));
             }

@@ -495,7 +495,7 @@ public class MainMenuManager : MonoBehaviour
         int worldNum = 1;
         int realLevelNum = 1;
         int totalPages = 0;
-        bool selected = false;
+        LevelButton selected = null;
 
         // Instantiates each world and its levels
         foreach (LevelManager.World world in LevelManager.Instance.WorldList)
@@ -548,17 +548,12 @@ public class MainMenuManager : MonoBehaviour
                 {
                     if (worldNum == LevelManager.Instance.LastWorldOpened && lvlNum == LevelManager.Instance.LastLevelOpened)
                     {
-                        selected = true;
-                        // totalPages - 1 is the index of the page that holds this button, because
-                        // a new page was added before the button. The page is shown with this
-                        // button selected and no sound.
-                        SwitchToPage(totalPages - 1, false, button, false);
+                        selected = button;
                     }
                 }
                 else if (worldNum == 1 && lvlNum == 1)
                 {
-                    selected = true;
-                    SwitchToPage(0, false, button, false);
+                    selected = button;
                 }
 
                 // Add button to link lists
@@ -655,13 +650,14 @@ public class MainMenuManager : MonoBehaviour
             worldNum++;
         }
 
-        // With no matching last-opened level, the last page is shown with the last button created
-        // selected.
+        // With no matching last-opened level, the last button created is selected. Its page is
+        // shown once every page exists and the button is on it, with the button selected and no sound.
         if (!selected)
         {
             // if none of the buttons were selected
-            SwitchToPage(totalPages - 1, false, button, false);
+            selected = button;
         }
+        SwitchToPage(pages.IndexOf(selected.myPage), false, selected, false);
     }
     #endregion
 

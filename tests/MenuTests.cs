@@ -43,6 +43,34 @@ public class MenuTests : GameTest
         return menu.pageContainer.GetChild(world - 1).GetComponent<Page>().LevelButtons[level - 1];
     }
 
+    /// <summary>A first run that saves progress: world 1 complete with one coin, world 2 level 1
+    /// complete and level 2 at checkpoint 2 with its best time and moves, last opened.</summary>
+    void SaveProgress()
+    {
+        BootScene.Managers();
+        LevelManager levelManager = LevelManager.Instance;
+        foreach (LevelManager.Level done in levelManager.WorldList[0].LevelList)
+            done.complete = true;
+        levelManager.WorldList[0].LevelList[0].collectablesFound[0] = true;
+        levelManager.WorldList[1].LevelList[0].complete = true;
+        LevelManager.Level level = levelManager.WorldList[1].LevelList[1];
+        level.CheckpointReached = 2;
+        level.bestTime[0] = 65f;
+        level.bestMoveCount[0] = 12;
+        levelManager.LastWorldOpened = 2;
+        levelManager.LastLevelOpened = 2;
+        levelManager.SaveData();
+        Restart();
+    }
+
+    /// <summary>World 3's first level opens with two coins (a field of the boot scene's LevelManager).</summary>
+    static void GateWorldThree()
+    {
+        LevelManager.Level gated = LevelManager.Instance.WorldList[2].LevelList[0];
+        gated.requiresCoins = true;
+        gated.coinsRequired = 2;
+    }
+
     [Fact]
     public void J10_MenuStatesFollowHandlersAndRewiredActionsAndUICancelGoesBack()
     {
@@ -79,6 +107,98 @@ public class MenuTests : GameTest
         Application.quitting += () => quit = true;
         menu.QuitButtonPressed();
         Assert.True(quit);
+    }
+
+    [Fact]
+    public void J11_TheMenuShowsSavedProgressAndAChosenLevelLoadsItsScene()
+    {
+        SaveProgress();
+        MainMenuManager menu = TestMenu.Build();
+
+        Assert.Equal(3, menu.pageContainer.childCount);
+        Assert.Equal(menu.pageContainer.GetChild(1).GetComponent<Page>(), menu.currentPage);
+        Assert.True(menu.Part<GameObject>("LeftArrow").activeSelf);
+        Assert.True(menu.Part<GameObject>("RightArrow").activeSelf);
+        LevelButton last = Level(menu, 2, 2);
+        Assert.Equal(last, menu.currentPage.selectedButton);
+        Assert.True(last.anim.GetBool("Selected"));
+        Assert.Equal("01:05", menu.Part<TextMeshProUGUI>("BestTime").text);
+        Assert.Equal("12", menu.Part<TextMeshProUGUI>("BestMoveCount").text);
+        Assert.False(last.anim.GetBool("Locked"));
+        Assert.True(Level(menu, 2, 3).anim.GetBool("Locked"));
+        Assert.False(Level(menu, 3, 1).anim.GetBool("Locked"));
+        Assert.True(Level(menu, 3, 2).anim.GetBool("Locked"));
+
+        menu.SwitchMenuState((int)MainMenuManager.MenuStates.LevelSelect);
+        Press("UITabLeft");
+        Assert.Equal(menu.pageContainer.GetChild(0).GetComponent<Page>(), menu.currentPage);
+        Assert.False(menu.Part<GameObject>("LeftArrow").activeSelf);
+        menu.Part<Transform>("pageButtonContainer").GetChild(2).GetComponent<PageButton>().SwitchPage();
+        Assert.Equal(menu.pageContainer.GetChild(2).GetComponent<Page>(), menu.currentPage);
+        Assert.False(menu.Part<GameObject>("RightArrow").activeSelf);
+
+        Level(menu, 3, 1).LevelSelected();
+        Assert.Equal(3, GameManager.Instance.loadedWorld);
+        Assert.Equal(1, GameManager.Instance.loadedLevel);
+        Assert.Equal(0, GameManager.Instance.CurrentCheckpoint);
+        Assert.Equal(3, LevelManager.Instance.LastWorldOpened);
+        Assert.Equal(1, LevelManager.Instance.LastLevelOpened);
+        Assert.True(InputHelper.Instance.FadeAnimator.GetBool("FadeOutQuick"));
+        Run(0.5f);
+        Assert.Equal("LevelManager", SceneManager.GetActiveScene().name);
+        Run(0.2f);
+        Assert.Equal("Level3_1", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void ALevelWithProgressOffersItsCheckpointsAndContinuesFromTheChosenOne()
+    {
+        SaveProgress();
+        MainMenuManager menu = TestMenu.Build();
+        menu.SwitchMenuState((int)MainMenuManager.MenuStates.LevelSelect);
+        LevelButton level = Level(menu, 2, 2);
+
+        level.LevelSelected();
+        Assert.Equal(MainMenuManager.MenuStates.LevelSelected, menu.MenuState);
+        Assert.True(level.anim.GetBool("Continue"));
+        Button[] checkpoints = level.Part<Button[]>("checkpointButtons");
+        Assert.Equal(checkpoints[1].gameObject, EventSystem.current.currentSelectedGameObject);
+        Assert.True(checkpoints[1].interactable);
+        Assert.False(checkpoints[2].interactable);
+
+        checkpoints[1].GetComponent<LevelCheckpointButton>().LoadLevelFromCheckpoint();
+        Assert.Equal(2, GameManager.Instance.CurrentCheckpoint);
+        Run(0.7f);
+        Assert.Equal("Level2_2", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void ACoinGatedLevelStaysLockedWithoutEnoughCoins()
+    {
+        SaveProgress();
+        MainMenuManager menu = TestMenu.Build(GateWorldThree);
+        LevelButton level = Level(menu, 3, 1);
+        Assert.True(level.anim.GetBool("NeedCoins"));
+        Assert.Equal("1/2", level.CoinsText.text);
+
+        menu.SwitchMenuState((int)MainMenuManager.MenuStates.LevelSelect);
+        level.LevelSelected();
+        Assert.True(Played("event:/SFX/UI/Locked"));
+        Run(1f);
+        Assert.Equal(MainMenuManager.MenuStates.LevelSelect, menu.MenuState);
+        Assert.Equal("LevelManager", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void PlayingWorldOneFromItsStartLoadsTheIntro()
+    {
+        MainMenuManager menu = TestMenu.Build();
+        menu.PlayButtonPressed(1);
+        Assert.Equal(1, GameManager.Instance.loadedWorld);
+        Assert.Equal(1, GameManager.Instance.loadedLevel);
+        Assert.Equal(0, GameManager.Instance.CurrentCheckpoint);
+        Run(0.7f);
+        Assert.Equal("Intro", SceneManager.GetActiveScene().name);
     }
 
     [Fact]

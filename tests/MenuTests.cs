@@ -202,6 +202,32 @@ public class MenuTests : GameTest
     }
 
     [Fact]
+    public void AnAmuletCodeUnlocksAllLevelsOrAllCoinsAndSavesThem()
+    {
+        MainMenuManager menu = TestMenu.Build(GateWorldThree);
+        Run(1f);
+        Assert.True(Level(menu, 1, 2).anim.GetBool("Locked"));
+        Assert.True(Level(menu, 3, 1).anim.GetBool("NeedCoins"));
+
+        Enter(TestMenu.LevelsCode);
+        Assert.False(Level(menu, 1, 2).anim.GetBool("Locked"));
+        Enter(TestMenu.CoinsCode);
+        Assert.False(Level(menu, 3, 1).anim.GetBool("NeedCoins"));
+        Run(0.6f);
+        Assert.True(Played("event:/SFX/UI/Unlock"));
+
+        // The next menu load counts the coins found
+        menu = TestMenu.Load();
+        Assert.Equal(9, LevelManager.Instance.CollectablesFound);
+        Assert.False(Level(menu, 3, 1).anim.GetBool("NeedCoins"));
+
+        Restart();
+        BootScene.Managers();
+        Assert.True(LevelManager.Instance.WorldList[0].Complete);
+        Assert.True(LevelManager.Instance.WorldList.All(w => w.LevelList.All(l => l.collectablesFound[0])));
+    }
+
+    [Fact]
     public void AWrongOrLateAmuletCodeUnlocksNothing()
     {
         MainMenuManager menu = TestMenu.Build();

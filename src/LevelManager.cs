@@ -555,9 +555,6 @@ public class LevelManager : MonoBehaviour
             WorldList = new List<SavedWorldData>()
         };
 
-        // The collectable count is rebuilt from what is saved, so progress changed elsewhere (the
-        // unlock-all-coins code, a reset) is counted too.
-        Instance.collectablesFound = 0;
         for (int w = 0; w < Instance.WorldList.Count; w++)
         {
             SavedWorldData worldData = new SavedWorldData
@@ -578,11 +575,6 @@ public class LevelManager : MonoBehaviour
                     bestMoveCount = Instance.WorldList[w].LevelList[i].bestMoveCount,
                     undoCount = Instance.WorldList[w].LevelList[i].undoCount
                 };
-                foreach (bool found in savedLevelData.collectablesFound)
-                {
-                    if (found)
-                        Instance.collectablesFound++;
-                }
 
                 worldData.LevelList.Add(savedLevelData);
             }

@@ -19,12 +19,17 @@ public class TestLevel
     /// <summary>Spawns are the tiles of characters 1, 2 and 3; character 2 starts active.</summary>
     public static TestLevel Build(IEnumerable<(int x, int z)> tileSpots, params (int x, int z)[] spawns)
     {
-        var level = new TestLevel();
         BootScene.Managers();
         GameManager.Instance.loadedWorld = 1;
         GameManager.Instance.loadedLevel = 1;
         GameManager.Instance.CurrentCheckpoint = 1;
+        return Scene(tileSpots, spawns);
+    }
 
+    /// <summary>The level's own objects, for the level GameManager has loaded (the managers persist).</summary>
+    public static TestLevel Scene(IEnumerable<(int x, int z)> tileSpots, params (int x, int z)[] spawns)
+    {
+        var level = new TestLevel();
         foreach ((int x, int z) spot in tileSpots)
             level.tiles[spot] = Tile(spot.x, spot.z);
 
@@ -55,6 +60,7 @@ public class TestLevel
 
         CameraUI cameraUI = BootScene.Inactive<CameraUI>("CameraUI");
         Wire(cameraUI);
+        cameraUI.demoPopUp.gameObject.AddComponent<CameraLevelPanel>();
         BootScene.Wake(cameraUI);
 
         ResetManager resetManager = BootScene.Inactive<ResetManager>("ResetManager");

@@ -1,0 +1,142 @@
+using System.Linq;
+using Rewired;
+using Steamworks;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+/// <summary>
+/// Level flow and exhibitor mode: the level-end popup's clip events (CameraLevelPanel) lead through
+/// GameManager to the next scene. Every level scene holds the test level's part: three tiles in a row.
+/// </summary>
+public class FlowTests : GameTest
+{
+    static readonly (int x, int z)[] Row = { (0, 0), (1, 0), (2, 0) };
+
+    /// <summary>The boot managers, then the level the main menu enters; DemoEnd's scene holds its script.</summary>
+    static void Level(int world, int level, GameManager.GameModes mode = GameManager.GameModes.Normal)
+    {
+        BootScene.AddScenes(scene =>
+        {
+            if (scene.StartsWith("Level") && scene.Contains("_"))
+                TestLevel.Scene(Row, Row);
+            else if (scene == "DemoEnd")
+                new GameObject("DemoEnd").AddComponent<DemoEnd>();
+        });
+        BootScene.Managers(mode);
+        GameManager.Instance.loadedWorld = world;
+        GameManager.Instance.loadedLevel = level;
+        TestLevel.Scene(Row, Row);
+        Run(1f);
+    }
+
+    /// <summary>An event of the level-end popup's clip, sent on the animated object as the clip would.</summary>
+    static void PopupEvent(string name)
+    {
+        CameraUI.Instance.demoPopUp.gameObject.SendMessage(name);
+    }
+
+    static string ActiveScene { get { return SceneManager.GetActiveScene().name; } }
+
+    static bool Song(string path, bool stopped)
+    {
+        return FMODUnity.RuntimeManager.CreatedInstances.Any(e => e.path == path && e.isStarted && e.isStopped == stopped);
+    }
+
+    [Fact]
+    public void J28_ALevelCompleteLoadsTheNextLevelWithProgressSaved()
+    {
+        Level(1, 1);
+        PopupEvent("LoadNextLevel");
+        Run(1f);
+
+        Assert.Equal("Level1_2", ActiveScene);
+        Assert.Equal(2, GameManager.Instance.loadedLevel);
+        Assert.Equal(0, GameManager.Instance.CurrentCheckpoint);
+        // The new scene's ResetManager started it: its characters seated, its song playing.
+        Assert.Equal(PlayerManager.Instance.player[2], PlayerManager.Instance.ActivePlayer);
+        Assert.True(PlayerManager.Instance.ActivePlayer.currentWaypoint);
+        Assert.True(Song("event:/Music/World1_1", true) && Song("event:/Music/World1_2", false));
+
+        Restart();
+        BootScene.Managers();
+        Assert.True(LevelManager.Instance.WorldList[0].LevelList[0].complete);
+        Assert.Equal(2, LevelManager.Instance.LastLevelOpened);
+    }
+
+    [Fact]
+    public void TheLastLevelOfWorldOneLoadsTheOutro()
+    {
+        Level(1, 3);
+        PopupEvent("LoadNextLevel");
+        Run(0.5f);
+
+        Assert.Equal("Outro", ActiveScene);
+        Assert.True(LevelManager.Instance.WorldList[0].LevelList[2].complete);
+        Assert.Equal(3, LevelManager.Instance.LastLevelOpened);
+        Assert.True(Song("event:/Music/World1_3", true));
+    }
+
+    [Fact]
+    public void TheLastLevelOfWorldThreeUnlocksAchievement13AfterASecondAndLoadsSceneOne()
+    {
+        Level(3, 3);
+        PopupEvent("LoadNextLevel");
+        Run(0.5f);
+        SteamUserStats.GetAchievement("achievement_13", out bool early);
+        Run(1f);
+        SteamUserStats.GetAchievement("achievement_13", out bool unlocked);
+
+        Assert.Equal("LevelManager", ActiveScene);
+        Assert.False(early);
+        Assert.True(unlocked);
+    }
+
+    [Fact]
+    public void J29_TheExpoCapLoadsDemoEndWhichResetsSettingsAndProgressAndReturnsToSceneOne()
+    {
+        Level(1, 2, GameManager.GameModes.Exhibitor);
+        // The last visitor's settings
+        GameManager.Instance.CursorSpeed = 0.5f;
+        AudioManager.Instance.MusicVolume = 0.2f;
+        PopupEvent("LoadNextLevel");
+        Run(1f);
+
+        Assert.Equal("DemoEnd", ActiveScene);
+        Assert.Equal(1, GameManager.Instance.loadedLevel);
+        Assert.True(LevelManager.Instance.WorldList[0].LevelList[1].complete);
+
+        Run(17f);
+        Assert.True(InputHelper.Instance.FadeAnimator.GetBool("FadeOut"));
+        Assert.Equal("LevelManager", ActiveScene);
+        Assert.Equal(1f, PlayerPrefs.GetFloat("CursorSpeed", 0f));
+        Assert.Equal(1f, PlayerPrefs.GetFloat("Music", 0f));
+        Assert.Equal(0, PlayerPrefs.GetInt("Dialogue"));
+        Assert.Equal(0, PlayerPrefs.GetInt("Player1_Colors", -1));
+        Assert.False(LevelManager.Instance.WorldList[0].LevelList[1].complete);
+
+        Restart();
+        BootScene.Managers();
+        Assert.Equal(1, LevelManager.Instance.LastLevelOpened);
+        Assert.DoesNotContain(LevelManager.Instance.WorldList[0].LevelList, l => l.complete);
+    }
+
+    [Fact]
+    public void AnIdleExpoLevelShowsTheTimeoutPopupAndInputWakesItUp()
+    {
+        Level(1, 1, GameManager.GameModes.Exhibitor);
+        Run(21.5f);
+        Assert.Equal(CameraUI.UIStates.inGame, CameraUI.Instance.UIState);
+
+        Run(1f);
+        Assert.Equal(CameraUI.UIStates.expoTimeOut, CameraUI.Instance.UIState);
+        Assert.True(CameraUI.Instance.demoPopUp.GetBool("PopUp"));
+        Assert.True(GameManager.Instance.Pause);
+
+        ReInput.players.GetPlayer(0).SetButton("UISubmit", true, ControllerType.Joystick);
+        Application.Step(1f / 60f);
+        Assert.Equal(CameraUI.UIStates.inGame, CameraUI.Instance.UIState);
+        Assert.False(CameraUI.Instance.demoPopUp.GetBool("PopUp"));
+        Assert.False(GameManager.Instance.Pause);
+    }
+}

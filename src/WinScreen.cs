@@ -41,7 +41,7 @@ public class WinScreen : MonoBehaviour
     {
         // Progress is saved before loading, so the loaded scene starts at world 2, level 1, from
         // checkpoint 0.
-        LevelManager.Instance.CurrentLevel.CheckpointReached = 0;
+        LevelManager.Instance.CurrentLevel.CheckpointReached = -1;
         LevelManager.Instance.LastWorldOpened = 2;
         LevelManager.Instance.LastLevelOpened = 1;
         GameManager.Instance.loadedWorld = 2;

@@ -24,6 +24,7 @@ public class ScaleWhenPressed : MonoBehaviour
     [SerializeField] private bool scaleWhenPaused = false;
 
     GameManager gameManager;
+    float lastUpdateTime;
 
     // Start is called before the first frame update
     protected void Start()
@@ -57,7 +58,8 @@ public class ScaleWhenPressed : MonoBehaviour
 
             if (useLerp)
             {
-                currentLerpTime += Time.deltaTime;
+                // Unscaled frame time, as Time.deltaTime is 0 while paused.
+                currentLerpTime += Time.unscaledTime - lastUpdateTime;
                 if (currentLerpTime > lerpTime)
                 {
                     // Clamping to lerpTime makes the last frame evaluate the curve at exactly 1,
@@ -74,5 +76,6 @@ public class ScaleWhenPressed : MonoBehaviour
                 rect.localScale = Vector3.Lerp(new Vector3(1, 1, 1), new Vector3(maxScale, maxScale, 1.0f), perc);
             }
         }
+        lastUpdateTime = Time.unscaledTime;
     }
 }

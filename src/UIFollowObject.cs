@@ -35,8 +35,10 @@ public class UIFollowObject : MonoBehaviour
         {
             audioManager = AudioManager.Instance;
         }
-        // Starts hidden and shows when activated again.
-        gameObject.SetActive(false);
+        // Starts hidden and shows when activated again, unless a caller has already shown it with an
+        // object to follow (a pooled copy handed out before its first frame).
+        if (followObject == null)
+            gameObject.SetActive(false);
     }
 
     private void OnEnable()
@@ -63,6 +65,9 @@ public class UIFollowObject : MonoBehaviour
 
             if (followObject != null && camMaster != null)
             {
+                // A pooled copy shown before its first frame has not run Start yet.
+                cam = Camera.main;
+                rect = GetComponent<RectTransform>();
                 float currentScale = camMaster.CurrentScale;
                 // Viewport coordinates run from 0 to 1 across the screen. The offset scales with
                 // the camera, e.g. y 10 at scale 1 adds 0.1.

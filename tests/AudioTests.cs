@@ -22,7 +22,7 @@ public class AudioTests : GameTest
     [Fact]
     public void J9_ALevelPlaysItsSongAPausePausesTheBusesAndAFootstepPlaysItsSurface()
     {
-        TestLevel.LoadLevelScene("Level1_1", built => level = built);
+        TestLevel.LoadLevelScene(1, 1, built => level = built);
         Run(0.5f);
         EventInstance song = Assert.Single(Started("event:/Music/World1_1"));
         // Both checkpoints are among the last ones; none is a hard one
@@ -48,7 +48,7 @@ public class AudioTests : GameTest
     [Fact]
     public void ARestartOfTheLevelKeepsItsSongAndTheNextLevelChangesIt()
     {
-        TestLevel.LoadLevelScene("Level1_1", built => level = built);
+        TestLevel.LoadLevelScene(1, 1, built => level = built);
         Run(0.5f);
         TestLevel.PanelEvent("RestartCheckpoint");
         Run(0.5f);

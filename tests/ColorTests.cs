@@ -43,7 +43,7 @@ public class ColorTests : GameTest
     public void J8_AProfileChosenWithTheButtonRecoloursTheCharacterAndIsReadBackAfterARestart()
     {
         Mesh body = null;
-        TestLevel.LoadLevelScene("Level1_1", level => body = Body(level));
+        TestLevel.LoadLevelScene(1, 1, level => body = Body(level));
         Run(0.5f);
         // Character 1 is not selected: its colours are faded by MaxFade (0.2) towards black
         Assert.Equal(new Color(0.8f, 0.8f, 0.8f, 1f), body.colors[2]);
@@ -70,7 +70,7 @@ public class ColorTests : GameTest
         Assert.Equal(faded, body.colors[0]);
 
         Restart();
-        TestLevel.LoadLevelScene("Level1_1", level => body = Body(level));
+        TestLevel.LoadLevelScene(1, 1, level => body = Body(level));
         Run(0.5f);
         Assert.Equal(2, ColorManager.Instance.playerColors[1].ActiveProfile);
         Assert.Equal(faded, body.colors[0]);

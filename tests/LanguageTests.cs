@@ -94,7 +94,7 @@ public class LanguageTests : GameTest
     [Fact]
     public void SpecialKeysShowTheQualityTheLevelItsNumberAndMissingForAnUnknownKey()
     {
-        TestLevel.LoadLevelScene("Level1_1", level => { });
+        TestLevel.LoadLevelScene(1, 1, level => { });
         GameManager.Instance.Quality = 2;
         TextMeshProUGUI current = Text<TextMeshProUGUI>("CurrentQuality");
         TextMeshProUGUI authored = Text<TextMeshProUGUI>("GetQuality");

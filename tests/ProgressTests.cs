@@ -25,10 +25,9 @@ public class ProgressTests : GameTest
     /// <summary>Level 1-1 in play; its level panel's animation event is sent the way the clip would.</summary>
     static void PlayLevelUntilPanelEvent(string panelEvent)
     {
-        BootScene.AddScenes();
-        TestLevel.Build(new[] { (0, 0), (1, 0), (2, 0) }, (0, 0), (1, 0), (2, 0));
+        TestLevel.LoadLevelScene(1, 1, built => { });
         Run(1f);
-        new GameObject("LevelPanel").AddComponent<CameraLevelPanel>().gameObject.SendMessage(panelEvent);
+        TestLevel.PanelEvent(panelEvent);
         Run(0.1f);
     }
 

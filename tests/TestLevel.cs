@@ -21,16 +21,18 @@ public class TestLevel
     /// <summary>Spawns are the tiles of characters 1, 2 and 3; character 2 starts active.</summary>
     public static TestLevel Build(IEnumerable<(int x, int z)> tileSpots, params (int x, int z)[] spawns)
     {
-        var level = new TestLevel();
         BootScene.Managers();
-        // A level the game loads again or next keeps the level and checkpoint the game chose
-        if (GameManager.Instance.loadedWorld == 0)
-        {
-            GameManager.Instance.loadedWorld = 1;
-            GameManager.Instance.loadedLevel = 1;
-            GameManager.Instance.CurrentCheckpoint = 1;
-        }
+        GameManager.Instance.loadedWorld = 1;
+        GameManager.Instance.loadedLevel = 1;
+        GameManager.Instance.CurrentCheckpoint = 1;
+        return Scene(tileSpots, spawns);
+    }
 
+    /// <summary>The level's own objects, for the level GameManager has loaded (the managers persist).</summary>
+    public static TestLevel Scene(IEnumerable<(int x, int z)> tileSpots, params (int x, int z)[] spawns)
+    {
+        var level = new TestLevel();
+        BootScene.Wake(BootScene.Colors());
         foreach ((int x, int z) spot in tileSpots)
             level.tiles[spot] = Tile(spot.x, spot.z);
 
@@ -63,6 +65,7 @@ public class TestLevel
         BootScene.SetField(cameraUI, "qualityDropdown", qualityDropdown);
         BootScene.SetField(cameraUI, "qualityText", BootScene.Text(BootScene.Child(qualityDropdown.gameObject, "Label"), "CurrentQuality"));
         Wire(cameraUI);
+        cameraUI.demoPopUp.gameObject.AddComponent<CameraLevelPanel>();
         BootScene.Wake(cameraUI);
 
         ResetManager resetManager = BootScene.Inactive<ResetManager>("ResetManager");
@@ -201,23 +204,33 @@ public class TestLevel
         }
     }
 
+    public static readonly (int x, int z)[] Row = { (0, 0), (1, 0), (2, 0) };
+
     /// <summary>Names the game's scenes (BootScene.AddScenes), each level scene holding a level of three
-    /// tiles in a row with a character on each (handed to built), and loads the given level.</summary>
-    public static void LoadLevelScene(string scene, Action<TestLevel> built)
+    /// tiles in a row with a character on each (handed to built; any other scene's name to other),
+    /// then starts the boot managers in the given mode and loads the given level at its first checkpoint.</summary>
+    public static void LoadLevelScene(int world, int levelNumber, Action<TestLevel> built,
+        GameManager.GameModes mode = GameManager.GameModes.Normal, Action<string> other = null)
     {
         BootScene.AddScenes(name =>
         {
-            if (name.Contains("_"))
-                built(Build(new[] { (0, 0), (1, 0), (2, 0) }, (0, 0), (1, 0), (2, 0)));
+            if (name.StartsWith("Level") && name.Contains("_"))
+                built(Scene(Row, Row));
+            else
+                other?.Invoke(name);
         });
-        SceneManager.LoadScene(scene);
+        BootScene.Managers(mode);
+        GameManager.Instance.loadedWorld = world;
+        GameManager.Instance.loadedLevel = levelNumber;
+        GameManager.Instance.CurrentCheckpoint = 1;
+        SceneManager.LoadScene("Level" + world + "_" + levelNumber);
         Application.Step(1f / 60f);
     }
 
-    /// <summary>An animation event of the level's end panel, sent the way its clip would.</summary>
+    /// <summary>An animation event of the level-end popup's clip, sent on the animated object as the clip would.</summary>
     public static void PanelEvent(string name)
     {
-        new GameObject("LevelPanel").AddComponent<CameraLevelPanel>().gameObject.SendMessage(name);
+        CameraUI.Instance.demoPopUp.gameObject.SendMessage(name);
     }
 
     /// <summary>The screen pixel of a world point, through the level's camera.</summary>

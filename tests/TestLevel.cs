@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 /// <summary>
 /// A small level built in code the way its scene would hold it: the boot scene's managers, tiles one
@@ -18,6 +20,13 @@ public class TestLevel
 
     /// <summary>Spawns are the tiles of characters 1, 2 and 3; character 2 starts active.</summary>
     public static TestLevel Build(IEnumerable<(int x, int z)> tileSpots, params (int x, int z)[] spawns)
+    {
+        return Build(tileSpots, spawns, null);
+    }
+
+    /// <summary>As above; once the tiles stand, later builds the checkpoints after the first (by default
+    /// one plain checkpoint).</summary>
+    public static TestLevel Build(IEnumerable<(int x, int z)> tileSpots, (int x, int z)[] spawns, Func<TestLevel, Checkpoint[]> later)
     {
         var level = new TestLevel();
         BootScene.Managers();
@@ -36,12 +45,12 @@ public class TestLevel
             spawnTiles.Add(spawn);
         }
         Checkpoint start = NewCheckpoint("Checkpoint 0", spawnTiles.ToArray());
-        Checkpoint next = NewCheckpoint("Checkpoint 1", new Waypoint[0]);
+        Checkpoint[] next = later == null ? new[] { NewCheckpoint("Checkpoint 1", new Waypoint[0]) } : later(level);
         CheckpointManager checkpointManager = BootScene.Inactive<CheckpointManager>("CheckpointManager");
-        checkpointManager.checkpoints = new[] { start, next };
+        checkpointManager.checkpoints = new[] { start }.Concat(next).ToArray();
         BootScene.Wake(checkpointManager);
-        BootScene.Wake(start);
-        BootScene.Wake(next);
+        foreach (Checkpoint checkpoint in checkpointManager.checkpoints)
+            BootScene.Wake(checkpoint);
 
         for (int n = 1; n <= 3; n++)
             level.players[n] = NewPlayer(n);
@@ -52,6 +61,12 @@ public class TestLevel
 
         CameraUI cameraUI = BootScene.Inactive<CameraUI>("CameraUI");
         Wire(cameraUI);
+        BootScene.SetField(cameraUI, "cameraMaster", CameraMaster.Instance);
+        cameraUI.undoButton.onClick.AddListener(cameraUI.LoadRestorePoint);
+        GameObject collectable = BootScene.Child(cameraUI.gameObject, "Collectable");
+        collectable.AddComponent<Animator>();
+        cameraUI.inGameCollectables = new[] { collectable.AddComponent<UI_Collectable>() };
+        cameraUI.doorGlows = DoorGlows(cameraUI.gameObject);
         BootScene.Wake(cameraUI);
 
         ResetManager resetManager = BootScene.Inactive<ResetManager>("ResetManager");
@@ -72,7 +87,7 @@ public class TestLevel
         {
             CameraPosition viewpoint = BootScene.Child(positions.gameObject, "Viewpoint " + i).AddComponent<CameraPosition>();
             viewpoint.transform.position = new Vector3(1f + 2f * i, 0f, 1f);
-            viewpoint.translationEase = viewpoint.rotationEase = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
+            viewpoint.translationEase = viewpoint.rotationEase = Linear();
             Transform offset = BootScene.Child(viewpoint.gameObject, "Offset").transform;
             offset.localPosition = new Vector3(0f, 10f, -7f);
             offset.localRotation = Quaternion.LookRotation(-offset.localPosition);
@@ -99,7 +114,13 @@ public class TestLevel
     /// <summary>A tile whose top is at y = 0 on the waypoint layer.</summary>
     public static Waypoint Tile(int x, int z)
     {
-        Waypoint tile = BootScene.Inactive<Waypoint>("Tile " + x + "," + z);
+        return Tile<Waypoint>(x, z);
+    }
+
+    /// <summary>A tile of the given kind of waypoint.</summary>
+    public static T Tile<T>(int x, int z) where T : Waypoint
+    {
+        T tile = BootScene.Inactive<T>("Tile " + x + "," + z);
         tile.gameObject.layer = BootScene.WaypointLayer;
         tile.transform.position = new Vector3(x, 0f, z);
         BoxCollider box = tile.gameObject.AddComponent<BoxCollider>();
@@ -169,6 +190,229 @@ public class TestLevel
                     f.SetValue(script, BootScene.Child(script.gameObject, f.Name).AddComponent(type));
             }
         }
+    }
+
+    static AnimationCurve Linear()
+    {
+        return new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
+    }
+
+    /// <summary>CameraUI's pool of door glows: UI images that follow a door button's inner line.</summary>
+    static ObjectPooler DoorGlows(GameObject ui)
+    {
+        var holder = new GameObject("Prefabs");
+        holder.SetActive(false);
+        GameObject glow = BootScene.Child(holder, "DoorGlow");
+        glow.AddComponent<RectTransform>();
+        glow.AddComponent<UIFollowObject>();
+        BootScene.Child(glow, "Image").AddComponent<Image>();
+        ObjectPooler pool = BootScene.Child(ui, "DoorGlows").AddComponent<ObjectPooler>();
+        pool.pooledObject = glow;
+        return pool;
+    }
+
+    /// <summary>A checkpoint's ground button of the given kind under parent, pressed on tile by its
+    /// character (0: any).</summary>
+    static T Button<T>(GameObject parent, Waypoint tile, int player, Checkpoint checkpoint) where T : GroundButton
+    {
+        GameObject go = BootScene.Child(parent, "Button");
+        go.AddComponent<Animator>();
+        T button = go.AddComponent<T>();
+        button.player = player;
+        button.myCheckpoint = checkpoint;
+        button.myWaypointGlobals = tile.globals;
+        tile.globals.myButton = button;
+        return button;
+    }
+
+    /// <summary>A rune checkpoint on three tiles, one per character in order: each tile's button opens
+    /// its character's rune, which flies one unit along z once the checkpoint is solved.</summary>
+    public CheckpointRunes RuneCheckpoint(string name, params (int x, int z)[] spots)
+    {
+        CheckpointRunes checkpoint = BootScene.Inactive<CheckpointRunes>(name);
+        checkpoint.checkpointMode = Checkpoint.CheckpointModes.runes;
+        checkpoint.CheckpointRunes = checkpoint;
+        checkpoint.waypoints = new Waypoint[3];
+        checkpoint.runes = new Rune[3];
+        for (int n = 1; n <= 3; n++)
+        {
+            Waypoint tile = checkpoint.waypoints[n - 1] = tiles[spots[n - 1]];
+            tile.globals.playerSpecificTile = n;
+            GroundButtonCheckpoint button = Button<GroundButtonCheckpoint>(tile.gameObject, tile, n, checkpoint);
+            button.buttonCheckpoint = button;
+            Rune rune = button.rune = checkpoint.runes[n - 1] = BootScene.Child(checkpoint.gameObject, "Rune").AddComponent<Rune>();
+            rune.player = n;
+            rune.myButton = button;
+            rune.myWaypoint = tile;
+            rune.x = rune.y = rune.z = rune.rotate = Linear();
+            rune.transform.position = tile.transform.position + new Vector3(0f, 1f, 0.5f);
+            BootScene.Child(BootScene.Child(rune.gameObject, "Model"), "Spinner");
+            rune.runeTarget = BootScene.Child(checkpoint.gameObject, "RuneTarget").transform;
+            rune.runeTarget.position = rune.transform.position + Vector3.forward;
+            Wire(rune);
+        }
+        return checkpoint;
+    }
+
+    /// <summary>The exit door's checkpoint on three door tiles, whose buttons (for any character) sit
+    /// under its Door.</summary>
+    public CheckpointDoor DoorCheckpoint(params (int x, int z)[] spots)
+    {
+        CheckpointDoor checkpoint = BootScene.Inactive<CheckpointDoor>("Door");
+        checkpoint.checkpointMode = Checkpoint.CheckpointModes.exitDoor;
+        checkpoint.waypoints = new Waypoint[3];
+        for (int i = 0; i < 3; i++)
+        {
+            Waypoint tile = checkpoint.waypoints[i] = tiles[spots[i]];
+            tile.tileOption = Waypoint.TileType.DoorButton;
+            GroundButtonDoor button = Button<GroundButtonDoor>(checkpoint.gameObject, tile, 0, checkpoint);
+            button.buttonDoor = button;
+            button.innerLine = BootScene.Child(button.gameObject, "InnerLine").AddComponent<LineRenderer>();
+        }
+        checkpoint.gameObject.AddComponent<Animator>();
+        Wire(checkpoint.gameObject.AddComponent<Door>());
+        return checkpoint;
+    }
+
+    /// <summary>
+    /// A door piece lying at a point under the door, pressed by the character on tile: a T with three
+    /// channels, each with a trigger box tagged "DoorConnector" at every local point given for it on the
+    /// piece's turning part. A source (which does not turn) holds its stone's power in its first channel.
+    /// </summary>
+    public static DoorPiece NewDoorPiece(Door door, Waypoint tile, Vector3 position, bool source, params Vector3[][] channels)
+    {
+        GameObject go = BootScene.Child(door.gameObject, "DoorPiece");
+        go.transform.position = position;
+        go.AddComponent<BoxCollider>().size = new Vector3(0.9f, 0.2f, 0.9f);
+        DoorPiece piece = go.AddComponent<DoorPiece>();
+        piece.myWaypoint = tile;
+        piece.piece = DoorPiece.Pieces.T;
+        piece.canRotate = !source;
+        piece.powerSource = source;
+        piece.rotateCurve = Linear();
+        GameObject turning = BootScene.Child(go, "Turning");
+        turning.transform.localPosition = new Vector3(0f, 0f, 0f);
+        piece.tPiece = new DoorPiece.Piece { channels = new DoorPiece.Channel[3] };
+        for (int i = 0; i < 3; i++)
+        {
+            var connectors = new List<DoorConnector>();
+            foreach (Vector3 point in i < channels.Length ? channels[i] : new Vector3[0])
+            {
+                GameObject connector = BootScene.Child(turning, "Connector");
+                connector.tag = "DoorConnector";
+                connector.transform.localPosition = point;
+                BoxCollider box = connector.AddComponent<BoxCollider>();
+                box.size = new Vector3(0.15f, 0.15f, 0.15f);
+                box.isTrigger = true;
+                connectors.Add(connector.AddComponent<DoorConnector>());
+            }
+            piece.tPiece.channels[i] = new DoorPiece.Channel { primaryFillObjects = new ChangeVertexColors[0], doorConnectors = connectors.ToArray() };
+        }
+        door.doorPieces = door.doorPieces.Concat(new[] { piece }).ToArray();
+        return piece;
+    }
+
+    /// <summary>A breakable pot standing at a point, holding the current level's collectable ID and
+    /// earning its achievement (NearSighted) when smashed.</summary>
+    public static Breakable NewBreakable(Vector3 position, int id)
+    {
+        Breakable breakable = BootScene.Inactive<Breakable>("Breakable");
+        breakable.transform.position = position;
+        breakable.gameObject.AddComponent<BoxCollider>();
+        breakable.hasCollectable = true;
+        breakable.ID = id;
+        BootScene.SetField(breakable, "triggersAchievement", true);
+        BootScene.SetField(breakable, "smashSound", "event:/SFX/InGame/Smash");
+        Wire(breakable);
+        BootScene.Child(breakable.normalObject, "Model").AddComponent<MeshRenderer>();
+        BootScene.Child(breakable.smashedObject, "Piece").AddComponent<MeshRenderer>();
+        breakable.smashedObject.SetActive(false);
+        BootScene.Wake(breakable);
+        return breakable;
+    }
+
+    /// <summary>A laser platform tile that only the given character may cross, opened for it by the
+    /// next checkpoint.</summary>
+    public LaserPlatform NewLaserPlatform(int x, int z, int player)
+    {
+        LaserPlatform platform = Tile<LaserPlatform>(x, z);
+        tiles[(x, z)] = platform;
+        platform.tileOption = Waypoint.TileType.LaserBridge;
+        platform.globals.playerSpecificTile = player;
+        platform.myCheckpoint = CheckpointManager.Instance.NextCheckpoint;
+        BootScene.Child(platform.gameObject, "Beam");
+        BootScene.SetField(platform, "master", new GameObject("Lasers").transform);
+        BootScene.SetField(platform, "particles", platform.gameObject.AddComponent<ParticleSystem>());
+        Wire(platform);
+        return platform;
+    }
+
+    /// <summary>A laser bridge's beam in a character's colour.</summary>
+    public static LaserBridge NewLaserBridge(int player)
+    {
+        LaserBridge bridge = BootScene.Inactive<LaserBridge>("LaserBridge");
+        bridge.player = player;
+        bridge.gameObject.AddComponent<Animator>();
+        bridge.gameObject.AddComponent<LineRenderer>();
+        BootScene.Wake(bridge);
+        return bridge;
+    }
+
+    /// <summary>Makes a tile a bridge that collapses under a character crossing between two of its
+    /// neighbours.</summary>
+    public void NewCollapseBridge((int x, int z) spot, (int x, int z) start, (int x, int z) end)
+    {
+        Waypoint tile = tiles[spot];
+        tile.tileOption = Waypoint.TileType.CollapseBridge;
+        tile.activatedAnimator = BootScene.Child(tile.gameObject, "Planks").AddComponent<Animator>();
+        CollapseBridge bridge = new GameObject("CollapseBridge").AddComponent<CollapseBridge>();
+        bridge.waypointStart = tiles[start];
+        bridge.waypointEnd = tiles[end];
+        tile.transform.SetParent(bridge.transform);
+    }
+
+    /// <summary>Clicks an object's screen pixel through InputHelper's mouse.</summary>
+    public void Click(Component target)
+    {
+        InputHelper.Instance.mouse.screenPosition = ScreenPoint(target.transform.position);
+        Press("MouseLeftButton", Rewired.ControllerType.Mouse);
+    }
+
+    /// <summary>Holds a Rewired action down for a frame, then lets it go for a frame.</summary>
+    public static void Press(string action, Rewired.ControllerType device)
+    {
+        Rewired.Player input = Rewired.ReInput.players.GetPlayer(0);
+        input.SetButton(action, true, device);
+        Application.Step(1f / 60f);
+        input.SetButton(action, false, device);
+        Application.Step(1f / 60f);
+    }
+
+    /// <summary>Runs until the character rests, recording each tile it stands on.</summary>
+    public static List<Waypoint> Walk(Player player)
+    {
+        var visited = new List<Waypoint> { player.currentWaypoint };
+        for (int frame = 0; frame < 600 && (frame < 5 || player.thePath.Count > 0 || !player.moveComplete); frame++)
+        {
+            Application.Step(1f / 60f);
+            if (player.currentWaypoint != visited[visited.Count - 1])
+                visited.Add(player.currentWaypoint);
+        }
+        return visited;
+    }
+
+    /// <summary>Switches to a character by a click on its tile, then clicks its way to a tile.</summary>
+    public void Move(int player, (int x, int z) to)
+    {
+        Click(players[player].currentWaypoint);
+        Click(tiles[to]);
+        Walk(players[player]);
+    }
+
+    /// <summary>How many times an FMOD event was started.</summary>
+    public static int Played(string path)
+    {
+        return FMODUnity.RuntimeManager.CreatedInstances.Count(e => e.path == path && e.isStarted);
     }
 
     /// <summary>The screen pixel of a world point, through the level's camera.</summary>

@@ -131,6 +131,7 @@ namespace UnityEngine
         {
             List<Collider> live = PlayerLoop.Live<Collider>().FindAll(c => c.Live);
             var now = new HashSet<(Collider, Collider)>();
+            var boxes = new Dictionary<Collider, Vector3[]>();
             foreach (Collider a in live)
             {
                 if (!a.isTrigger)
@@ -139,7 +140,7 @@ namespace UnityEngine
                 {
                     if (a.gameObject == b.gameObject || (b.isTrigger && b.m_Order < a.m_Order) || ignored.Contains((a, b)))
                         continue;
-                    if (Overlap(a, b))
+                    if (Overlap(Box(a, boxes), Box(b, boxes)))
                         now.Add((a, b));
                 }
             }
@@ -165,11 +166,20 @@ namespace UnityEngine
                 pair.b.gameObject.SendMessageQuietly(message, pair.a);
         }
 
-        static bool Overlap(Collider a, Collider b)
+        // A collider's world box (min, max), worked out once a step.
+        static Vector3[] Box(Collider c, Dictionary<Collider, Vector3[]> boxes)
         {
-            WorldBounds(a, out Vector3 aMin, out Vector3 aMax);
-            WorldBounds(b, out Vector3 bMin, out Vector3 bMax);
-            return aMin.x < bMax.x && bMin.x < aMax.x && aMin.y < bMax.y && bMin.y < aMax.y && aMin.z < bMax.z && bMin.z < aMax.z;
+            if (!boxes.TryGetValue(c, out Vector3[] box))
+            {
+                WorldBounds(c, out Vector3 min, out Vector3 max);
+                boxes[c] = box = new[] { min, max };
+            }
+            return box;
+        }
+
+        static bool Overlap(Vector3[] a, Vector3[] b)
+        {
+            return a[0].x < b[1].x && b[0].x < a[1].x && a[0].y < b[1].y && b[0].y < a[1].y && a[0].z < b[1].z && b[0].z < a[1].z;
         }
 
         static void WorldBounds(Collider c, out Vector3 min, out Vector3 max)

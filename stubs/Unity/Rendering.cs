@@ -287,7 +287,7 @@ namespace UnityEngine
 
             MinMaxCurve(float constant) { m_Constant = constant; }
 
-            internal float constant { get { return m_Constant; } }
+            public float constant { get { return m_Constant; } }
 
             public static implicit operator MinMaxCurve(float constant) { return new MinMaxCurve(constant); }
         }

@@ -257,9 +257,11 @@ public class Checkpoint : MonoBehaviour
                             { newW.globals.myMoveable.AddPlayer(playerStore.player.playerNumber, true); }
                         }
 
-                        // The old tile is cleared after the new one is claimed. Its button drops
-                        // back to highlighted unless it is inactive.
-                        oldW.globals.PlayerUsing = 0;
+                        // The old tile is cleared after the new one is claimed, unless another
+                        // player was restored onto it. Its button drops back to highlighted unless
+                        // it is inactive.
+                        if (oldW.globals.PlayerUsing == playerStore.player.playerNumber)
+                            oldW.globals.PlayerUsing = 0;
                         if (oldW.globals.myButton != null && oldW.globals.myButton.currentState != GroundButton.ButtonStates.inactive)
                         {
                             oldW.globals.myButton.SwitchButtonState(GroundButton.ButtonStates.highlighted, true);

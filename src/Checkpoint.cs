@@ -31,7 +31,6 @@ public class Checkpoint : MonoBehaviour
         runes,
         basic,
         HardMode,
-        Enter,
         Normal
     }
     [Header("Current State")]

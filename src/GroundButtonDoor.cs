@@ -52,8 +52,7 @@ public class GroundButtonDoor : GroundButton
             }
 
             
-            // PlayerUsing is used directly as the index into playerColors here, whereas
-            // LaserBridge subtracts one from its player number.
+            // PlayerUsing is used directly as the index into playerColors here.
             targetColor = ColorManager.Instance.playerColors[myWaypointGlobals.PlayerUsing].CurrentProfile.primary;
             myFollowObject = CameraUI.Instance.doorGlows.GetPooledObject().GetComponent<UIFollowObject>();
             // Alpha starts at zero so the pooled glow begins invisible.

@@ -35,8 +35,8 @@ public class LaserBridge : MonoBehaviour {
         GradientAlphaKey[] gak;
 
         gck = new GradientColorKey[1];
-        // player runs from 1 to 3, so subtract one to index the colour table.
-        gck[0].color = ColorManager.Instance.playerColors[player - 1].CurrentProfile.primary;
+        // player runs from 1 to 3 and indexes the colour table directly; entry 0 is the shared colour.
+        gck[0].color = ColorManager.Instance.playerColors[player].CurrentProfile.primary;
         gck[0].time = 0.0F;
 
         gak = new GradientAlphaKey[3];

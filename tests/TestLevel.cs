@@ -7,8 +7,8 @@ using UnityEngine.EventSystems;
 /// <summary>
 /// A small level built in code the way its scene would hold it: the boot scene's managers, tiles one
 /// unit apart on the waypoint layer, two checkpoints (the first holds the spawn tiles of characters
-/// 1 to 3), three characters, the level's UI, a camera looking down on it and the ResetManager that
-/// starts it through the InputManager prefab.
+/// 1 to 3), three characters, the level's UI, the camera rig looking down on it and the ResetManager
+/// that starts it through the InputManager prefab.
 /// </summary>
 public class TestLevel
 {
@@ -47,10 +47,7 @@ public class TestLevel
             level.players[n] = NewPlayer(n);
         PlayerManager.Instance.player = level.players;
 
-        var cameraObject = new GameObject("Main Camera") { tag = "MainCamera" };
-        cameraObject.transform.position = new Vector3(3f, 10f, -6f);
-        cameraObject.transform.rotation = Quaternion.LookRotation(new Vector3(3f, 0f, 1f) - cameraObject.transform.position);
-        level.camera = cameraObject.AddComponent<Camera>();
+        level.camera = CameraRig(checkpointManager.checkpoints.Length + 1);
         new GameObject("EventSystem").AddComponent<EventSystem>();
 
         CameraUI cameraUI = BootScene.Inactive<CameraUI>("CameraUI");
@@ -61,6 +58,42 @@ public class TestLevel
         resetManager.InputManager = BootScene.InputManagerPrefab();
         BootScene.Wake(resetManager);
         return level;
+    }
+
+    /// <summary>
+    /// The level's camera: a viewpoint per value of GameManager.CurrentCheckpoint (0 before the first
+    /// checkpoint), each 2 units further along x and looking down on the tiles from its first child,
+    /// and CameraMaster's rig, whose camPosition carries the main camera.
+    /// </summary>
+    static Camera CameraRig(int viewpoints)
+    {
+        CameraPositionsManager positions = BootScene.Inactive<CameraPositionsManager>("CameraPositions");
+        for (int i = 0; i < viewpoints; i++)
+        {
+            CameraPosition viewpoint = BootScene.Child(positions.gameObject, "Viewpoint " + i).AddComponent<CameraPosition>();
+            viewpoint.transform.position = new Vector3(1f + 2f * i, 0f, 1f);
+            viewpoint.translationEase = viewpoint.rotationEase = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
+            Transform offset = BootScene.Child(viewpoint.gameObject, "Offset").transform;
+            offset.localPosition = new Vector3(0f, 10f, -7f);
+            offset.localRotation = Quaternion.LookRotation(-offset.localPosition);
+            positions.cameraPositions.Add(viewpoint);
+        }
+        BootScene.Wake(positions);
+
+        CameraMaster rig = BootScene.Inactive<CameraMaster>("CameraMaster");
+        rig.camCenter = BootScene.Child(rig.gameObject, "camCenter").transform;
+        rig.playerOrbit = BootScene.Child(rig.camCenter.gameObject, "playerOrbit").transform;
+        rig.defaultCamPosition = BootScene.Child(rig.playerOrbit.gameObject, "defaultCamPosition").transform;
+        rig.playerZoom = BootScene.Child(rig.gameObject, "playerZoom").transform;
+        rig.playerZoomCamPosition = BootScene.Child(rig.playerZoom.gameObject, "playerZoomCamPosition").transform;
+        rig.playerZoomPanPosition = BootScene.Child(rig.playerZoomCamPosition.gameObject, "playerZoomPanPosition").transform;
+        rig.camPosition = BootScene.Child(rig.gameObject, "camPosition").transform;
+        GameObject mainCamera = BootScene.Child(rig.camPosition.gameObject, "Main Camera");
+        mainCamera.tag = "MainCamera";
+        rig.MainCamera = mainCamera.AddComponent<Camera>();
+        Wire(rig);
+        BootScene.Wake(rig);
+        return rig.MainCamera;
     }
 
     /// <summary>A tile whose top is at y = 0 on the waypoint layer.</summary>

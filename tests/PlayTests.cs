@@ -25,36 +25,9 @@ public class PlayTests : GameTest
 
     Waypoint Tile(int x, int z) { return level.tiles[(x, z)]; }
 
-    void Click(Waypoint tile)
-    {
-        InputHelper.Instance.mouse.screenPosition = level.ScreenPoint(tile.transform.position);
-        Press("MouseLeftButton", ControllerType.Mouse);
-    }
-
-    void Press(string action, ControllerType device)
-    {
-        input.SetButton(action, true, device);
-        Application.Step(1f / 60f);
-        input.SetButton(action, false, device);
-        Application.Step(1f / 60f);
-    }
-
-    /// <summary>Runs until the character rests, recording each tile it stands on.</summary>
-    List<Waypoint> Walk(Player player)
-    {
-        var visited = new List<Waypoint> { player.currentWaypoint };
-        for (int frame = 0; frame < 600 && (frame < 5 || player.thePath.Count > 0 || !player.moveComplete); frame++)
-        {
-            Application.Step(1f / 60f);
-            if (player.currentWaypoint != visited[visited.Count - 1])
-                visited.Add(player.currentWaypoint);
-        }
-        return visited;
-    }
-
     static bool PathFailPlayed()
     {
-        return FMODUnity.RuntimeManager.CreatedInstances.Any(e => e.path == "event:/SFX/InGame/Path Fail" && e.isStarted);
+        return TestLevel.Played("event:/SFX/InGame/Path Fail");
     }
 
     [Fact]
@@ -63,8 +36,8 @@ public class PlayTests : GameTest
         Player walker = level.players[2];
         Assert.Equal(2, PlayerManager.Instance.activePlayer);
 
-        Click(Tile(0, 0));
-        List<Waypoint> visited = Walk(walker);
+        level.Click(Tile(0, 0));
+        List<Waypoint> visited = TestLevel.Walk(walker);
 
         Assert.Equal(4, visited.Count);
         for (int i = 1; i < visited.Count; i++)
@@ -75,7 +48,7 @@ public class PlayTests : GameTest
         Assert.Equal(0, Tile(2, 1).globals.PlayerUsing);
         Assert.False(PathFailPlayed());
 
-        Click(Tile(7, 0));
+        level.Click(Tile(7, 0));
         Run(1f);
         Assert.Equal(Tile(0, 0), walker.currentWaypoint);
         Assert.Empty(walker.thePath);
@@ -85,7 +58,7 @@ public class PlayTests : GameTest
     [Fact]
     public void J13_AClickOnAnotherCharactersTileSwitchesToItAndATabSwitchesToTheNext()
     {
-        Click(Tile(0, 1));
+        level.Click(Tile(0, 1));
         Run(0.5f);
 
         Assert.Equal(1, PlayerManager.Instance.activePlayer);
@@ -97,10 +70,10 @@ public class PlayTests : GameTest
         Assert.Equal(Tile(2, 1), level.players[2].currentWaypoint);
 
         // The tabs wrap around characters 1 to 3
-        Press("UITabLeft", ControllerType.Joystick);
+        TestLevel.Press("UITabLeft", ControllerType.Joystick);
         Assert.Equal(3, PlayerManager.Instance.activePlayer);
         Run(0.3f);
-        Press("UITabRight", ControllerType.Joystick);
+        TestLevel.Press("UITabRight", ControllerType.Joystick);
         Assert.Equal(1, PlayerManager.Instance.activePlayer);
     }
 
@@ -120,8 +93,8 @@ public class PlayTests : GameTest
         Assert.Equal(Tile(1, 1).transform.position, target.transform.position);
         Assert.Equal(Tile(2, 1), walker.currentWaypoint);
 
-        Press("UISubmit", ControllerType.Joystick);
-        Walk(walker);
+        TestLevel.Press("UISubmit", ControllerType.Joystick);
+        TestLevel.Walk(walker);
         Assert.Equal(Tile(1, 1), walker.currentWaypoint);
     }
 
@@ -131,8 +104,8 @@ public class PlayTests : GameTest
         TestLevel.Wall((2, 1), (2, 0));
         Player walker = level.players[2];
 
-        Click(Tile(2, 0));
-        List<Waypoint> visited = Walk(walker);
+        level.Click(Tile(2, 0));
+        List<Waypoint> visited = TestLevel.Walk(walker);
 
         Assert.Equal(Tile(2, 0), walker.currentWaypoint);
         Assert.Equal(4, visited.Count);
@@ -142,10 +115,10 @@ public class PlayTests : GameTest
     public void ASwitchIsRefusedWhileTheCharactersTileIsOnAnotherPath()
     {
         // The way to (5,1) leads over character 3, so its tile is reserved by character 2's path
-        Click(Tile(5, 1));
+        level.Click(Tile(5, 1));
         Assert.Equal(2, Tile(4, 1).globals.playerPathUsing);
 
-        Click(Tile(4, 1));
+        level.Click(Tile(4, 1));
 
         Assert.Equal(2, PlayerManager.Instance.activePlayer);
         Assert.True(PathFailPlayed());

@@ -101,13 +101,21 @@ public class TestLevel
     /// <summary>A tile whose top is at y = 0 on the waypoint layer.</summary>
     public static Waypoint Tile(int x, int z)
     {
-        Waypoint tile = BootScene.Inactive<Waypoint>("Tile " + x + "," + z);
+        return Tile<Waypoint>(x, z);
+    }
+
+    /// <summary>A tile of kind T (a ladder end, portal or lever) whose top is at height y; setUp
+    /// fills the fields its scene would before it wakes.</summary>
+    public static T Tile<T>(int x, int z, float y = 0f, Action<T> setUp = null) where T : Waypoint
+    {
+        T tile = BootScene.Inactive<T>("Tile " + x + "," + z);
         tile.gameObject.layer = BootScene.WaypointLayer;
-        tile.transform.position = new Vector3(x, 0f, z);
+        tile.transform.position = new Vector3(x, y, z);
         BoxCollider box = tile.gameObject.AddComponent<BoxCollider>();
         box.center = new Vector3(0f, -0.1f, 0f);
         box.size = new Vector3(1f, 0.2f, 1f);
         tile.gameObject.AddComponent<WaypointGlobals>();
+        setUp?.Invoke(tile);
         BootScene.Wake(tile);
         return tile;
     }
@@ -118,6 +126,75 @@ public class TestLevel
         var wall = new GameObject("Wall") { layer = BootScene.BlockLayer };
         wall.transform.position = new Vector3((a.x + b.x) * 0.5f, 0.5f, (a.z + b.z) * 0.5f);
         wall.AddComponent<BoxCollider>().size = a.x == b.x ? new Vector3(1f, 1f, 0.1f) : new Vector3(0.1f, 1f, 1f);
+    }
+
+    /// <summary>A scene part: script T on a new object with its engine references wired (see Wire);
+    /// setUp fills the fields its scene would before it wakes.</summary>
+    public static T Part<T>(Action<T> setUp) where T : MonoBehaviour
+    {
+        T part = BootScene.Inactive<T>(typeof(T).Name);
+        Wire(part);
+        setUp(part);
+        BootScene.Wake(part);
+        return part;
+    }
+
+    /// <summary>The tile's ground button of kind T, with its animator.</summary>
+    public static T Button<T>(Waypoint tile, Action<T> setUp) where T : GroundButton
+    {
+        return Part<T>(button =>
+        {
+            button.gameObject.AddComponent<Animator>();
+            button.myWaypointGlobals = tile.globals;
+            tile.globals.myButton = button;
+            setUp(button);
+        });
+    }
+
+    /// <summary>An off-mesh link from one tile to another, as a ladder or portal end holds it.</summary>
+    public static void Link(Waypoint from, Waypoint to, bool active = true)
+    {
+        from.offMeshLink = true;
+        from.linkedWaypoint = to;
+        from.linkActive = active;
+    }
+
+    /// <summary>A lever tile of the checkpoint, with its cap collider and handle animator.</summary>
+    public static Lever Lever(int x, int z, Checkpoint checkpoint, params LeverControlled[] controlled)
+    {
+        return Tile<Lever>(x, z, 0f, lever =>
+        {
+            Wire(lever);
+            lever.tileOption = Waypoint.TileType.Lever;
+            lever.myCheckpoint = checkpoint;
+            lever.leverControlled = controlled;
+        });
+    }
+
+    /// <summary>A moveable's stops: MoveableTarget children at the given points.</summary>
+    public static List<MoveableTarget> Stops(Component moveable, params Vector3[] points)
+    {
+        var stops = new List<MoveableTarget>();
+        foreach (Vector3 point in points)
+        {
+            MoveableTarget stop = BootScene.Child(moveable.gameObject, "Stop").AddComponent<MoveableTarget>();
+            stop.transform.position = point;
+            stops.Add(stop);
+        }
+        return stops;
+    }
+
+    /// <summary>A curve from 0 to 1 over 0..1, as the scene keys a lerp or gear curve.</summary>
+    public static AnimationCurve Ramp()
+    {
+        return new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
+    }
+
+    /// <summary>A clip's event, sent to the character's animated model (the grandchild holding
+    /// PlayerAnimationEvents, made third child of Movement by NewPlayer).</summary>
+    public static void AnimationEvent(Player player, string name)
+    {
+        player.playerMovement.GetChild(2).gameObject.SendMessage(name);
     }
 
     static Checkpoint NewCheckpoint(string name, Waypoint[] waypoints)
@@ -139,6 +216,7 @@ public class TestLevel
         player.anim = player.playerMovement.gameObject.AddComponent<Animator>();
         player.headJoint = BootScene.Child(player.playerMovement.gameObject, "Head").transform;
         player.shadowJoint = BootScene.Child(player.playerMovement.gameObject, "Shadow").transform;
+        BootScene.Child(player.playerMovement.gameObject, "Model").AddComponent<PlayerAnimationEvents>();
         player.button = BootScene.Child(player.gameObject, "Button");
         GameObject walkTarget = BootScene.Child(player.gameObject, "WalkTarget");
         walkTarget.AddComponent<Animator>();

@@ -77,14 +77,12 @@ public class GroundButtonMoveable : GroundButton
     public override void ButtonActivation(bool activate, bool reset)
     {
         base.ButtonActivation(activate, reset);
-        // The base call sets active first; the coroutine then compares active with activate.
+        // The base call sets active first; the coroutine compares it with activate after each wait.
         StartCoroutine(ButtonActivationActions(activate, reset));
     }  
 
     IEnumerator ButtonActivationActions(bool activate, bool reset)
     {
-        // Acts only when the button state still matches the request, so a stale on or off does
-        // nothing.
         if (active && activate)
         {
             if (controlledByMe != null)
@@ -94,6 +92,10 @@ public class GroundButtonMoveable : GroundButton
                     // Delays add up: each entry waits after the one before it, so with delays 1
                     // and 2 the second entry moves at 3 seconds.
                     yield return new WaitForSeconds(controlledByMe[i].onDelay);
+                    // Acts only when the button state still matches the request after the wait, so
+                    // a press released during its delay does nothing.
+                    if (!active)
+                        yield break;
 
                     if (controlledByMe[i].moveable != null)
                     {
@@ -114,6 +116,8 @@ public class GroundButtonMoveable : GroundButton
                 for (int i = 0; i < controlledByMe.Length; i++)
                 {
                     yield return new WaitForSeconds(controlledByMe[i].offDelay);
+                    if (active)
+                        yield break;
 
                     if (controlledByMe[i].moveable != null)
                     {

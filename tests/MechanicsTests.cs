@@ -136,3 +136,97 @@ public class BoostLadderPortalTests : MechanicsTest
         Assert.True(TestLevel.Played("event:/SFX/InGame/Path Fail"));
     }
 }
+
+/// <summary>A button on (3,0) that any character presses, driving a moveable.</summary>
+public class GroundButtonTests : MechanicsTest
+{
+    GroundButtonMoveable ButtonFor(Moveable moveable, float delay, Animator animator = null)
+    {
+        return TestLevel.Button<GroundButtonMoveable>(Tile(3, 0), button =>
+        {
+            button.player = 0;
+            button.myCheckpoint = Playing;
+            button.controlledByMe = new[]
+            {
+                new GroundButtonMoveable.ControlledByGroundButton { moveable = moveable, moveDirection = true, animator = animator, onDelay = delay, offDelay = delay },
+            };
+        });
+    }
+
+    /// <summary>A slider whose platform moves three units between its two stops in 1.5 s.</summary>
+    static MoveableSlider Slider()
+    {
+        return TestLevel.Part<MoveableSlider>(slider =>
+        {
+            slider.lerpAdjuster = TestLevel.Ramp();
+            slider.moveSpeed = 0.5f;
+            slider.audioClip = "event:/SFX/InGame/Slider";
+            slider.myTargets = TestLevel.Stops(slider, new Vector3(0f, 0f, 5f), new Vector3(3f, 0f, 5f));
+        });
+    }
+
+    [Fact]
+    public void J16_APressMovesASliderToItsStopAndTheReleaseBringsItBack()
+    {
+        MoveableSlider slider = Slider();
+        Animator gate = new GameObject("Gate").AddComponent<Animator>();
+        GroundButtonMoveable button = ButtonFor(slider, 0.5f, gate);
+        StartLevel();
+        Player walker = Character(2);
+
+        Go(walker, Tile(3, 0));
+        Assert.Equal(GroundButton.ButtonStates.active, button.currentState);
+        Assert.True(button.GetComponent<Animator>().GetBool("Activate"));
+        Run(0.3f);
+        AssertAt(slider.myTargets[0], slider.platform);
+        Run(2f);
+        AssertAt(slider.myTargets[1], slider.platform);
+        Assert.True(gate.GetBool("Activate"));
+        Assert.True(TestLevel.Played(slider.audioClip));
+
+        Go(walker, Tile(2, 0));
+        Run(2.5f);
+        Assert.Equal(GroundButton.ButtonStates.highlighted, button.currentState);
+        Assert.False(button.GetComponent<Animator>().GetBool("Activate"));
+        AssertAt(slider.myTargets[0], slider.platform);
+        Assert.False(gate.GetBool("Activate"));
+    }
+
+    [Fact]
+    public void ASpinnerTurnsWithItsPlatformsCounterTurned()
+    {
+        MoveableSpinner spinner = TestLevel.Part<MoveableSpinner>(s =>
+        {
+            s.lerpAdjuster = TestLevel.Ramp();
+            s.platforms = new[] { BootScene.Child(s.spin.gameObject, "Platform").AddComponent<SpinnerPlatform>() };
+        });
+        ButtonFor(spinner, 0f);
+        StartLevel();
+
+        Go(Character(2), Tile(3, 0));
+        Run(2.5f);
+
+        Assert.Equal(120f, spinner.spin.localEulerAngles.z, 2);
+        Assert.True(Vector3.Distance(new Vector3(0f, 1f, 0f), spinner.platforms[0].transform.up) < 0.001f);
+    }
+
+    [Fact]
+    public void AReleaseDuringTheOnDelayLeavesThePlatformWhereItIs()
+    {
+        MoveableSlider slider = Slider();
+        ButtonFor(slider, 1f);
+        StartLevel();
+
+        Go(Character(2), Tile(3, 0));
+        level.Click(Tile(2, 0));
+        float furthest = 0f;
+        for (int frame = 0; frame < 240; frame++)
+        {
+            Application.Step(1f / 60f);
+            furthest = System.Math.Max(furthest, Vector3.Distance(slider.myTargets[0].transform.position, slider.platform.position));
+        }
+
+        Assert.Equal(Tile(2, 0), Character(2).currentWaypoint);
+        Assert.Equal(0f, furthest);
+    }
+}

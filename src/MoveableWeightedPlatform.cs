@@ -162,10 +162,11 @@ public class MoveableWeightedPlatform : Moveable
             }
 
             // Nothing lerps or counts toward the achievement unless a target actually changed.
-            // Emptying both platforms starts the return but does not count as a use.
+            // Emptying both platforms starts the return but does not count as a use, nor does a
+            // move made by undo (reset).
             if (successful)
             {
-                if (playersOnPlatform.Count > 0 || weightedPlatformPartner.playersOnPlatform.Count > 0)
+                if (!reset && (playersOnPlatform.Count > 0 || weightedPlatformPartner.playersOnPlatform.Count > 0))
                     AchievementManager.Instance.IncrementPlatformsUsed();
 
                 StartSoundEffect();

@@ -230,3 +230,125 @@ public class GroundButtonTests : MechanicsTest
         Assert.Equal(0f, furthest);
     }
 }
+
+/// <summary>
+/// A counterweighted pair: a platform carrying tile (1,-1) with stops one unit below, at and above
+/// it, and one carrying (3,-1) with stops at it and one and two units above; both start at their
+/// middle stop, and the first turns a gear.
+/// </summary>
+public class WeightedPlatformTests : MechanicsTest
+{
+    readonly Waypoint onLeft, onRight;
+    readonly Gear gear;
+    readonly MoveableWeightedPlatform left, right;
+
+    public WeightedPlatformTests()
+    {
+        onLeft = TestLevel.Tile(1, -1);
+        onRight = TestLevel.Tile(3, -1);
+        gear = TestLevel.Part<Gear>(g =>
+        {
+            g.rickety = TestLevel.Ramp();
+            BootScene.Child(g.gameObject, "Spin");
+        });
+        left = Platform(onLeft, 0f, gear);
+        right = Platform(onRight, 1f);
+        left.weightedPlatformPartner = right;
+        right.weightedPlatformPartner = left;
+        StartLevel();
+    }
+
+    static MoveableWeightedPlatform Platform(Waypoint tile, float lift, params Gear[] gears)
+    {
+        Vector3 at = tile.transform.position;
+        MoveableWeightedPlatform platform = TestLevel.Part<MoveableWeightedPlatform>(p =>
+        {
+            p.moveableType = Moveable.MoveableTypes.WeightedPlatform;
+            p.lerpAdjuster = TestLevel.Ramp();
+            p.startingPosition = 1;
+            p.myTargets = TestLevel.Stops(p, at + new Vector3(0f, lift - 1f, 0f), at + new Vector3(0f, lift, 0f), at + new Vector3(0f, lift + 1f, 0f));
+            p.platform.position = at;
+            BootScene.SetField(p, "gears", gears);
+        });
+        tile.transform.SetParent(platform.platform);
+        tile.globals.myMoveable = platform;
+        return platform;
+    }
+
+    int PlatformsUsed()
+    {
+        string saved = File.ReadAllText(Path.Combine(dataPath, "Achievements.dat"));
+        return JsonUtility.FromJson<SavedAchievementsData>(saved).WeightedPlatformsUsed;
+    }
+
+    void OntoBothSides()
+    {
+        Go(Character(2), onLeft);
+        Run(1.5f);
+        level.Click(Tile(0, 1));
+        Run(0.5f);
+        Go(Character(1), onRight);
+        Run(1.5f);
+    }
+
+    [Fact]
+    public void J17_ACharacterOntoOneSideMovesBothPlatformsAndCountsOneUse()
+    {
+        Go(Character(2), onLeft);
+        Run(1.5f);
+
+        Assert.Equal(Player.PlayerStates.HopOver, onLeft.moveMethod);
+        AssertAt(left.myTargets[2], left.platform);
+        AssertAt(right.myTargets[0], right.platform);
+        AssertAt(onLeft, Character(2).playerMovement);
+        Assert.Equal(35f, gear.transform.GetChild(0).localEulerAngles.z, 2);
+        Assert.Equal(1, PlatformsUsed());
+    }
+
+    [Fact]
+    public void ACharacterOnTheOtherSideBalancesThePair()
+    {
+        OntoBothSides();
+
+        AssertAt(left.myTargets[1], left.platform);
+        AssertAt(right.myTargets[1], right.platform);
+        AssertAt(onRight, Character(1).playerMovement);
+        Assert.Equal(2, PlatformsUsed());
+    }
+
+    [Fact]
+    public void UndoDoesNotCountAPlatformUse()
+    {
+        OntoBothSides();
+
+        Undo();
+        Run(1f);
+
+        Assert.Equal(Tile(0, 1), Character(1).currentWaypoint);
+        AssertAt(left.myTargets[2], left.platform);
+        AssertAt(right.myTargets[0], right.platform);
+        Assert.Equal(2, PlatformsUsed());
+    }
+
+    [Fact]
+    public void ASledRideCarriesItsRider()
+    {
+        Waypoint seat = TestLevel.Tile<Waypoint>(2, -1, 0f, tile => tile.tileOption = Waypoint.TileType.Sled);
+        MoveableSled sled = TestLevel.Part<MoveableSled>(s =>
+        {
+            s.moveableType = Moveable.MoveableTypes.Sled;
+            s.lerpAdjuster = TestLevel.Ramp();
+        });
+        seat.globals.myMoveable = sled;
+        Player rider = Character(2);
+
+        Go(rider, seat);
+        Assert.Equal(Player.PlayerStates.HopOver, seat.moveMethod);
+        Assert.True(rider.anim.GetBool("Sled"));
+        Run(1.2f);
+
+        Assert.Equal(1f, sled.animator.GetFloat("SledTime"));
+        Assert.Equal(1, sled.currentMoveablePosition);
+        Assert.False(rider.anim.GetBool("Sled"));
+    }
+}

@@ -352,3 +352,87 @@ public class WeightedPlatformTests : MechanicsTest
         Assert.False(rider.anim.GetBool("Sled"));
     }
 }
+
+/// <summary>
+/// A lever on (1,-1) that shows a bridge and opens the ladder from (3,-1) up to (3,-2) after 1 s,
+/// and sets a gate's animator after 2 s.
+/// </summary>
+public class LeverTests : MechanicsTest
+{
+    readonly Lever lever;
+    readonly GameObject bridge;
+    readonly Animator gate;
+    readonly Waypoint bottom, top;
+
+    public LeverTests()
+    {
+        bridge = new GameObject("Bridge");
+        gate = new GameObject("Gate").AddComponent<Animator>();
+        bottom = TestLevel.Tile<Waypoint>(3, -1, 0f, tile => tile.tileOption = Waypoint.TileType.LadderBottom);
+        top = TestLevel.Tile<Waypoint>(3, -2, 1f, tile => tile.tileOption = Waypoint.TileType.LadderTop);
+        TestLevel.Link(bottom, top, false);
+        TestLevel.Link(top, bottom);
+        bridge.SetActive(false);
+        LeverControlled controlled = TestLevel.Part<LeverControlled>(c =>
+        {
+            c.enableObjects = new[] { bridge };
+            c.enableLinks = new[] { bottom };
+            c.enableDelay = 1f;
+            c.controlledAnimators = new[] { new LeverControlled.ControlledAnimator { animator = gate, delay = 2f } };
+        });
+        lever = TestLevel.Lever(1, -1, Playing, controlled);
+        StartLevel();
+    }
+
+    /// <summary>Character 2 hops onto the lever and its clip's TriggerLever event pulls it.</summary>
+    void Pull()
+    {
+        Player walker = Character(2);
+        level.Click(lever);
+        for (int frame = 0; frame < 300 && !walker.anim.GetBool("Lever"); frame++)
+            Application.Step(1f / 60f);
+        TestLevel.AnimationEvent(walker, "TriggerLever");
+    }
+
+    [Fact]
+    public void J18_APullSwitchesTheControlledPartsAfterTheirDelaysAndOpensAWay()
+    {
+        Pull();
+
+        Assert.True(lever.activated);
+        Assert.False(lever.capCol.enabled);
+        Assert.True(lever.activatedAnimator.GetBool("Activate"));
+        Run(0.8f);
+        Assert.False(bridge.activeSelf);
+        Assert.False(bottom.linkActive);
+        Run(0.4f);
+        Assert.True(bridge.activeSelf);
+        Assert.True(bottom.linkActive);
+        Assert.False(gate.GetBool("Activate"));
+        Run(1f);
+        Assert.True(gate.GetBool("Activate"));
+
+        TestLevel.Walk(Character(2));
+        Assert.Equal(lever, Character(2).currentWaypoint);
+        Assert.Equal(top, Go(Character(2), top).Last());
+    }
+
+    [Fact]
+    public void UndoResetsThePulledLever()
+    {
+        Pull();
+        TestLevel.Walk(Character(2));
+        Run(2f);
+
+        Undo();
+        Run(0.5f);
+
+        Assert.Equal(Tile(2, 1), Character(2).currentWaypoint);
+        Assert.False(lever.activated);
+        Assert.True(lever.capCol.enabled);
+        Assert.False(lever.activatedAnimator.GetBool("Activate"));
+        Assert.False(bridge.activeSelf);
+        Assert.False(bottom.linkActive);
+        Assert.False(gate.GetBool("Activate"));
+    }
+}

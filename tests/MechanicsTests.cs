@@ -436,3 +436,85 @@ public class LeverTests : MechanicsTest
         Assert.False(gate.GetBool("Activate"));
     }
 }
+
+/// <summary>
+/// Buttons on (1,0) and (3,0) grouped in an event that, a second apart, sets a door's animator,
+/// highlights the checkpoint's buttons on (0,0), (2,0) and (4,0), and shows a bridge.
+/// </summary>
+public class MultiButtonEventTests : MechanicsTest
+{
+    readonly MultiGroundButtonEvent multi;
+    readonly GroundButtonMoveable first, second;
+    readonly GroundButton[] checkpointButtons;
+    readonly Animator door;
+    readonly GameObject bridge;
+
+    public MultiButtonEventTests()
+    {
+        door = new GameObject("Door").AddComponent<Animator>();
+        bridge = new GameObject("Bridge");
+        bridge.SetActive(false);
+        LeverControlled shows = TestLevel.Part<LeverControlled>(c => c.enableObjects = new[] { bridge });
+        Playing.waypoints = new[] { Tile(0, 0), Tile(2, 0), Tile(4, 0) };
+        checkpointButtons = Playing.waypoints.Select(tile => TestLevel.Button<GroundButton>(tile, b => b.myCheckpoint = Playing)).ToArray();
+        multi = TestLevel.Part<MultiGroundButtonEvent>(e =>
+        {
+            BootScene.SetField(e, "myCheckpoint", Playing);
+            e.Actions = new[]
+            {
+                new GroundButtonEvent { waitBeforeAction = 1f, action = GroundButtonEvent.AvailableActions.TriggerAnimator, anim = door },
+                new GroundButtonEvent { waitBeforeAction = 1f, action = GroundButtonEvent.AvailableActions.HighlightCheckpointButtons, checkpoint = Playing },
+                new GroundButtonEvent { waitBeforeAction = 1f, action = GroundButtonEvent.AvailableActions.LeverControlledAction, leverControlled = shows },
+            };
+        });
+        first = Grouped(Tile(1, 0));
+        second = Grouped(Tile(3, 0));
+        StartLevel();
+    }
+
+    GroundButtonMoveable Grouped(Waypoint tile)
+    {
+        return TestLevel.Button<GroundButtonMoveable>(tile, button =>
+        {
+            button.player = 0;
+            button.myCheckpoint = Playing;
+            button.multiGroundButtonEvent = multi;
+        });
+    }
+
+    [Fact]
+    public void J19_TwoPressedButtonsRunTheActionsInOrderAfterTheirWaitsAndClearUndo()
+    {
+        Go(Character(2), Tile(3, 0));
+        level.Click(Tile(0, 1));
+        Run(0.5f);
+        Go(Character(1), Tile(1, 0));
+
+        Assert.True(multi.Triggered);
+        Assert.Single(CheckpointManager.Instance.CurrentCheckpoint.restorePoints);
+        Assert.False(CameraUI.Instance.undoButton.interactable);
+        Assert.True(first.oneWay && second.oneWay);
+        Run(0.8f);
+        Assert.False(door.GetBool("Activate"));
+        Run(0.4f);
+        Assert.True(door.GetBool("Activate"));
+        Assert.Equal(GroundButton.ButtonStates.inactive, checkpointButtons[0].currentState);
+        Run(1f);
+        Assert.All(checkpointButtons, b => Assert.Equal(GroundButton.ButtonStates.highlighted, b.currentState));
+        Assert.False(bridge.activeSelf);
+        Run(1f);
+        Assert.True(bridge.activeSelf);
+    }
+
+    [Fact]
+    public void OneButtonAloneDoesNothing()
+    {
+        Go(Character(2), Tile(3, 0));
+        Run(4f);
+
+        Assert.Equal(GroundButton.ButtonStates.active, second.currentState);
+        Assert.False(multi.Triggered);
+        Assert.False(door.GetBool("Activate"));
+        Assert.True(CameraUI.Instance.undoButton.interactable);
+    }
+}

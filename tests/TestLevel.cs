@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using Rewired;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
@@ -261,13 +260,13 @@ public class TestLevel
     public void Click(Waypoint tile)
     {
         InputHelper.Instance.mouse.screenPosition = ScreenPoint(tile.transform.position);
-        Press("MouseLeftButton", ControllerType.Mouse);
+        Press("MouseLeftButton", Rewired.ControllerType.Mouse);
     }
 
     /// <summary>A press of a Rewired action on the device for one frame, then its release.</summary>
-    public static void Press(string action, ControllerType device)
+    public static void Press(string action, Rewired.ControllerType device)
     {
-        Rewired.Player input = ReInput.players.GetPlayer(0);
+        Rewired.Player input = Rewired.ReInput.players.GetPlayer(0);
         input.SetButton(action, true, device);
         Application.Step(1f / 60f);
         input.SetButton(action, false, device);

@@ -19,6 +19,9 @@ public class GroundButtonMoveable : GroundButton
         public int offsetOnStart;
         public float onDelay;
         public float offDelay;
+        // Set by the on step and cleared by the off step, so each on step is undone once
+        [System.NonSerialized]
+        public bool switchedOn;
     }
 
     [FoldoutGroup("Advanced Settings")]
@@ -93,9 +96,10 @@ public class GroundButtonMoveable : GroundButton
                     // and 2 the second entry moves at 3 seconds.
                     yield return new WaitForSeconds(controlledByMe[i].onDelay);
                     // Acts only when the button state still matches the request after the wait, so
-                    // a press released during its delay does nothing.
-                    if (!active)
-                        yield break;
+                    // a press released during its delay does nothing (nor does its release).
+                    if (!active || controlledByMe[i].switchedOn)
+                        continue;
+                    controlledByMe[i].switchedOn = true;
 
                     if (controlledByMe[i].moveable != null)
                     {
@@ -116,8 +120,9 @@ public class GroundButtonMoveable : GroundButton
                 for (int i = 0; i < controlledByMe.Length; i++)
                 {
                     yield return new WaitForSeconds(controlledByMe[i].offDelay);
-                    if (active)
-                        yield break;
+                    if (active || !controlledByMe[i].switchedOn)
+                        continue;
+                    controlledByMe[i].switchedOn = false;
 
                     if (controlledByMe[i].moveable != null)
                     {

@@ -228,6 +228,11 @@ public class GroundButtonTests : MechanicsTest
 
         Assert.Equal(Tile(2, 0), Character(2).currentWaypoint);
         Assert.Equal(0f, furthest);
+
+        // The next press moves it as the first would have
+        Go(Character(2), Tile(3, 0));
+        Run(3f);
+        AssertAt(slider.myTargets[1], slider.platform);
     }
 }
 

@@ -36,7 +36,7 @@ public abstract class MechanicsTest : GameTest
         return TestLevel.Walk(player, step);
     }
 
-    /// <summary>Undo, as the undo button calls it.</summary>
+    /// <summary>Undo: the current checkpoint's LoadRestorePoint, which CameraUI's undo calls.</summary>
     protected static void Undo() { CheckpointManager.Instance.CurrentCheckpoint.LoadRestorePoint(); }
 
     protected static void AssertAt(Component expected, Transform actual)

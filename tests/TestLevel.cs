@@ -196,6 +196,46 @@ public class TestLevel
         player.playerMovement.GetChild(2).gameObject.SendMessage(name);
     }
 
+    /// <summary>Whether an FMOD event of the path was started.</summary>
+    public static bool Played(string path)
+    {
+        return FMODUnity.RuntimeManager.CreatedInstances.Any(e => e.path == path && e.isStarted);
+    }
+
+    /// <summary>A mouse click on the tile, through the level's camera.</summary>
+    public void Click(Waypoint tile)
+    {
+        InputHelper.Instance.mouse.screenPosition = ScreenPoint(tile.transform.position);
+        Press("MouseLeftButton", Rewired.ControllerType.Mouse);
+    }
+
+    /// <summary>A press of a Rewired action on the device for one frame, then its release.</summary>
+    public static void Press(string action, Rewired.ControllerType device)
+    {
+        Rewired.Player input = Rewired.ReInput.players.GetPlayer(0);
+        input.SetButton(action, true, device);
+        Application.Step(1f / 60f);
+        input.SetButton(action, false, device);
+        Application.Step(1f / 60f);
+    }
+
+    /// <summary>Runs until the character rests, recording each tile it stands on; step hears of each
+    /// new one.</summary>
+    public static List<Waypoint> Walk(Player player, Action<Waypoint> step = null)
+    {
+        var visited = new List<Waypoint> { player.currentWaypoint };
+        for (int frame = 0; frame < 600 && (frame < 5 || player.thePath.Count > 0 || !player.moveComplete); frame++)
+        {
+            Application.Step(1f / 60f);
+            if (player.currentWaypoint != visited[visited.Count - 1])
+            {
+                visited.Add(player.currentWaypoint);
+                step?.Invoke(player.currentWaypoint);
+            }
+        }
+        return visited;
+    }
+
     static Checkpoint NewCheckpoint(string name, Waypoint[] waypoints)
     {
         Checkpoint checkpoint = BootScene.Inactive<Checkpoint>(name);
@@ -248,46 +288,6 @@ public class TestLevel
                     f.SetValue(script, BootScene.Child(script.gameObject, f.Name).AddComponent(type));
             }
         }
-    }
-
-    /// <summary>Whether an FMOD event of the path was started.</summary>
-    public static bool Played(string path)
-    {
-        return FMODUnity.RuntimeManager.CreatedInstances.Any(e => e.path == path && e.isStarted);
-    }
-
-    /// <summary>A mouse click on the tile, through the level's camera.</summary>
-    public void Click(Waypoint tile)
-    {
-        InputHelper.Instance.mouse.screenPosition = ScreenPoint(tile.transform.position);
-        Press("MouseLeftButton", Rewired.ControllerType.Mouse);
-    }
-
-    /// <summary>A press of a Rewired action on the device for one frame, then its release.</summary>
-    public static void Press(string action, Rewired.ControllerType device)
-    {
-        Rewired.Player input = Rewired.ReInput.players.GetPlayer(0);
-        input.SetButton(action, true, device);
-        Application.Step(1f / 60f);
-        input.SetButton(action, false, device);
-        Application.Step(1f / 60f);
-    }
-
-    /// <summary>Runs until the character rests, recording each tile it stands on; step hears of each
-    /// new one.</summary>
-    public static List<Waypoint> Walk(Player player, Action<Waypoint> step = null)
-    {
-        var visited = new List<Waypoint> { player.currentWaypoint };
-        for (int frame = 0; frame < 600 && (frame < 5 || player.thePath.Count > 0 || !player.moveComplete); frame++)
-        {
-            Application.Step(1f / 60f);
-            if (player.currentWaypoint != visited[visited.Count - 1])
-            {
-                visited.Add(player.currentWaypoint);
-                step?.Invoke(player.currentWaypoint);
-            }
-        }
-        return visited;
     }
 
     /// <summary>The screen pixel of a world point, through the level's camera.</summary>

@@ -13,14 +13,9 @@ using Xunit;
 /// </summary>
 public class MenuTests : GameTest
 {
-    static Rewired.Player Input { get { return ReInput.players.GetPlayer(0); } }
-
-    static void Press(string action, ControllerType device = ControllerType.Joystick)
+    static void Press(string action)
     {
-        Input.SetButton(action, true, device);
-        Application.Step(1f / 60f);
-        Input.SetButton(action, false, device);
-        Application.Step(1f / 60f);
+        TestLevel.Press(action, ControllerType.Joystick);
     }
 
     /// <summary>Presses the amulets of the code's digits, one after another.</summary>
@@ -35,7 +30,7 @@ public class MenuTests : GameTest
 
     static bool Played(string sound)
     {
-        return FMODUnity.RuntimeManager.CreatedInstances.Any(e => e.path == sound && e.isStarted);
+        return TestLevel.Played(sound) > 0;
     }
 
     static LevelButton Level(MainMenuManager menu, int world, int level)

@@ -131,16 +131,18 @@ public class TestLevel
         return Tile<Waypoint>(x, z);
     }
 
-    /// <summary>A tile of the given kind of waypoint.</summary>
-    public static T Tile<T>(int x, int z) where T : Waypoint
+    /// <summary>A tile of kind T (a ladder end, portal or lever) whose top is at height y; setUp
+    /// fills the fields its scene would before it wakes.</summary>
+    public static T Tile<T>(int x, int z, float y = 0f, Action<T> setUp = null) where T : Waypoint
     {
         T tile = BootScene.Inactive<T>("Tile " + x + "," + z);
         tile.gameObject.layer = BootScene.WaypointLayer;
-        tile.transform.position = new Vector3(x, 0f, z);
+        tile.transform.position = new Vector3(x, y, z);
         BoxCollider box = tile.gameObject.AddComponent<BoxCollider>();
         box.center = new Vector3(0f, -0.1f, 0f);
         box.size = new Vector3(1f, 0.2f, 1f);
         tile.gameObject.AddComponent<WaypointGlobals>();
+        setUp?.Invoke(tile);
         BootScene.Wake(tile);
         return tile;
     }
@@ -170,6 +172,86 @@ public class TestLevel
         wall.AddComponent<BoxCollider>().size = a.x == b.x ? new Vector3(1f, 1f, 0.1f) : new Vector3(0.1f, 1f, 1f);
     }
 
+    /// <summary>A scene part: script T on a new object with its engine references wired (see Wire);
+    /// setUp fills the fields its scene would before it wakes.</summary>
+    public static T Part<T>(Action<T> setUp) where T : MonoBehaviour
+    {
+        T part = BootScene.Inactive<T>(typeof(T).Name);
+        Wire(part);
+        setUp(part);
+        BootScene.Wake(part);
+        return part;
+    }
+
+    /// <summary>The tile's ground button of kind T, with its animator.</summary>
+    public static T Button<T>(Waypoint tile, Action<T> setUp) where T : GroundButton
+    {
+        return Part<T>(button =>
+        {
+            button.gameObject.AddComponent<Animator>();
+            button.myWaypointGlobals = tile.globals;
+            tile.globals.myButton = button;
+            setUp(button);
+        });
+    }
+
+    /// <summary>An off-mesh link from one tile to another, as a ladder or portal end holds it.</summary>
+    public static void Link(Waypoint from, Waypoint to, bool active = true)
+    {
+        from.offMeshLink = true;
+        from.linkedWaypoint = to;
+        from.linkActive = active;
+    }
+
+    /// <summary>A lever tile of the checkpoint, with its cap collider and handle animator.</summary>
+    public static Lever Lever(int x, int z, Checkpoint checkpoint, params LeverControlled[] controlled)
+    {
+        return Tile<Lever>(x, z, 0f, lever =>
+        {
+            Wire(lever);
+            lever.tileOption = Waypoint.TileType.Lever;
+            lever.myCheckpoint = checkpoint;
+            lever.leverControlled = controlled;
+        });
+    }
+
+    /// <summary>A moveable's stops: MoveableTarget children at the given points.</summary>
+    public static List<MoveableTarget> Stops(Component moveable, params Vector3[] points)
+    {
+        var stops = new List<MoveableTarget>();
+        foreach (Vector3 point in points)
+        {
+            MoveableTarget stop = BootScene.Child(moveable.gameObject, "Stop").AddComponent<MoveableTarget>();
+            stop.transform.position = point;
+            stops.Add(stop);
+        }
+        return stops;
+    }
+
+    /// <summary>A clip's event, sent to the character's animated model (the grandchild holding
+    /// PlayerAnimationEvents, made third child of Movement by NewPlayer).</summary>
+    public static void AnimationEvent(Player player, string name)
+    {
+        player.playerMovement.GetChild(2).gameObject.SendMessage(name);
+    }
+
+    /// <summary>Runs until the character rests, recording each tile it stands on; step hears of each
+    /// new one.</summary>
+    public static List<Waypoint> Walk(Player player, Action<Waypoint> step = null)
+    {
+        var visited = new List<Waypoint> { player.currentWaypoint };
+        for (int frame = 0; frame < 600 && (frame < 5 || player.thePath.Count > 0 || !player.moveComplete); frame++)
+        {
+            Application.Step(1f / 60f);
+            if (player.currentWaypoint != visited[visited.Count - 1])
+            {
+                visited.Add(player.currentWaypoint);
+                step?.Invoke(player.currentWaypoint);
+            }
+        }
+        return visited;
+    }
+
     static Checkpoint NewCheckpoint(string name, Waypoint[] waypoints)
     {
         Checkpoint checkpoint = BootScene.Inactive<Checkpoint>(name);
@@ -189,6 +271,7 @@ public class TestLevel
         player.anim = player.playerMovement.gameObject.AddComponent<Animator>();
         player.headJoint = BootScene.Child(player.playerMovement.gameObject, "Head").transform;
         player.shadowJoint = BootScene.Child(player.playerMovement.gameObject, "Shadow").transform;
+        BootScene.Child(player.playerMovement.gameObject, "Model").AddComponent<PlayerAnimationEvents>();
         player.button = BootScene.Child(player.gameObject, "Button");
         GameObject walkTarget = BootScene.Child(player.gameObject, "WalkTarget");
         walkTarget.AddComponent<Animator>();
@@ -254,7 +337,8 @@ public class TestLevel
         CameraUI.Instance.demoPopUp.gameObject.SendMessage(name);
     }
 
-    static AnimationCurve Linear()
+    /// <summary>A curve from 0 to 1 over 0..1, as the scene keys a lerp, ease or gear curve.</summary>
+    public static AnimationCurve Linear()
     {
         return new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
     }
@@ -277,14 +361,12 @@ public class TestLevel
     /// character (0: any).</summary>
     static T Button<T>(GameObject parent, Waypoint tile, int player, Checkpoint checkpoint) where T : GroundButton
     {
-        GameObject go = BootScene.Child(parent, "Button");
-        go.AddComponent<Animator>();
-        T button = go.AddComponent<T>();
-        button.player = player;
-        button.myCheckpoint = checkpoint;
-        button.myWaypointGlobals = tile.globals;
-        tile.globals.myButton = button;
-        return button;
+        return Button<T>(tile, button =>
+        {
+            button.transform.SetParent(parent.transform);
+            button.player = player;
+            button.myCheckpoint = checkpoint;
+        });
     }
 
     /// <summary>A rune checkpoint on three tiles, one per character in order: each tile's button opens
@@ -448,19 +530,6 @@ public class TestLevel
         Application.Step(1f / 60f);
         input.SetButton(action, false, device);
         Application.Step(1f / 60f);
-    }
-
-    /// <summary>Runs until the character rests, recording each tile it stands on.</summary>
-    public static List<Waypoint> Walk(Player player)
-    {
-        var visited = new List<Waypoint> { player.currentWaypoint };
-        for (int frame = 0; frame < 600 && (frame < 5 || player.thePath.Count > 0 || !player.moveComplete); frame++)
-        {
-            Application.Step(1f / 60f);
-            if (player.currentWaypoint != visited[visited.Count - 1])
-                visited.Add(player.currentWaypoint);
-        }
-        return visited;
     }
 
     /// <summary>Switches to a character by a click on its tile, then clicks its way to a tile.</summary>

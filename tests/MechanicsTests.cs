@@ -1,0 +1,525 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The level's mechanics, played by clicks: tiles x 0..4 on rows z 0 and 1, character 1 on (0,1),
+/// 2 (active) on (2,1), 3 on (4,1). Each test class adds its parts, then starts the level.
+/// </summary>
+public abstract class MechanicsTest : GameTest
+{
+    protected readonly TestLevel level;
+
+    protected MechanicsTest()
+    {
+        var spots = new List<(int x, int z)>();
+        for (int x = 0; x <= 4; x++)
+            spots.AddRange(new[] { (x, 0), (x, 1) });
+        level = TestLevel.Build(spots, (0, 1), (2, 1), (4, 1));
+    }
+
+    protected Waypoint Tile(int x, int z) { return level.tiles[(x, z)]; }
+
+    protected Player Character(int number) { return level.players[number]; }
+
+    /// <summary>The checkpoint being played, whose parts these are.</summary>
+    protected static Checkpoint Playing { get { return CheckpointManager.Instance.NextCheckpoint; } }
+
+    protected static void StartLevel() { Run(1f); }
+
+    /// <summary>Walks the character to the tile by a click.</summary>
+    protected List<Waypoint> Go(Player player, Waypoint tile, System.Action<Waypoint> step = null)
+    {
+        level.Click(tile);
+        return TestLevel.Walk(player, step);
+    }
+
+    /// <summary>Undo: the current checkpoint's LoadRestorePoint, which CameraUI's undo calls.</summary>
+    protected static void Undo() { CheckpointManager.Instance.CurrentCheckpoint.LoadRestorePoint(); }
+
+    protected static void AssertAt(Component expected, Transform actual)
+    {
+        Assert.True(Vector3.Distance(expected.transform.position, actual.position) < 0.01f, expected.name + " is at " + expected.transform.position + ", not " + actual.position);
+    }
+}
+
+public class BoostLadderPortalTests : MechanicsTest
+{
+    static Waypoint Kind(int x, int z, float y, Waypoint.TileType kind)
+    {
+        return TestLevel.Tile<Waypoint>(x, z, y, tile => tile.tileOption = kind);
+    }
+
+    [Fact]
+    public void J14_ACharacterHopsOverAnotherAndBoostsUpOffIt()
+    {
+        Waypoint beyond = TestLevel.Tile(5, 1), high = TestLevel.Tile<Waypoint>(4, 2, 1f);
+        StartLevel();
+        Player walker = Character(2), booster = Character(3);
+        Waypoint under = Tile(4, 1), last = null;
+        var boosting = new List<bool>();
+        // The clips' events: BoostedOn on landing on the occupied tile, BoostedOff on leaving it
+        System.Action<Waypoint> step = tile =>
+        {
+            if (tile == under || last == under)
+                TestLevel.AnimationEvent(walker, tile == under ? "BoostedOn" : "BoostedOff");
+            last = tile;
+            boosting.Add(booster.anim.GetBool("Boosting"));
+        };
+
+        Assert.Equal(new[] { Tile(2, 1), Tile(3, 1), under, beyond }, Go(walker, beyond, step));
+        Assert.Equal(Player.PlayerStates.HopUp, under.moveMethod);
+        Assert.Equal(Player.PlayerStates.HopDown, beyond.moveMethod);
+
+        Assert.Equal(new[] { beyond, under, high }, Go(walker, high, step));
+        Assert.Equal(Player.PlayerStates.BoostUp, high.moveMethod);
+        Assert.Equal(new[] { false, true, false, true, false }, boosting);
+        Assert.Equal(Player.PlayerStates.Sitting, booster.playerState);
+        Assert.Equal(1, walker.anim.GetInteger("Height"));
+        Assert.False(walker.anim.GetBool("UseBoost"));
+        Assert.Equal(Player.PlayerStates.Idle, walker.playerState);
+        Assert.Equal(2, high.globals.PlayerUsing);
+        AssertAt(high, walker.playerMovement);
+    }
+
+    [Fact]
+    public void ALadderIsClimbedUpAndDown()
+    {
+        Waypoint bottom = Kind(5, 0, 0f, Waypoint.TileType.LadderBottom), top = Kind(6, 0, 1f, Waypoint.TileType.LadderTop);
+        TestLevel.Link(bottom, top);
+        TestLevel.Link(top, bottom);
+        StartLevel();
+        Player walker = Character(2);
+        bool climbing = false;
+
+        Assert.Equal(top, Go(walker, top, tile => climbing |= tile == bottom && walker.anim.GetBool("UseLadder")).Last());
+        Assert.True(climbing);
+        Assert.Equal(Player.PlayerStates.LadderUp1, top.moveMethod);
+        Assert.False(walker.anim.GetBool("UseLadder"));
+        AssertAt(top, walker.playerMovement);
+
+        Assert.Equal(new[] { top, bottom, Tile(4, 0) }, Go(walker, Tile(4, 0)));
+        Assert.Equal(Player.PlayerStates.LadderDown1, bottom.moveMethod);
+    }
+
+    [Fact]
+    public void APortalTakesTheCharacterToItsExit()
+    {
+        Waypoint door = Kind(5, 0, 0f, Waypoint.TileType.PortalDoor);
+        Waypoint entry = Kind(6, 0, 0f, Waypoint.TileType.Portal), exit = Kind(8, 0, 0f, Waypoint.TileType.Portal);
+        Waypoint beyond = TestLevel.Tile(9, 0);
+        TestLevel.Link(door, entry);
+        TestLevel.Link(entry, exit);
+        TestLevel.Link(exit, entry);
+        StartLevel();
+        Player walker = Character(2);
+
+        // The step from the entry to the exit is taken within one frame
+        List<Waypoint> visited = Go(walker, beyond);
+        Assert.Equal(new[] { door, exit, beyond }, visited.Skip(visited.Count - 3));
+        Assert.Equal(Player.PlayerStates.Teleport, exit.moveMethod);
+        AssertAt(beyond, walker.playerMovement);
+    }
+
+    [Fact]
+    public void ABoostIsRefusedWithoutACharacterToStandOn()
+    {
+        Waypoint high = TestLevel.Tile<Waypoint>(1, 2, 1f);
+        StartLevel();
+
+        level.Click(high);
+        Run(1f);
+
+        Assert.Equal(Tile(2, 1), Character(2).currentWaypoint);
+        Assert.True(TestLevel.Played("event:/SFX/InGame/Path Fail") > 0);
+    }
+}
+
+/// <summary>A button on (3,0) that any character presses, driving a moveable.</summary>
+public class GroundButtonTests : MechanicsTest
+{
+    GroundButtonMoveable ButtonFor(Moveable moveable, float delay, Animator animator = null)
+    {
+        return TestLevel.Button<GroundButtonMoveable>(Tile(3, 0), button =>
+        {
+            button.player = 0;
+            button.myCheckpoint = Playing;
+            button.controlledByMe = new[]
+            {
+                new GroundButtonMoveable.ControlledByGroundButton { moveable = moveable, moveDirection = true, animator = animator, onDelay = delay, offDelay = delay },
+            };
+        });
+    }
+
+    /// <summary>A slider whose platform moves three units between its two stops in 1.5 s.</summary>
+    static MoveableSlider Slider()
+    {
+        return TestLevel.Part<MoveableSlider>(slider =>
+        {
+            slider.lerpAdjuster = TestLevel.Linear();
+            slider.moveSpeed = 0.5f;
+            slider.audioClip = "event:/SFX/InGame/Slider";
+            slider.myTargets = TestLevel.Stops(slider, new Vector3(0f, 0f, 5f), new Vector3(3f, 0f, 5f));
+        });
+    }
+
+    [Fact]
+    public void J16_APressMovesASliderToItsStopAndTheReleaseBringsItBack()
+    {
+        MoveableSlider slider = Slider();
+        Animator gate = new GameObject("Gate").AddComponent<Animator>();
+        GroundButtonMoveable button = ButtonFor(slider, 0.5f, gate);
+        StartLevel();
+        Player walker = Character(2);
+
+        Go(walker, Tile(3, 0));
+        Assert.Equal(GroundButton.ButtonStates.active, button.currentState);
+        Assert.True(button.GetComponent<Animator>().GetBool("Activate"));
+        Run(0.3f);
+        AssertAt(slider.myTargets[0], slider.platform);
+        Run(2f);
+        AssertAt(slider.myTargets[1], slider.platform);
+        Assert.True(gate.GetBool("Activate"));
+        Assert.True(TestLevel.Played(slider.audioClip) > 0);
+
+        Go(walker, Tile(2, 0));
+        Run(2.5f);
+        Assert.Equal(GroundButton.ButtonStates.highlighted, button.currentState);
+        Assert.False(button.GetComponent<Animator>().GetBool("Activate"));
+        AssertAt(slider.myTargets[0], slider.platform);
+        Assert.False(gate.GetBool("Activate"));
+    }
+
+    [Fact]
+    public void ASpinnerTurnsWithItsPlatformsCounterTurned()
+    {
+        MoveableSpinner spinner = TestLevel.Part<MoveableSpinner>(s =>
+        {
+            s.lerpAdjuster = TestLevel.Linear();
+            s.platforms = new[] { BootScene.Child(s.spin.gameObject, "Platform").AddComponent<SpinnerPlatform>() };
+        });
+        ButtonFor(spinner, 0f);
+        StartLevel();
+
+        Go(Character(2), Tile(3, 0));
+        Run(2.5f);
+
+        Assert.Equal(120f, spinner.spin.localEulerAngles.z, 2);
+        Assert.True(Vector3.Distance(new Vector3(0f, 1f, 0f), spinner.platforms[0].transform.up) < 0.001f);
+    }
+
+    [Fact]
+    public void AReleaseDuringTheOnDelayLeavesThePlatformWhereItIs()
+    {
+        MoveableSlider slider = Slider();
+        ButtonFor(slider, 1f);
+        StartLevel();
+
+        Go(Character(2), Tile(3, 0));
+        level.Click(Tile(2, 0));
+        float furthest = 0f;
+        for (int frame = 0; frame < 240; frame++)
+        {
+            Application.Step(1f / 60f);
+            furthest = System.Math.Max(furthest, Vector3.Distance(slider.myTargets[0].transform.position, slider.platform.position));
+        }
+
+        Assert.Equal(Tile(2, 0), Character(2).currentWaypoint);
+        Assert.Equal(0f, furthest);
+
+        // The next press moves it as the first would have
+        Go(Character(2), Tile(3, 0));
+        Run(3f);
+        AssertAt(slider.myTargets[1], slider.platform);
+    }
+}
+
+/// <summary>
+/// A counterweighted pair: a platform carrying tile (1,-1) with stops one unit below, at and above
+/// it, and one carrying (3,-1) with stops at it and one and two units above; both start at their
+/// middle stop, and the first turns a gear.
+/// </summary>
+public class WeightedPlatformTests : MechanicsTest
+{
+    readonly Waypoint onLeft, onRight;
+    readonly Gear gear;
+    readonly MoveableWeightedPlatform left, right;
+
+    public WeightedPlatformTests()
+    {
+        onLeft = TestLevel.Tile(1, -1);
+        onRight = TestLevel.Tile(3, -1);
+        gear = TestLevel.Part<Gear>(g =>
+        {
+            g.rickety = TestLevel.Linear();
+            BootScene.Child(g.gameObject, "Spin");
+        });
+        left = Platform(onLeft, 0f, gear);
+        right = Platform(onRight, 1f);
+        left.weightedPlatformPartner = right;
+        right.weightedPlatformPartner = left;
+        StartLevel();
+    }
+
+    static MoveableWeightedPlatform Platform(Waypoint tile, float lift, params Gear[] gears)
+    {
+        Vector3 at = tile.transform.position;
+        MoveableWeightedPlatform platform = TestLevel.Part<MoveableWeightedPlatform>(p =>
+        {
+            p.moveableType = Moveable.MoveableTypes.WeightedPlatform;
+            p.lerpAdjuster = TestLevel.Linear();
+            p.startingPosition = 1;
+            p.myTargets = TestLevel.Stops(p, at + new Vector3(0f, lift - 1f, 0f), at + new Vector3(0f, lift, 0f), at + new Vector3(0f, lift + 1f, 0f));
+            p.platform.position = at;
+            BootScene.SetField(p, "gears", gears);
+        });
+        tile.transform.SetParent(platform.platform);
+        tile.globals.myMoveable = platform;
+        return platform;
+    }
+
+    int PlatformsUsed()
+    {
+        string saved = File.ReadAllText(Path.Combine(dataPath, "Achievements.dat"));
+        return JsonUtility.FromJson<SavedAchievementsData>(saved).WeightedPlatformsUsed;
+    }
+
+    void OntoBothSides()
+    {
+        Go(Character(2), onLeft);
+        Run(1.5f);
+        level.Click(Tile(0, 1));
+        Run(0.5f);
+        Go(Character(1), onRight);
+        Run(1.5f);
+    }
+
+    [Fact]
+    public void J17_ACharacterOntoOneSideMovesBothPlatformsAndCountsOneUse()
+    {
+        Go(Character(2), onLeft);
+        Run(1.5f);
+
+        Assert.Equal(Player.PlayerStates.HopOver, onLeft.moveMethod);
+        AssertAt(left.myTargets[2], left.platform);
+        AssertAt(right.myTargets[0], right.platform);
+        AssertAt(onLeft, Character(2).playerMovement);
+        Assert.Equal(35f, gear.transform.GetChild(0).localEulerAngles.z, 2);
+        Assert.Equal(1, PlatformsUsed());
+    }
+
+    [Fact]
+    public void ACharacterOnTheOtherSideBalancesThePair()
+    {
+        OntoBothSides();
+
+        AssertAt(left.myTargets[1], left.platform);
+        AssertAt(right.myTargets[1], right.platform);
+        AssertAt(onRight, Character(1).playerMovement);
+        Assert.Equal(2, PlatformsUsed());
+    }
+
+    [Fact]
+    public void UndoDoesNotCountAPlatformUse()
+    {
+        OntoBothSides();
+
+        Undo();
+        Run(1f);
+
+        Assert.Equal(Tile(0, 1), Character(1).currentWaypoint);
+        AssertAt(left.myTargets[2], left.platform);
+        AssertAt(right.myTargets[0], right.platform);
+        Assert.Equal(2, PlatformsUsed());
+    }
+
+    [Fact]
+    public void ASledRideCarriesItsRider()
+    {
+        Waypoint seat = TestLevel.Tile<Waypoint>(2, -1, 0f, tile => tile.tileOption = Waypoint.TileType.Sled);
+        MoveableSled sled = TestLevel.Part<MoveableSled>(s =>
+        {
+            s.moveableType = Moveable.MoveableTypes.Sled;
+            s.lerpAdjuster = TestLevel.Linear();
+        });
+        seat.globals.myMoveable = sled;
+        Player rider = Character(2);
+
+        Go(rider, seat);
+        Assert.Equal(Player.PlayerStates.HopOver, seat.moveMethod);
+        Assert.True(rider.anim.GetBool("Sled"));
+        Run(1.2f);
+
+        Assert.Equal(1f, sled.animator.GetFloat("SledTime"));
+        Assert.Equal(1, sled.currentMoveablePosition);
+        Assert.False(rider.anim.GetBool("Sled"));
+    }
+}
+
+/// <summary>
+/// A lever on (1,-1) that shows a bridge and opens the ladder from (3,-1) up to (3,-2) after 1 s,
+/// and sets a gate's animator after 2 s.
+/// </summary>
+public class LeverTests : MechanicsTest
+{
+    readonly Lever lever;
+    readonly GameObject bridge;
+    readonly Animator gate;
+    readonly Waypoint bottom, top;
+
+    public LeverTests()
+    {
+        bridge = new GameObject("Bridge");
+        gate = new GameObject("Gate").AddComponent<Animator>();
+        bottom = TestLevel.Tile<Waypoint>(3, -1, 0f, tile => tile.tileOption = Waypoint.TileType.LadderBottom);
+        top = TestLevel.Tile<Waypoint>(3, -2, 1f, tile => tile.tileOption = Waypoint.TileType.LadderTop);
+        TestLevel.Link(bottom, top, false);
+        TestLevel.Link(top, bottom);
+        bridge.SetActive(false);
+        LeverControlled controlled = TestLevel.Part<LeverControlled>(c =>
+        {
+            c.enableObjects = new[] { bridge };
+            c.enableLinks = new[] { bottom };
+            c.enableDelay = 1f;
+            c.controlledAnimators = new[] { new LeverControlled.ControlledAnimator { animator = gate, delay = 2f } };
+        });
+        lever = TestLevel.Lever(1, -1, Playing, controlled);
+        StartLevel();
+    }
+
+    /// <summary>Character 2 hops onto the lever and its clip's TriggerLever event pulls it.</summary>
+    void Pull()
+    {
+        Player walker = Character(2);
+        level.Click(lever);
+        for (int frame = 0; frame < 300 && !walker.anim.GetBool("Lever"); frame++)
+            Application.Step(1f / 60f);
+        TestLevel.AnimationEvent(walker, "TriggerLever");
+    }
+
+    [Fact]
+    public void J18_APullSwitchesTheControlledPartsAfterTheirDelaysAndOpensAWay()
+    {
+        Pull();
+
+        Assert.True(lever.activated);
+        Assert.False(lever.capCol.enabled);
+        Assert.True(lever.activatedAnimator.GetBool("Activate"));
+        Run(0.8f);
+        Assert.False(bridge.activeSelf);
+        Assert.False(bottom.linkActive);
+        Run(0.4f);
+        Assert.True(bridge.activeSelf);
+        Assert.True(bottom.linkActive);
+        Assert.False(gate.GetBool("Activate"));
+        Run(1f);
+        Assert.True(gate.GetBool("Activate"));
+
+        TestLevel.Walk(Character(2));
+        Assert.Equal(lever, Character(2).currentWaypoint);
+        Assert.Equal(top, Go(Character(2), top).Last());
+    }
+
+    [Fact]
+    public void UndoResetsThePulledLever()
+    {
+        Pull();
+        TestLevel.Walk(Character(2));
+        Run(2f);
+
+        Undo();
+        Run(0.5f);
+
+        Assert.Equal(Tile(2, 1), Character(2).currentWaypoint);
+        Assert.False(lever.activated);
+        Assert.True(lever.capCol.enabled);
+        Assert.False(lever.activatedAnimator.GetBool("Activate"));
+        Assert.False(bridge.activeSelf);
+        Assert.False(bottom.linkActive);
+        Assert.False(gate.GetBool("Activate"));
+    }
+}
+
+/// <summary>
+/// Buttons on (1,0) and (3,0) grouped in an event that, a second apart, sets a door's animator,
+/// highlights the checkpoint's buttons on (0,0), (2,0) and (4,0), and shows a bridge.
+/// </summary>
+public class MultiButtonEventTests : MechanicsTest
+{
+    readonly MultiGroundButtonEvent multi;
+    readonly GroundButtonMoveable first, second;
+    readonly GroundButton[] checkpointButtons;
+    readonly Animator door;
+    readonly GameObject bridge;
+
+    public MultiButtonEventTests()
+    {
+        door = new GameObject("Door").AddComponent<Animator>();
+        bridge = new GameObject("Bridge");
+        bridge.SetActive(false);
+        LeverControlled shows = TestLevel.Part<LeverControlled>(c => c.enableObjects = new[] { bridge });
+        Playing.waypoints = new[] { Tile(0, 0), Tile(2, 0), Tile(4, 0) };
+        checkpointButtons = Playing.waypoints.Select(tile => TestLevel.Button<GroundButton>(tile, b => b.myCheckpoint = Playing)).ToArray();
+        multi = TestLevel.Part<MultiGroundButtonEvent>(e =>
+        {
+            BootScene.SetField(e, "myCheckpoint", Playing);
+            e.Actions = new[]
+            {
+                new GroundButtonEvent { waitBeforeAction = 1f, action = GroundButtonEvent.AvailableActions.TriggerAnimator, anim = door },
+                new GroundButtonEvent { waitBeforeAction = 1f, action = GroundButtonEvent.AvailableActions.HighlightCheckpointButtons, checkpoint = Playing },
+                new GroundButtonEvent { waitBeforeAction = 1f, action = GroundButtonEvent.AvailableActions.LeverControlledAction, leverControlled = shows },
+            };
+        });
+        first = Grouped(Tile(1, 0));
+        second = Grouped(Tile(3, 0));
+        StartLevel();
+    }
+
+    GroundButtonMoveable Grouped(Waypoint tile)
+    {
+        return TestLevel.Button<GroundButtonMoveable>(tile, button =>
+        {
+            button.player = 0;
+            button.myCheckpoint = Playing;
+            button.multiGroundButtonEvent = multi;
+        });
+    }
+
+    [Fact]
+    public void J19_TwoPressedButtonsRunTheActionsInOrderAfterTheirWaitsAndClearUndo()
+    {
+        Go(Character(2), Tile(3, 0));
+        level.Click(Tile(0, 1));
+        Run(0.5f);
+        Go(Character(1), Tile(1, 0));
+
+        Assert.True(multi.Triggered);
+        Assert.Single(CheckpointManager.Instance.CurrentCheckpoint.restorePoints);
+        Assert.False(CameraUI.Instance.undoButton.interactable);
+        Assert.True(first.oneWay && second.oneWay);
+        Run(0.8f);
+        Assert.False(door.GetBool("Activate"));
+        Run(0.4f);
+        Assert.True(door.GetBool("Activate"));
+        Assert.Equal(GroundButton.ButtonStates.inactive, checkpointButtons[0].currentState);
+        Run(1f);
+        Assert.All(checkpointButtons, b => Assert.Equal(GroundButton.ButtonStates.highlighted, b.currentState));
+        Assert.False(bridge.activeSelf);
+        Run(1f);
+        Assert.True(bridge.activeSelf);
+    }
+
+    [Fact]
+    public void OneButtonAloneDoesNothing()
+    {
+        Go(Character(2), Tile(3, 0));
+        Run(4f);
+
+        Assert.Equal(GroundButton.ButtonStates.active, second.currentState);
+        Assert.False(multi.Triggered);
+        Assert.False(door.GetBool("Activate"));
+        Assert.True(CameraUI.Instance.undoButton.interactable);
+    }
+}

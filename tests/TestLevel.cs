@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.Rendering.PostProcessing;
 
 /// <summary>
 /// A small level built in code the way its scene would hold it: the boot scene's managers, tiles one
@@ -52,6 +53,9 @@ public class TestLevel
 
         CameraUI cameraUI = BootScene.Inactive<CameraUI>("CameraUI");
         Wire(cameraUI);
+        BootScene.SetField(cameraUI, "cameraMaster", CameraMaster.Instance);
+        cameraUI.chatBubblePool = ChatBubblePool(cameraUI.gameObject);
+        cameraUI.demoPopUp.gameObject.AddComponent<CameraLevelPanel>();
         BootScene.Wake(cameraUI);
 
         ResetManager resetManager = BootScene.Inactive<ResetManager>("ResetManager");
@@ -91,9 +95,43 @@ public class TestLevel
         GameObject mainCamera = BootScene.Child(rig.camPosition.gameObject, "Main Camera");
         mainCamera.tag = "MainCamera";
         rig.MainCamera = mainCamera.AddComponent<Camera>();
+        mainCamera.AddComponent<PostProcessVolume>().sharedProfile = new PostProcessProfile();
+        mainCamera.GetComponent<PostProcessVolume>().sharedProfile.AddSettings<DepthOfField>();
+        mainCamera.AddComponent<AutoDOF>();
         Wire(rig);
         BootScene.Wake(rig);
         return rig.MainCamera;
+    }
+
+    /// <summary>CameraUI's pool of chat bubbles: copies of a bubble prefab that follows a world object.</summary>
+    static ObjectPooler ChatBubblePool(GameObject cameraUI)
+    {
+        var prefabs = new GameObject("Prefabs");
+        prefabs.SetActive(false);
+        GameObject bubble = BootScene.Child(prefabs, "ChatBubble");
+        bubble.AddComponent<RectTransform>();
+        bubble.AddComponent<UIFollowObject>().animator = bubble.AddComponent<Animator>();
+        ObjectPooler pool = BootScene.Child(cameraUI, "ChatBubbles").AddComponent<ObjectPooler>();
+        pool.pooledObject = bubble;
+        return pool;
+    }
+
+    /// <summary>A message of the level's UI, shown through CameraUI's queue.</summary>
+    public static UIMessage Message(UIMessage.MessageTypes type, string key)
+    {
+        UIMessage message = new GameObject("Message " + key).AddComponent<UIMessage>();
+        message.messageType = type;
+        message.messageKey = key;
+        return message;
+    }
+
+    /// <summary>A tutorial helper, hidden until its message shows it.</summary>
+    public static TutorialMessage Tutorial(UIMessage message)
+    {
+        GameObject helper = BootScene.Child(message.gameObject, "Tutorial");
+        helper.AddComponent<Animator>();
+        helper.SetActive(false);
+        return message.tutorialMessage = helper.AddComponent<TutorialMessage>();
     }
 
     /// <summary>A tile whose top is at y = 0 on the waypoint layer.</summary>
@@ -169,6 +207,17 @@ public class TestLevel
                     f.SetValue(script, BootScene.Child(script.gameObject, f.Name).AddComponent(type));
             }
         }
+    }
+
+    /// <summary>The T on the child that Wire made for a script's serialized field of that name.</summary>
+    public static T Wired<T>(Component script, string field) where T : Component
+    {
+        foreach (Transform child in script.transform)
+        {
+            if (child.gameObject.name == field)
+                return child.GetComponent<T>();
+        }
+        return null;
     }
 
     /// <summary>The screen pixel of a world point, through the level's camera.</summary>

@@ -1,0 +1,106 @@
+using System.Collections.Generic;
+using System.IO;
+using Rewired;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// The in-game pause menu on the test level, loaded as scene "Level1_1" among the game's scenes.
+/// </summary>
+public class PauseTests : GameTest
+{
+    readonly List<string> loads = new List<string>();
+    readonly Rewired.Player input;
+    readonly CameraUI ui;
+
+    public PauseTests()
+    {
+        BootScene.AddScenes(loads.Add);
+        SceneManager.LoadScene("Level1_1");
+        Application.Step(1f / 60f);
+        TestLevel.Build(new[] { (0, 0), (1, 0), (2, 0) }, (0, 0), (1, 0), (2, 0));
+        input = ReInput.players.GetPlayer(0);
+        ui = CameraUI.Instance;
+        Run(1f);
+    }
+
+    void Press(string action)
+    {
+        input.SetButton(action, true, ControllerType.Joystick);
+        Application.Step(1f / 60f);
+        input.SetButton(action, false, ControllerType.Joystick);
+        Application.Step(1f / 60f);
+    }
+
+    static bool Paused(string bus) { return FMODUnity.RuntimeManager.Buses[bus].paused; }
+
+    [Fact]
+    public void J26_StartPausesUICancelResumesAndQuitToMenuLoadsTheMenu()
+    {
+        Press("Start");
+        Assert.Equal(CameraUI.UIStates.pauseMenu, ui.UIState);
+        Assert.True(GameManager.Instance.Pause);
+        Assert.Equal(0f, Time.timeScale);
+        Assert.True(Paused("bus:/Master/Music") && Paused("bus:/Master/SFX") && Paused("bus:/Master/Voices-SFX"));
+        Assert.True(TestLevel.Wired<Animator>(ui, "pauseAnim").GetBool("Show"));
+        Run(0.2f);
+        Assert.Equal(TestLevel.Wired<Selectable>(ui, "pauseMenu_Highlight").gameObject, EventSystem.current.currentSelectedGameObject);
+
+        Press("UICancel");
+        Assert.Equal(CameraUI.UIStates.inGame, ui.UIState);
+        Assert.False(GameManager.Instance.Pause);
+        Assert.Equal(1f, Time.timeScale);
+        Assert.False(Paused("bus:/Master/Music") || Paused("bus:/Master/SFX") || Paused("bus:/Master/Voices-SFX"));
+        Assert.False(TestLevel.Wired<Animator>(ui, "pauseAnim").GetBool("Show"));
+
+        // The pause button, the quit-to-menu page and its confirm button; the fade clip's event loads the menu
+        ui.PausePressed();
+        ui.ChangeUIState((int)CameraUI.UIStates.pauseQuitToMenu);
+        Assert.True(TestLevel.Wired<Animator>(ui, "pauseAnim").GetBool("QuitMenu"));
+        ui.FadeAndLoadMainMenu();
+        Assert.False(GameManager.Instance.Pause);
+        Assert.True(InputHelper.Instance.FadeAnimator.GetBool("FadeOutQuick"));
+        Assert.True(ui.demoPopUp.GetBool("MainMenu"));
+        ui.demoPopUp.gameObject.SendMessage("LoadMainMenu");
+        Application.Step(1f / 60f);
+        Assert.Equal("LevelManager", SceneManager.GetActiveScene().name);
+        Assert.True(CameraUI.Instance == null);
+    }
+
+    [Fact]
+    public void RestartFromThePauseMenuLoadsTheLevelsSceneAgain()
+    {
+        ui.PausePressed();
+        ui.ChangeUIState((int)CameraUI.UIStates.pauseRestartCheckpoint);
+        ui.FadeAndRestartCheckpoint();
+        Assert.Equal(1f, Time.timeScale);
+        Assert.True(ui.demoPopUp.GetBool("RestartCheckpoint"));
+        ui.demoPopUp.gameObject.SendMessage("RestartCheckpoint");
+        Application.Step(1f / 60f);
+
+        Assert.Equal(new[] { "Level1_1", "Level1_1" }, loads);
+        Assert.True(CameraUI.Instance == null);
+    }
+
+    [Fact]
+    public void QuitGameFromThePauseMenuSavesThenQuitsAfterTheFade()
+    {
+        bool quit = false;
+        Application.quitting += () => quit = true;
+        ui.PausePressed();
+        ui.ChangeUIState((int)CameraUI.UIStates.pauseQuitGame);
+        Assert.False(File.Exists(Path.Combine(dataPath, "SavedProgress.dat")) || File.Exists(Path.Combine(dataPath, "Achievements.dat")));
+        ui.FadeAndQuitGame();
+
+        Assert.True(File.Exists(Path.Combine(dataPath, "SavedProgress.dat")));
+        Assert.True(File.Exists(Path.Combine(dataPath, "Achievements.dat")));
+        Assert.True(InputHelper.Instance.FadeAnimator.GetBool("FadeOutQuick"));
+        Run(1.4f);
+        Assert.False(quit);
+        Run(0.2f);
+        Assert.True(quit);
+    }
+}

@@ -621,6 +621,10 @@ public class CameraUI : MonoBehaviour
         
 
         popupAnim.SetBool("ShowPopup", true);
+        // Auto-dismiss time, for every type, allows 0.15 s per character of the message's text
+        // plus the 0.3 s lead-in, e.g. 40 characters stay up until 6.3 s after showing. For chat
+        // this is slower than the 25 per second reveal, so the full line stays readable a while.
+        popUpTime = LanguageManager.Instance.GetLocalizedValue(currentMessage.messageKey).Length * .15f + .3f + Time.time;
 
         if (currentMessage.messageType == UIMessage.MessageTypes.Chat)
         {
@@ -649,10 +653,6 @@ public class CameraUI : MonoBehaviour
             }
 
             messageCharacterCount = currentChatText.Length;
-            // Auto-dismiss time allows 0.15 s per character plus the 0.3 s lead-in, e.g. 40
-            // characters stay up until 6.3 s after showing. This is slower than the 25 per second
-            // reveal, so the full line stays readable for a while.
-            popUpTime = messageCharacterCount * .15f + .3f + Time.time;
             chatText.text = currentChatText;
             chatText.maxVisibleCharacters = 0;
             wordRevealTimeElapsed = 0;

@@ -194,7 +194,8 @@ public class InputHelper : MonoBehaviour
             directionHeld = false;
         }
 
-        if (rewiredPlayer.GetButtonDown("UISubmit"))
+        // Gated as a tap's walk is, while a message or the checkpoint holds the characters
+        if (rewiredPlayer.GetButtonDown("UISubmit") && playerManager.checkpoint_canMovePlayers && playerManager.popup_canMovePlayers)
         {
             playerManager.ActivePlayer.walkTarget.ConfirmTarget();
         }

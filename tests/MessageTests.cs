@@ -1,0 +1,149 @@
+using System.Collections.Generic;
+using Rewired;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Messages and tutorials through CameraUI's queue on tiles x 0..4, rows z 0 and 1, with
+/// character 1 on (0,1), 2 (active) on (2,1) and 3 on (4,1).
+/// </summary>
+public class MessageTests : GameTest
+{
+    readonly TestLevel level;
+    readonly Rewired.Player input;
+    readonly CameraUI ui;
+
+    public MessageTests()
+    {
+        var spots = new List<(int x, int z)>();
+        for (int x = 0; x <= 4; x++)
+            spots.AddRange(new[] { (x, 0), (x, 1) });
+        level = TestLevel.Build(spots, (0, 1), (2, 1), (4, 1));
+        input = ReInput.players.GetPlayer(0);
+        ui = CameraUI.Instance;
+    }
+
+    void Press(string action)
+    {
+        input.SetButton(action, true, ControllerType.Joystick);
+        Application.Step(1f / 60f);
+        input.SetButton(action, false, ControllerType.Joystick);
+        Application.Step(1f / 60f);
+    }
+
+    void Push(float horizontal)
+    {
+        input.SetAxis("UIHorizontal", horizontal, ControllerType.Joystick);
+        Run(0.1f);
+        input.SetAxis("UIHorizontal", 0f, ControllerType.Joystick);
+        Application.Step(1f / 60f);
+    }
+
+    [Fact]
+    public void J27_AChatIsTypedOutSkippedAndDismissedThenATutorialGatesMovesUntilDone()
+    {
+        UIMessage chat = TestLevel.Message(UIMessage.MessageTypes.Chat, "Woo");
+        chat.player = 1;
+        UIMessage switchHint = TestLevel.Message(UIMessage.MessageTypes.Tutorial, "Switch");
+        TutorialMessage helper = TestLevel.Tutorial(switchHint);
+        UIMessage moveHint = TestLevel.Message(UIMessage.MessageTypes.Hint, "Hint");
+        moveHint.canMovePlayersWhileActive = true;
+        TutorialMovement tutorial = new GameObject("Tutorial").AddComponent<TutorialMovement>();
+        tutorial.walkInDialogue = new[] { chat };
+        tutorial.switchCharMessage = switchHint;
+        tutorial.simpleMoveMessage = moveHint;
+        ColorManager.Instance.playerColors[1].CurrentProfile.GUI = Color.red;
+
+        Run(0.5f);
+        Assert.Equal("Ash", ui.nameText.text);
+        Assert.Equal(Color.red, ui.nameText.color);
+        Assert.Equal("Woooo, look at that!", ui.chatText.text);
+        Assert.InRange(ui.chatText.maxVisibleCharacters, 1, 19);
+        Vector3 head = level.camera.WorldToViewportPoint(level.players[1].headJoint.position);
+        RectTransform shown = null;
+        foreach (Transform bubble in ui.chatBubblePool.transform.GetChild(0))
+            shown = bubble.gameObject.activeSelf ? (RectTransform)bubble : shown;
+        Assert.Equal(head.x, shown.anchorMin.x, 3);
+        Assert.Equal(head.y, shown.anchorMin.y, 3);
+        Assert.False(PlayerManager.Instance.popup_canMovePlayers);
+
+        Press("UISubmit");
+        Assert.Equal(20, ui.chatText.maxVisibleCharacters);
+        Run(0.3f);
+        Press("UISubmit");
+        Application.Step(1f / 60f);
+        Assert.True(helper.gameObject.activeSelf);
+
+        // While the tutorial asks for a switch, the gamepad's walk is held back
+        Run(0.5f);
+        Push(1f);
+        Press("UISubmit");
+        Run(1f);
+        Assert.Equal(level.tiles[(2, 1)], level.players[2].currentWaypoint);
+        Press("UITabLeft");
+        Run(0.5f);
+        Assert.Equal(1, PlayerManager.Instance.activePlayer);
+        Assert.True(helper.GetComponent<Animator>().GetBool("Dismiss"));
+        Assert.True(PlayerManager.Instance.popup_canMovePlayers);
+        Run(1.5f);
+        Assert.True(AchievementManager.Instance.AchievementUnlocked((int)AchievementTypes.Woooo));
+    }
+
+    [Fact]
+    public void WithDialogueOffPlaySoundsChatIsDropped()
+    {
+        GameManager.Instance.Dialogue = false;
+        UIMessage chat = TestLevel.Message(UIMessage.MessageTypes.Chat, "Woo");
+        chat.player = 1;
+        PlaySound sound = BootScene.Inactive<PlaySound>("PlaySound");
+        BootScene.SetField(sound, "uiMessage", chat);
+        BootScene.Wake(sound);
+        Run(4.5f);
+
+        Assert.True(chat.addedToMessageList);
+        Assert.False(sound.gameObject.activeSelf);
+        Assert.Empty(ui.messages);
+        Assert.False(ui.popupAnim.GetBool("ShowPopup"));
+        Assert.False(chat.OnScreen);
+    }
+
+    [Fact]
+    public void ATimedHintFromACheckpointStaysItsTime()
+    {
+        // The level's first start: the camera's glide activates checkpoint 1, whose hint shows a
+        // second later for 0.15 s a character of "Tap a tile to walk" plus 0.3 s
+        GameManager.Instance.CurrentCheckpoint = 0;
+        UIMessage hint = TestLevel.Message(UIMessage.MessageTypes.Hint, "Hint");
+        hint.dismissAfterTime = true;
+        CheckpointManager.Instance.checkpoints[1].messages = new[] { hint };
+        Run(2f + 4.5f + 1.1f);
+        Assert.True(hint.OnScreen);
+        Assert.True(ui.popupAnim.GetBool("ShowPopup"));
+
+        Run(2.8f);
+        Assert.True(hint.OnScreen);
+        Assert.False(PlayerManager.Instance.popup_canMovePlayers);
+        Run(0.5f);
+        Assert.False(hint.OnScreen);
+        Assert.Empty(ui.messages);
+        Assert.True(PlayerManager.Instance.popup_canMovePlayers);
+    }
+
+    [Fact]
+    public void GettingStuckShowsTheUndoHintUntilTheCharacterMoves()
+    {
+        GettingStuck_Tutorial stuck = BootScene.Inactive<GettingStuck_Tutorial>("GettingStuck");
+        BootScene.SetField(stuck, "myCheckpoint", CheckpointManager.Instance.checkpoints[1]);
+        BootScene.SetField(stuck, "StuckPlayer", new GettingStuck_Tutorial.PlayerAndWaypoints { Player = 2, Waypoints = new[] { level.tiles[(2, 1)].globals } });
+        BootScene.Wake(stuck);
+        Animator undo = TestLevel.Wired<Animator>(ui, "undoAnim");
+        Run(1f);
+        Assert.True(undo.GetBool("Stuck"));
+
+        InputHelper.Instance.mouse.screenPosition = level.ScreenPoint(level.tiles[(2, 0)].transform.position);
+        input.SetButton("MouseLeftButton", true, ControllerType.Mouse);
+        Run(2f);
+        Assert.False(undo.GetBool("Stuck"));
+        Assert.True(AchievementManager.Instance.AchievementUnlocked((int)AchievementTypes.UndoPressed));
+    }
+}

@@ -155,7 +155,7 @@ public class CameraMaster : MonoBehaviour
                     if(currentPosition == 1 && revealTitle)
                         CameraUI.Instance.demoPopUp.SetTrigger("ShowTitle");
 
-                    if (CheckpointManager.Instance.CurrentCheckpoint.checkpointMode != Checkpoint.CheckpointModes.Enter)
+                    if (CheckpointManager.Instance.CurrentCheckpoint.checkpointMode != Checkpoint.CheckpointModes.exitDoor)
                         if (CheckpointManager.Instance.NextCheckpoint.checkpointState != Checkpoint.CheckpointStates.active)
                             CheckpointManager.Instance.NextCheckpoint.SwitchCheckpointState(Checkpoint.CheckpointStates.active);
 

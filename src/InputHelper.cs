@@ -89,8 +89,10 @@ public class InputHelper : MonoBehaviour
 
     void Update()
     {
-        // Play input only counts in game, while unpaused and with the players present
-        if (GameManager.Instance.GameState != GameManager.GameStates.InGame || GameManager.Instance.Pause || PlayerManager.Instance == null)
+        // Play input only counts in game, while unpaused and with the players present, and not
+        // while CameraUI holds it back (a menu is open or has just closed)
+        if (GameManager.Instance.GameState != GameManager.GameStates.InGame || GameManager.Instance.Pause || PlayerManager.Instance == null
+            || !CameraUI.Instance.AllowInGameInput)
         {
             return;
         }

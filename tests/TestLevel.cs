@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Rendering.PostProcessing;
@@ -56,6 +57,12 @@ public class TestLevel
         BootScene.SetField(cameraUI, "cameraMaster", CameraMaster.Instance);
         cameraUI.chatBubblePool = ChatBubblePool(cameraUI.gameObject);
         cameraUI.demoPopUp.gameObject.AddComponent<CameraLevelPanel>();
+        // A closed dropdown holds its four parts; an open one adds its list
+        foreach (string dropdown in new[] { "resolutionDropdown", "qualityDropdown", "languageDropdown" })
+        {
+            for (int i = 0; i < 4; i++)
+                BootScene.Child(Wired<TMP_Dropdown>(cameraUI, dropdown).gameObject, "Part " + i);
+        }
         BootScene.Wake(cameraUI);
 
         ResetManager resetManager = BootScene.Inactive<ResetManager>("ResetManager");

@@ -92,7 +92,7 @@ public class InputHelper : MonoBehaviour
         // Play input only counts in game, while unpaused and with the players present, and not
         // while CameraUI holds it back (a menu is open or has just closed)
         if (GameManager.Instance.GameState != GameManager.GameStates.InGame || GameManager.Instance.Pause || PlayerManager.Instance == null
-            || !CameraUI.Instance.AllowInGameInput)
+            || (CameraUI.Instance != null && !CameraUI.Instance.AllowInGameInput))
         {
             return;
         }

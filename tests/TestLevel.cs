@@ -57,11 +57,12 @@ public class TestLevel
         BootScene.SetField(cameraUI, "cameraMaster", CameraMaster.Instance);
         cameraUI.chatBubblePool = ChatBubblePool(cameraUI.gameObject);
         cameraUI.demoPopUp.gameObject.AddComponent<CameraLevelPanel>();
-        // A closed dropdown holds its four parts; an open one adds its list
-        foreach (string dropdown in new[] { "resolutionDropdown", "qualityDropdown", "languageDropdown" })
+        // A closed dropdown holds four parts; an open one adds its list
+        foreach (string name in new[] { "resolutionDropdown", "qualityDropdown", "languageDropdown" })
         {
-            for (int i = 0; i < 4; i++)
-                BootScene.Child(Wired<TMP_Dropdown>(cameraUI, dropdown).gameObject, "Part " + i);
+            GameObject dropdown = Wired<TMP_Dropdown>(cameraUI, name).gameObject;
+            while (dropdown.transform.childCount < 4)
+                BootScene.Child(dropdown, "Part");
         }
         BootScene.Wake(cameraUI);
 

@@ -55,7 +55,7 @@ public class TestLevel
         CameraUI cameraUI = BootScene.Inactive<CameraUI>("CameraUI");
         Wire(cameraUI);
         BootScene.SetField(cameraUI, "cameraMaster", CameraMaster.Instance);
-        cameraUI.chatBubblePool = ChatBubblePool(cameraUI.gameObject);
+        cameraUI.chatBubblePool = Followers(cameraUI.gameObject, "ChatBubble", bubble => bubble.animator = bubble.gameObject.AddComponent<Animator>());
         cameraUI.demoPopUp.gameObject.AddComponent<CameraLevelPanel>();
         // A closed dropdown holds four parts; an open one adds its list
         foreach (string name in new[] { "resolutionDropdown", "qualityDropdown", "languageDropdown" })
@@ -111,16 +111,17 @@ public class TestLevel
         return rig.MainCamera;
     }
 
-    /// <summary>CameraUI's pool of chat bubbles: copies of a bubble prefab that follows a world object.</summary>
-    static ObjectPooler ChatBubblePool(GameObject cameraUI)
+    /// <summary>A pool of CameraUI's: copies of a prefab whose UIFollowObject (given its parts) pins it
+    /// over a world object.</summary>
+    static ObjectPooler Followers(GameObject ui, string name, Action<UIFollowObject> parts)
     {
         var prefabs = new GameObject("Prefabs");
         prefabs.SetActive(false);
-        GameObject bubble = BootScene.Child(prefabs, "ChatBubble");
-        bubble.AddComponent<RectTransform>();
-        bubble.AddComponent<UIFollowObject>().animator = bubble.AddComponent<Animator>();
-        ObjectPooler pool = BootScene.Child(cameraUI, "ChatBubbles").AddComponent<ObjectPooler>();
-        pool.pooledObject = bubble;
+        GameObject prefab = BootScene.Child(prefabs, name);
+        prefab.AddComponent<RectTransform>();
+        parts(prefab.AddComponent<UIFollowObject>());
+        ObjectPooler pool = BootScene.Child(ui, name + "s").AddComponent<ObjectPooler>();
+        pool.pooledObject = prefab;
         return pool;
     }
 

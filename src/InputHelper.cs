@@ -89,8 +89,10 @@ public class InputHelper : MonoBehaviour
 
     void Update()
     {
-        // Play input only counts in game, while unpaused and with the players present
-        if (GameManager.Instance.GameState != GameManager.GameStates.InGame || GameManager.Instance.Pause || PlayerManager.Instance == null)
+        // Play input only counts in game, while unpaused and with the players present, and not
+        // while CameraUI holds it back (a menu is open or has just closed)
+        if (GameManager.Instance.GameState != GameManager.GameStates.InGame || GameManager.Instance.Pause || PlayerManager.Instance == null
+            || (CameraUI.Instance != null && !CameraUI.Instance.AllowInGameInput))
         {
             return;
         }
@@ -194,7 +196,8 @@ public class InputHelper : MonoBehaviour
             directionHeld = false;
         }
 
-        if (rewiredPlayer.GetButtonDown("UISubmit"))
+        // Gated as a tap's walk is, while a message or the checkpoint holds the characters
+        if (rewiredPlayer.GetButtonDown("UISubmit") && playerManager.checkpoint_canMovePlayers && playerManager.popup_canMovePlayers)
         {
             playerManager.ActivePlayer.walkTarget.ConfirmTarget();
         }

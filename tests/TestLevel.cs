@@ -7,6 +7,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using UnityEngine.Rendering.PostProcessing;
 
 /// <summary>
 /// A small level built in code the way its scene would hold it: the boot scene's managers, tiles one
@@ -80,7 +81,15 @@ public class TestLevel
         GameObject collectable = BootScene.Child(cameraUI.gameObject, "Collectable");
         collectable.AddComponent<Animator>();
         cameraUI.inGameCollectables = new[] { collectable.AddComponent<UI_Collectable>() };
-        cameraUI.doorGlows = DoorGlows(cameraUI.gameObject);
+        cameraUI.doorGlows = Followers(cameraUI.gameObject, "DoorGlow", glow => BootScene.Child(glow.gameObject, "Image").AddComponent<Image>());
+        cameraUI.chatBubblePool = Followers(cameraUI.gameObject, "ChatBubble", bubble => bubble.animator = bubble.gameObject.AddComponent<Animator>());
+        // A closed dropdown holds four parts; an open one adds its list
+        foreach (string name in new[] { "resolutionDropdown", "qualityDropdown", "languageDropdown" })
+        {
+            GameObject dropdown = Wired<TMP_Dropdown>(cameraUI, name).gameObject;
+            while (dropdown.transform.childCount < 4)
+                BootScene.Child(dropdown, "Part");
+        }
         BootScene.Wake(cameraUI);
 
         ResetManager resetManager = BootScene.Inactive<ResetManager>("ResetManager");
@@ -120,9 +129,44 @@ public class TestLevel
         GameObject mainCamera = BootScene.Child(rig.camPosition.gameObject, "Main Camera");
         mainCamera.tag = "MainCamera";
         rig.MainCamera = mainCamera.AddComponent<Camera>();
+        mainCamera.AddComponent<PostProcessVolume>().sharedProfile = new PostProcessProfile();
+        mainCamera.GetComponent<PostProcessVolume>().sharedProfile.AddSettings<DepthOfField>();
+        mainCamera.AddComponent<AutoDOF>();
         Wire(rig);
         BootScene.Wake(rig);
         return rig.MainCamera;
+    }
+
+    /// <summary>A pool of CameraUI's: copies of a prefab whose UIFollowObject (given its parts) pins it
+    /// over a world object.</summary>
+    static ObjectPooler Followers(GameObject ui, string name, Action<UIFollowObject> parts)
+    {
+        var prefabs = new GameObject("Prefabs");
+        prefabs.SetActive(false);
+        GameObject prefab = BootScene.Child(prefabs, name);
+        prefab.AddComponent<RectTransform>();
+        parts(prefab.AddComponent<UIFollowObject>());
+        ObjectPooler pool = BootScene.Child(ui, name + "s").AddComponent<ObjectPooler>();
+        pool.pooledObject = prefab;
+        return pool;
+    }
+
+    /// <summary>A message of the level's UI, shown through CameraUI's queue.</summary>
+    public static UIMessage Message(UIMessage.MessageTypes type, string key)
+    {
+        UIMessage message = new GameObject("Message " + key).AddComponent<UIMessage>();
+        message.messageType = type;
+        message.messageKey = key;
+        return message;
+    }
+
+    /// <summary>A tutorial helper, hidden until its message shows it.</summary>
+    public static TutorialMessage Tutorial(UIMessage message)
+    {
+        GameObject helper = BootScene.Child(message.gameObject, "Tutorial");
+        helper.AddComponent<Animator>();
+        helper.SetActive(false);
+        return message.tutorialMessage = helper.AddComponent<TutorialMessage>();
     }
 
     /// <summary>A tile whose top is at y = 0 on the waypoint layer.</summary>
@@ -343,20 +387,6 @@ public class TestLevel
         return new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
     }
 
-    /// <summary>CameraUI's pool of door glows: UI images that follow a door button's inner line.</summary>
-    static ObjectPooler DoorGlows(GameObject ui)
-    {
-        var holder = new GameObject("Prefabs");
-        holder.SetActive(false);
-        GameObject glow = BootScene.Child(holder, "DoorGlow");
-        glow.AddComponent<RectTransform>();
-        glow.AddComponent<UIFollowObject>();
-        BootScene.Child(glow, "Image").AddComponent<Image>();
-        ObjectPooler pool = BootScene.Child(ui, "DoorGlows").AddComponent<ObjectPooler>();
-        pool.pooledObject = glow;
-        return pool;
-    }
-
     /// <summary>A checkpoint's ground button of the given kind under parent, pressed on tile by its
     /// character (0: any).</summary>
     static T Button<T>(GameObject parent, Waypoint tile, int player, Checkpoint checkpoint) where T : GroundButton
@@ -544,6 +574,17 @@ public class TestLevel
     public static int Played(string path)
     {
         return FMODUnity.RuntimeManager.CreatedInstances.Count(e => e.path == path && e.isStarted);
+    }
+
+    /// <summary>The T on the child that Wire made for a script's serialized field of that name.</summary>
+    public static T Wired<T>(Component script, string field) where T : Component
+    {
+        foreach (Transform child in script.transform)
+        {
+            if (child.gameObject.name == field)
+                return child.GetComponent<T>();
+        }
+        return null;
     }
 
     /// <summary>The screen pixel of a world point, through the level's camera.</summary>

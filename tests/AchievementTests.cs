@@ -2,7 +2,9 @@ using System.IO;
 using System.Linq;
 using Rewired;
 using Steamworks;
+using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -84,5 +86,27 @@ public class AchievementTests : GameTest
         Boot();
         Assert.True(Unlocked(0) && Unlocked(14));
         Assert.Equal(2, AchievementManager.Instance.Achievements.Count(a => a.Unlocked));
+    }
+
+    [Fact]
+    public void TheInfoPanelOfALockedHiddenAchievementHidesItsDescription()
+    {
+        MainMenuManager menu = TestMenu.Build(() => AchievementManager.Instance.Achievements[3].Hidden = true);
+        // The achievements page's icon for it, selected through the EventSystem
+        AchievementIcon icon = TestLevel.Part<AchievementIcon>(i =>
+        {
+            i.gameObject.AddComponent<Button>();
+            BootScene.SetField(i, "mainMenuManager", menu);
+            BootScene.SetField(i, "ID", 3);
+        });
+        Run(0.1f);
+        EventSystem.current.SetSelectedGameObject(icon.gameObject);
+
+        Assert.Equal("4", menu.Part<TextMeshProUGUI>("selectedAchievementNumber").text);
+        Assert.Equal("achievement_03_name", menu.Part<StringReplace>("selectedAchievementName").key);
+        Assert.Equal("LockedAchievement", menu.Part<StringReplace>("selectedAchievementInfo").key);
+        Image image = menu.Part<Image>("selectedAchievementImage");
+        Assert.Same(AchievementManager.Instance.LockedSprite, image.sprite);
+        Assert.Equal(new Color(1f, 1f, 1f, 0.5f), image.color);
     }
 }

@@ -64,7 +64,7 @@ public class HelperTests : GameTest
     [Fact]
     public void APooledFollowerShownByItsCallerStaysShown()
     {
-        BootScene.Managers();
+        TestLevel level = TestLevel.Build(TestLevel.Row, TestLevel.Row);
         var prefab = new GameObject("ChatBubble");
         prefab.SetActive(false);
         prefab.AddComponent<RectTransform>();
@@ -75,8 +75,10 @@ public class HelperTests : GameTest
 
         // As CameraUI hands out a chat bubble over a character's head
         UIFollowObject bubble = pool.GetPooledObject().GetComponent<UIFollowObject>();
-        bubble.FollowObject = new GameObject("Head").transform;
+        Transform head = level.players[2].headJoint;
+        bubble.FollowObject = head;
         bubble.gameObject.SetActive(true);
+        Assert.Equal((Vector2)level.camera.WorldToViewportPoint(head.position), bubble.GetComponent<RectTransform>().anchorMin);
         Run(0.1f);
         Assert.True(bubble.gameObject.activeInHierarchy);
         Assert.NotEqual(bubble.gameObject, pool.GetPooledObject());
@@ -224,5 +226,32 @@ public class HelperTests : GameTest
         b.position = new Vector3(4f, 8f, 0f);
         Step();
         Assert.Equal(new Vector3(1f, 2f, 0f), blend.transform.position);
+    }
+
+    [Fact]
+    public void SlideToNextDragsTheMenuWithTheMouseAndSettlesOnItsTarget()
+    {
+        MainMenuManager menu = TestMenu.Build();
+        Animator canvas = menu.Part<Animator>("anim");
+        SlideToNext slider = Helper<SlideToNext>();
+        slider.mainMenuManager = menu;
+        slider.canvasAnimator = canvas;
+        slider.targetState = MainMenuManager.MenuStates.LevelSelect;
+        slider.animationClipName = "MainToLevels";
+        slider.forward = true;
+        BootScene.Wake(slider);
+
+        // Its event trigger's begin drag, drag and end drag as the mouse moves left a quarter of the screen
+        Input.mousePosition = new Vector3(1500f, 500f, 0f);
+        slider.StartDrag();
+        Input.mousePosition = new Vector3(1020f, 500f, 0f);
+        slider.Dragging();
+        Assert.True(canvas.GetBool("Dragging"));
+        Assert.True(canvas.GetCurrentAnimatorStateInfo(0).IsName("MainToLevels"));
+        Assert.Equal(0.25f, canvas.GetCurrentAnimatorStateInfo(0).normalizedTime);
+        slider.EndDrag();
+        Assert.False(canvas.GetBool("Dragging"));
+        Assert.Equal(MainMenuManager.MenuStates.LevelSelect, menu.MenuState);
+        Assert.True(canvas.GetBool("Levels"));
     }
 }

@@ -58,7 +58,7 @@ public class CameraTests : GameTest
         Assert.True(cam.usingZoom);
         Assert.Equal(0.9f, cam.playerZoom.localScale.x, 3);
         Assert.True(Vector3.Distance(level.tiles[(2, 0)].transform.position, cam.playerZoom.position) < 0.001f);
-        Assert.True(TestLevel.Wired<Animator>(cam, "zoomAnim").GetBool("Active"));
+        Assert.True(cam.Part<Animator>("zoomAnim").GetBool("Active"));
         Application.Step(1f / 60f);
         Assert.Equal(8f * 0.94f, dof.focusDistance.value, 3);
         Run(0.6f);

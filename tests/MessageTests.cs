@@ -23,12 +23,9 @@ public class MessageTests : GameTest
         ui = CameraUI.Instance;
     }
 
-    void Press(string action)
+    static void Press(string action)
     {
-        input.SetButton(action, true, ControllerType.Joystick);
-        Application.Step(1f / 60f);
-        input.SetButton(action, false, ControllerType.Joystick);
-        Application.Step(1f / 60f);
+        TestLevel.Press(action, ControllerType.Joystick);
     }
 
     void Push(float horizontal)
@@ -136,7 +133,7 @@ public class MessageTests : GameTest
         BootScene.SetField(stuck, "myCheckpoint", CheckpointManager.Instance.checkpoints[1]);
         BootScene.SetField(stuck, "StuckPlayer", new GettingStuck_Tutorial.PlayerAndWaypoints { Player = 2, Waypoints = new[] { level.tiles[(2, 1)].globals } });
         BootScene.Wake(stuck);
-        Animator undo = TestLevel.Wired<Animator>(ui, "undoAnim");
+        Animator undo = ui.Part<Animator>("undoAnim");
         Run(1f);
         Assert.True(undo.GetBool("Stuck"));
 

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.IO;
 using Rewired;
 using UnityEngine;
@@ -12,27 +11,19 @@ using Xunit;
 /// </summary>
 public class PauseTests : GameTest
 {
-    readonly List<string> loads = new List<string>();
-    readonly Rewired.Player input;
+    int levelsBuilt;
     readonly CameraUI ui;
 
     public PauseTests()
     {
-        BootScene.AddScenes(loads.Add);
-        SceneManager.LoadScene("Level1_1");
-        Application.Step(1f / 60f);
-        TestLevel.Build(new[] { (0, 0), (1, 0), (2, 0) }, (0, 0), (1, 0), (2, 0));
-        input = ReInput.players.GetPlayer(0);
+        TestLevel.LoadLevelScene(1, 1, built => levelsBuilt++);
         ui = CameraUI.Instance;
         Run(1f);
     }
 
-    void Press(string action)
+    static void Press(string action)
     {
-        input.SetButton(action, true, ControllerType.Joystick);
-        Application.Step(1f / 60f);
-        input.SetButton(action, false, ControllerType.Joystick);
-        Application.Step(1f / 60f);
+        TestLevel.Press(action, ControllerType.Joystick);
     }
 
     static bool Paused(string bus) { return FMODUnity.RuntimeManager.Buses[bus].paused; }
@@ -45,26 +36,26 @@ public class PauseTests : GameTest
         Assert.True(GameManager.Instance.Pause);
         Assert.Equal(0f, Time.timeScale);
         Assert.True(Paused("bus:/Master/Music") && Paused("bus:/Master/SFX") && Paused("bus:/Master/Voices-SFX"));
-        Assert.True(TestLevel.Wired<Animator>(ui, "pauseAnim").GetBool("Show"));
+        Assert.True(ui.Part<Animator>("pauseAnim").GetBool("Show"));
         Run(0.2f);
-        Assert.Equal(TestLevel.Wired<Selectable>(ui, "pauseMenu_Highlight").gameObject, EventSystem.current.currentSelectedGameObject);
+        Assert.Equal(ui.Part<Selectable>("pauseMenu_Highlight").gameObject, EventSystem.current.currentSelectedGameObject);
 
         Press("UICancel");
         Assert.Equal(CameraUI.UIStates.inGame, ui.UIState);
         Assert.False(GameManager.Instance.Pause);
         Assert.Equal(1f, Time.timeScale);
         Assert.False(Paused("bus:/Master/Music") || Paused("bus:/Master/SFX") || Paused("bus:/Master/Voices-SFX"));
-        Assert.False(TestLevel.Wired<Animator>(ui, "pauseAnim").GetBool("Show"));
+        Assert.False(ui.Part<Animator>("pauseAnim").GetBool("Show"));
 
         // The pause button, the quit-to-menu page and its confirm button; the fade clip's event loads the menu
         ui.PausePressed();
         ui.ChangeUIState((int)CameraUI.UIStates.pauseQuitToMenu);
-        Assert.True(TestLevel.Wired<Animator>(ui, "pauseAnim").GetBool("QuitMenu"));
+        Assert.True(ui.Part<Animator>("pauseAnim").GetBool("QuitMenu"));
         ui.FadeAndLoadMainMenu();
         Assert.False(GameManager.Instance.Pause);
         Assert.True(InputHelper.Instance.FadeAnimator.GetBool("FadeOutQuick"));
         Assert.True(ui.demoPopUp.GetBool("MainMenu"));
-        ui.demoPopUp.gameObject.SendMessage("LoadMainMenu");
+        TestLevel.PanelEvent("LoadMainMenu");
         Application.Step(1f / 60f);
         Assert.Equal("LevelManager", SceneManager.GetActiveScene().name);
         Assert.True(CameraUI.Instance == null);
@@ -78,11 +69,12 @@ public class PauseTests : GameTest
         ui.FadeAndRestartCheckpoint();
         Assert.Equal(1f, Time.timeScale);
         Assert.True(ui.demoPopUp.GetBool("RestartCheckpoint"));
-        ui.demoPopUp.gameObject.SendMessage("RestartCheckpoint");
+        TestLevel.PanelEvent("RestartCheckpoint");
         Application.Step(1f / 60f);
 
-        Assert.Equal(new[] { "Level1_1", "Level1_1" }, loads);
-        Assert.True(CameraUI.Instance == null);
+        Assert.Equal("Level1_1", SceneManager.GetActiveScene().name);
+        Assert.Equal(2, levelsBuilt);
+        Assert.False(ui);
     }
 
     [Fact]

@@ -86,7 +86,7 @@ public class TestLevel
         // A closed dropdown holds four parts; an open one adds its list
         foreach (string name in new[] { "resolutionDropdown", "qualityDropdown", "languageDropdown" })
         {
-            GameObject dropdown = Wired<TMP_Dropdown>(cameraUI, name).gameObject;
+            GameObject dropdown = cameraUI.Part<TMP_Dropdown>(name).gameObject;
             while (dropdown.transform.childCount < 4)
                 BootScene.Child(dropdown, "Part");
         }
@@ -574,17 +574,6 @@ public class TestLevel
     public static int Played(string path)
     {
         return FMODUnity.RuntimeManager.CreatedInstances.Count(e => e.path == path && e.isStarted);
-    }
-
-    /// <summary>The T on the child that Wire made for a script's serialized field of that name.</summary>
-    public static T Wired<T>(Component script, string field) where T : Component
-    {
-        foreach (Transform child in script.transform)
-        {
-            if (child.gameObject.name == field)
-                return child.GetComponent<T>();
-        }
-        return null;
     }
 
     /// <summary>The screen pixel of a world point, through the level's camera.</summary>

@@ -13,10 +13,7 @@ public class BreakableTests : GameTest
 
     void StartLevel()
     {
-        var spots = new List<(int x, int z)>();
-        for (int x = 0; x <= 4; x++)
-            spots.AddRange(new[] { (x, 0), (x, 1) });
-        level = TestLevel.Build(spots, (0, 1), (2, 1), (4, 1));
+        level = TestLevel.Build(TestLevel.Rows(2), (0, 1), (2, 1), (4, 1));
         pot = TestLevel.NewBreakable(new Vector3(6f, 0.5f, 1f), 0);
         Run(1f);
     }

@@ -13,10 +13,7 @@ public class CheckpointTests : GameTest
 
     public CheckpointTests()
     {
-        var spots = new List<(int x, int z)>();
-        for (int x = 0; x <= 4; x++)
-            spots.AddRange(new[] { (x, 0), (x, 1), (x, 2) });
-        level = TestLevel.Build(spots, new[] { (0, 0), (2, 0), (4, 0) }, l => new Checkpoint[]
+        level = TestLevel.Build(TestLevel.Rows(3), new[] { (0, 0), (2, 0), (4, 0) }, l => new Checkpoint[]
         {
             l.RuneCheckpoint("Runes 1", (0, 1), (2, 1), (4, 1)), l.RuneCheckpoint("Runes 2", (0, 2), (2, 2), (4, 2))
         });

@@ -16,10 +16,7 @@ public class DoorTests : GameTest
 
     public DoorTests()
     {
-        var spots = new List<(int x, int z)> { (0, 1), (2, 1), (4, 1) };
-        for (int x = 0; x <= 4; x++)
-            spots.Add((x, 0));
-        level = TestLevel.Build(spots, new[] { (0, 0), (2, 0), (4, 0) }, l => new Checkpoint[] { l.DoorCheckpoint((0, 1), (2, 1), (4, 1)) });
+        level = TestLevel.Build(TestLevel.Rows(1, (0, 1), (2, 1), (4, 1)), new[] { (0, 0), (2, 0), (4, 0) }, l => new Checkpoint[] { l.DoorCheckpoint((0, 1), (2, 1), (4, 1)) });
         door = CheckpointManager.Instance.checkpoints[1].GetComponent<Door>();
         float half = 0.5f;
         west = TestLevel.NewDoorPiece(door, level.tiles[(0, 1)], new Vector3(3f, 0f, 3f), false,

@@ -14,10 +14,7 @@ public class LaserTests : GameTest
 
     public LaserTests()
     {
-        var spots = new List<(int x, int z)> { (0, 2), (2, 1), (2, 2) };
-        for (int x = 0; x <= 4; x++)
-            spots.Add((x, 0));
-        level = TestLevel.Build(spots, (0, 0), (2, 0), (4, 0));
+        level = TestLevel.Build(TestLevel.Rows(1, (0, 2), (2, 1), (2, 2)), (0, 0), (2, 0), (4, 0));
         theirs = level.NewLaserPlatform(0, 1, 1);
         mine = level.NewLaserPlatform(3, 1, 2);
         level.NewCollapseBridge((2, 1), (2, 0), (2, 2));

@@ -14,10 +14,7 @@ public abstract class MechanicsTest : GameTest
 
     protected MechanicsTest()
     {
-        var spots = new List<(int x, int z)>();
-        for (int x = 0; x <= 4; x++)
-            spots.AddRange(new[] { (x, 0), (x, 1) });
-        level = TestLevel.Build(spots, (0, 1), (2, 1), (4, 1));
+        level = TestLevel.Build(TestLevel.Rows(2), (0, 1), (2, 1), (4, 1));
     }
 
     protected Waypoint Tile(int x, int z) { return level.tiles[(x, z)]; }

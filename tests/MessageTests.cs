@@ -15,10 +15,7 @@ public class MessageTests : GameTest
 
     public MessageTests()
     {
-        var spots = new List<(int x, int z)>();
-        for (int x = 0; x <= 4; x++)
-            spots.AddRange(new[] { (x, 0), (x, 1) });
-        level = TestLevel.Build(spots, (0, 1), (2, 1), (4, 1));
+        level = TestLevel.Build(TestLevel.Rows(2), (0, 1), (2, 1), (4, 1));
         input = ReInput.players.GetPlayer(0);
         ui = CameraUI.Instance;
     }

@@ -169,6 +169,18 @@ public class TestLevel
         return message.tutorialMessage = helper.AddComponent<TutorialMessage>();
     }
 
+    /// <summary>Tile spots x 0..4 on rows z 0 to rows - 1, and the extra spots.</summary>
+    public static List<(int x, int z)> Rows(int rows, params (int x, int z)[] extra)
+    {
+        var spots = new List<(int x, int z)>(extra);
+        for (int x = 0; x <= 4; x++)
+        {
+            for (int z = 0; z < rows; z++)
+                spots.Add((x, z));
+        }
+        return spots;
+    }
+
     /// <summary>A tile whose top is at y = 0 on the waypoint layer.</summary>
     public static Waypoint Tile(int x, int z)
     {

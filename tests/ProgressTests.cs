@@ -1,6 +1,3 @@
-using System.Collections.Generic;
-using System.IO;
-using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -14,12 +11,14 @@ public class ProgressTests : GameTest
     /// level 2-3 opened last.</summary>
     void SaveOfAnEarlierRun()
     {
-        var level = new SavedLevelData { complete = true, checkpointReached = 2, collectablesFound = new[] { true } };
-        var world = new SavedWorldData { LevelList = new List<SavedLevelData> { level } };
-#pragma warning disable SYSLIB0011 // the game's own save format
-        using (FileStream file = File.Create(Path.Combine(dataPath, "SavedProgress.dat")))
-            new BinaryFormatter().Serialize(file, new SavedData { LastWorldOpened = 2, LastLevelOpened = 3, WorldList = new List<SavedWorldData> { world } });
-#pragma warning restore SYSLIB0011
+        BootScene.Managers();
+        Level1_1.complete = true;
+        Level1_1.collectablesFound[0] = true;
+        Level1_1.CheckpointReached = 2;
+        LevelManager.Instance.LastWorldOpened = 2;
+        LevelManager.Instance.LastLevelOpened = 3;
+        LevelManager.Instance.SaveData();
+        Restart();
     }
 
     /// <summary>Level 1-1 in play; its level panel's animation event is sent the way the clip would.</summary>

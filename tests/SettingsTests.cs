@@ -84,6 +84,7 @@ public class SettingsTests : GameTest
         Assert.True(game.Invert);
         Assert.Equal(0, game.Resolution);
         Assert.Equal(1, game.Quality);
+        Assert.Equal(1, QualitySettings.GetQualityLevel());
         Assert.Equal(0.5f, game.CursorSpeed);
         Assert.Equal(0.25f, game.CameraShake);
         Assert.False(Screen.fullScreen);

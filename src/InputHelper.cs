@@ -163,6 +163,11 @@ public class InputHelper : MonoBehaviour
             else if (playerManager.inputMode == PlayerManager.InputModes.normal && Physics.Raycast(ray, out hit, 300, Pathfinder.Instance.waypointMask))
             {
                 Waypoint waypoint = hit.collider.GetComponent<Waypoint>();
+                // As WalkTarget does, a portal tile stands for the parent waypoint of its linked waypoint
+                if (waypoint.tileOption == Waypoint.TileType.Portal)
+                {
+                    waypoint = waypoint.linkedWaypoint.transform.parent.GetComponent<Waypoint>();
+                }
                 int playerOnTile = waypoint.globals.PlayerUsing;
 
                 if (playerOnTile != 0 && playerOnTile != playerManager.activePlayer && playerManager.popup_canSwitchPlayers == Players.All)

@@ -101,23 +101,33 @@ public class BoostLadderPortalTests : MechanicsTest
         Assert.Equal(Player.PlayerStates.LadderDown1, bottom.moveMethod);
     }
 
+    /// <summary>A portal node at (x,0): the first child of its PortalDoor tile, which links to it.</summary>
+    static Waypoint Node(Waypoint door, int x)
+    {
+        Waypoint node = Kind(x, 0, 0f, Waypoint.TileType.Portal);
+        node.transform.SetParent(door.transform);
+        TestLevel.Link(door, node);
+        return node;
+    }
+
     [Fact]
     public void APortalTakesTheCharacterToItsExit()
     {
-        Waypoint door = Kind(5, 0, 0f, Waypoint.TileType.PortalDoor);
-        Waypoint entry = Kind(6, 0, 0f, Waypoint.TileType.Portal), exit = Kind(8, 0, 0f, Waypoint.TileType.Portal);
-        Waypoint beyond = TestLevel.Tile(9, 0);
-        TestLevel.Link(door, entry);
+        Waypoint near = Kind(5, 0, 0f, Waypoint.TileType.PortalDoor), far = Kind(9, 0, 0f, Waypoint.TileType.PortalDoor);
+        Waypoint entry = Node(near, 6), exit = Node(far, 8);
         TestLevel.Link(entry, exit);
         TestLevel.Link(exit, entry);
         StartLevel();
         Player walker = Character(2);
 
+        // A click on a portal node goes where WalkTarget would: to the door of the node it links to
+        Assert.Equal(near, Go(walker, exit).Last());
+        Assert.Equal(Player.PlayerStates.Idle, walker.playerState);
+
         // The step from the entry to the exit is taken within one frame
-        List<Waypoint> visited = Go(walker, beyond);
-        Assert.Equal(new[] { door, exit, beyond }, visited.Skip(visited.Count - 3));
+        Assert.Equal(new[] { near, exit, far }, Go(walker, entry));
         Assert.Equal(Player.PlayerStates.Teleport, exit.moveMethod);
-        AssertAt(beyond, walker.playerMovement);
+        AssertAt(far, walker.playerMovement);
     }
 
     [Fact]

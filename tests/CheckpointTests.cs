@@ -29,6 +29,8 @@ public class CheckpointTests : GameTest
     {
         level.Move(1, (0, 1));
         level.Move(3, (4, 1));
+        level.Move(2, (3, 0));
+        TestLevel.Press("Back", ControllerType.Keyboard);
         level.Move(2, (2, 1));
         Run(6f);
 
@@ -46,9 +48,9 @@ public class CheckpointTests : GameTest
         BootScene.Managers();
         LevelManager.Level saved = LevelManager.Instance.WorldList[0].LevelList[0];
         Assert.Equal(2, saved.CheckpointReached);
-        Assert.Equal(3, saved.bestMoveCount[0]);
+        Assert.Equal(4, saved.bestMoveCount[0]);
         Assert.InRange(saved.bestTime[0], 1f, 10f);
-        Assert.Equal(0, saved.undoCount[0]);
+        Assert.Equal(1, saved.undoCount[0]);
     }
 
     [Fact]

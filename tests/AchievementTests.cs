@@ -62,6 +62,48 @@ public class AchievementTests : GameTest
     }
 
     [Fact]
+    public void J6_TwelveLevelsCompletedWithoutUndoUnlockAchievement7AtALevelStart()
+    {
+        BootScene.AddScenes(name => { if (name.StartsWith("Level1_")) TestLevel.Scene(TestLevel.Row, TestLevel.Row); });
+        // Start, runes A on row 1, runes B on row 2 and the exit door on row 3, played with no undo
+        TestLevel level = TestLevel.Build(TestLevel.Rows(4), new[] { (0, 0), (2, 0), (4, 0) }, l => new Checkpoint[]
+        {
+            l.RuneCheckpoint("Runes A", (0, 1), (2, 1), (4, 1)), l.RuneCheckpoint("Runes B", (0, 2), (2, 2), (4, 2)), l.DoorCheckpoint((0, 3), (2, 3), (4, 3))
+        });
+        Run(1f);
+        for (int row = 1; row <= 3; row++)
+        {
+            level.Move(1, (0, row));
+            level.Move(3, (4, row));
+            level.Move(2, (2, row));
+            Run(8f);
+        }
+        int[] played = LevelManager.Instance.WorldList[0].LevelList[0].undoCount;
+        Assert.Equal(4, GameManager.Instance.CurrentCheckpoint);
+        Assert.All(played, count => Assert.Equal(0, count));
+
+        // Every level complete with those counts, one of them holding an undo
+        LevelManager.Level[] levels = LevelManager.Instance.WorldList.SelectMany(w => w.LevelList).ToArray();
+        foreach (LevelManager.Level l in levels)
+        {
+            l.complete = true;
+            l.undoCount = (int[])played.Clone();
+        }
+        levels[levels.Length - 1].undoCount[1] = 1;
+        GameManager.Instance.CurrentCheckpoint = 1;
+        SceneManager.LoadScene("Level1_2");
+        Run(1f);
+        Assert.False(Unlocked(7));
+
+        levels[levels.Length - 1].undoCount[1] = 0;
+        GameManager.Instance.CurrentCheckpoint = 1;
+        SceneManager.LoadScene("Level1_3");
+        Run(1f);
+        Assert.True(Unlocked(7));
+        Assert.True(OnSteam("achievement_07"));
+    }
+
+    [Fact]
     public void AMalformedAchievementsFileStartsFromNothing()
     {
         File.WriteAllText(Path.Combine(dataPath, "Achievements.dat"), "{\"Unlocked\":[true,");

@@ -53,20 +53,20 @@ public class FlowTests : GameTest
     [Fact]
     public void TheLastLevelOfWorldOneLoadsTheOutro()
     {
-        Level(1, 3);
+        Level(1, 4);
         TestLevel.PanelEvent("LoadNextLevel");
         Run(0.5f);
 
         Assert.Equal("Outro", ActiveScene);
-        Assert.True(LevelManager.Instance.WorldList[0].LevelList[2].complete);
-        Assert.Equal(3, LevelManager.Instance.LastLevelOpened);
-        Assert.True(Song("event:/Music/World1_3", true));
+        Assert.True(LevelManager.Instance.WorldList[0].LevelList[3].complete);
+        Assert.Equal(4, LevelManager.Instance.LastLevelOpened);
+        Assert.True(Song("event:/Music/World1_4", true));
     }
 
     [Fact]
     public void TheLastLevelOfWorldThreeUnlocksAchievement13AfterASecondAndLoadsSceneOne()
     {
-        Level(3, 3);
+        Level(3, 4);
         TestLevel.PanelEvent("LoadNextLevel");
         Run(0.5f);
         SteamUserStats.GetAchievement("achievement_13", out bool early);

@@ -9,7 +9,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// The main menu and level select: three worlds of three levels, one page each.
+/// The main menu and level select: three worlds of four levels, one page each.
 /// </summary>
 public class MenuTests : GameTest
 {
@@ -213,7 +213,7 @@ public class MenuTests : GameTest
 
         // The next menu load counts the coins found
         menu = TestMenu.Load();
-        Assert.Equal(9, LevelManager.Instance.CollectablesFound);
+        Assert.Equal(12, LevelManager.Instance.CollectablesFound);
         Assert.False(Level(menu, 3, 1).anim.GetBool("NeedCoins"));
 
         Restart();

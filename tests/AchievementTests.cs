@@ -90,14 +90,12 @@ public class AchievementTests : GameTest
             l.undoCount = (int[])played.Clone();
         }
         levels[levels.Length - 1].undoCount[1] = 1;
-        GameManager.Instance.CurrentCheckpoint = 1;
-        SceneManager.LoadScene("Level1_2");
+        TestLevel.StartLevel(1, 2);
         Run(1f);
         Assert.False(Unlocked(7));
 
         levels[levels.Length - 1].undoCount[1] = 0;
-        GameManager.Instance.CurrentCheckpoint = 1;
-        SceneManager.LoadScene("Level1_3");
+        TestLevel.StartLevel(1, 3);
         Run(1f);
         Assert.True(Unlocked(7));
         Assert.True(OnSteam("achievement_07"));

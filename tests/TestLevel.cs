@@ -380,6 +380,12 @@ public class TestLevel
                 other?.Invoke(name);
         });
         BootScene.Managers(mode);
+        StartLevel(world, levelNumber);
+    }
+
+    /// <summary>Loads the given level's scene at its first checkpoint, the managers already running.</summary>
+    public static void StartLevel(int world, int levelNumber)
+    {
         GameManager.Instance.loadedWorld = world;
         GameManager.Instance.loadedLevel = levelNumber;
         GameManager.Instance.CurrentCheckpoint = 1;

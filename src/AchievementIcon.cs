@@ -34,7 +34,7 @@ public class AchievementIcon : MonoBehaviour, ISelectHandler
         button.Select();
         // Calling OnSelect directly makes the info panel update even when the button is already
         // selected and Select raises no event.
-        button.OnSelect(null);
+        OnSelect(null);
     }
 
     public void OnSelect(BaseEventData eventData)

@@ -592,7 +592,7 @@ public class AudioManager : MonoBehaviour
 
     /// <summary>
     /// If no song is playing the pulse is dropped. The reset goes to whichever song is at index 0
-    /// after the wait.
+    /// after the wait, if one still plays.
     /// </summary>
     IEnumerator SetParamAndReset(string param, int value)
     {
@@ -600,7 +600,8 @@ public class AudioManager : MonoBehaviour
         {
             songsPlaying[0].songEvent.setParameterByName(param, value);
             yield return new WaitForSeconds(0.05f);
-            songsPlaying[0].songEvent.setParameterByName(param, 0);
+            if(songsPlaying.Count > 0)
+                songsPlaying[0].songEvent.setParameterByName(param, 0);
         }
     }
 }

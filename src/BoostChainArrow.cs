@@ -52,8 +52,7 @@ public class BoostChainArrow : MonoBehaviour
                         anim.SetBool("Target", false);
                     }
                 }
-                
-                if(previousArrow.complete)
+                else if(previousArrow.complete)
                 {
                     anim.SetBool("Target", true);
                 }

@@ -19,14 +19,15 @@ public class DemoEnd : MonoBehaviour
 
     public void LoadMenu()
     {
-        StartCoroutine(LoadMainMenu());
+        if (!buttonPressed)
+            StartCoroutine(LoadMainMenu());
     }
 
     IEnumerator WaitAndLoadMainMenu()
     {
         yield return new WaitForSeconds(waitForFade);
-        // buttonPressed is set inside LoadMainMenu, so an earlier press stops the timed load from
-        // running a second time.
+        // buttonPressed is set inside LoadMainMenu, so an earlier press stops the timed load (or a
+        // second press) from running it a second time.
         if (!buttonPressed)
             StartCoroutine(LoadMainMenu());
     }

@@ -468,7 +468,19 @@ public class LevelManager : MonoBehaviour
         {
             FileStream file = File.Open(filePath, FileMode.Open);
 
-            SavedData data = (SavedData)bf.Deserialize(file);
+            SavedData data;
+            try
+            {
+                data = (SavedData)bf.Deserialize(file);
+            }
+            catch (SerializationException)
+            {
+                // An unreadable save is closed and the levels keep their inspector values; the next
+                // SaveData writes over it.
+                Debug.Log("Saved level data could not be read");
+                file.Close();
+                return;
+            }
             for (int w = 0; w < data.WorldList.Count; w++)
             {
                 for (int l = 0; l < data.WorldList[w].LevelList.Count; l++)
@@ -528,8 +540,6 @@ public class LevelManager : MonoBehaviour
             lastLevelOpened = data.LastLevelOpened;
             lastWorldOpened = data.LastWorldOpened;
 
-            // The stream is closed only on success, so an exception during deserialization leaves
-            // the file handle open.
             file.Close();
         }
         else

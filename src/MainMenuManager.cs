@@ -1117,7 +1117,7 @@ public class MainMenuManager : MonoBehaviour
                     AudioManager.Instance.PlaySoundEffect("event:/SFX/UI/Back");
                     highlightUI(1.0f, levelsButton);
                 }
-                else if (oldMenuState == MenuStates.SettingsMain || oldMenuState == MenuStates.SettingsReset || oldMenuState == MenuStates.SettingsAudio || oldMenuState == MenuStates.SettingsControls || oldMenuState == MenuStates.SettingsGame)
+                else if (oldMenuState == MenuStates.SettingsMain || oldMenuState == MenuStates.SettingsReset || oldMenuState == MenuStates.SettingsAudio || oldMenuState == MenuStates.SettingsControls || oldMenuState == MenuStates.SettingsGame || oldMenuState == MenuStates.SettingsLegal)
                 {
                     AudioManager.Instance.PlaySoundEffect("event:/SFX/UI/Back");
                     highlightUI(1.0f, settingsButton);

@@ -42,8 +42,8 @@ public class StandardShaderAdjuster
     {
         if (material != null)
         {
-            // _Color is read without a HasProperty check, unlike the properties below.
-            color = material.GetColor("_Color");
+            if (material.HasProperty("_Color"))
+                color = material.GetColor("_Color");
 
             if (material.HasProperty("_Metallic"))
                 metallic = material.GetFloat("_Metallic");

@@ -188,8 +188,7 @@ public class StringReplace : MonoBehaviour
         {
             languageManager = LanguageManager.Instance;
             languageManager.AddString(this);
+            SwitchText(LanguageManager.Instance.currentLanguage);
         }
-                
-        SwitchText(LanguageManager.Instance.currentLanguage);
     }
 }

@@ -49,9 +49,7 @@ public class WaterSpinner : MonoBehaviour {
 
     void Update() {
         if (spin) {
-            // Builds the new local rotation from world angles, so it matches only when the parent
-            // adds no rotation.
-            spinTransform.localEulerAngles = spinTransform.eulerAngles + new Vector3(0f, 0f, Time.deltaTime * spinMultiplier);
+            spinTransform.localEulerAngles = spinTransform.localEulerAngles + new Vector3(0f, 0f, Time.deltaTime * spinMultiplier);
         }
         if (updateTransparency) {
             // Only the first three alpha keys are animated; the fourth stays at alpha 0 and time

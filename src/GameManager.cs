@@ -419,6 +419,7 @@ public class GameManager : MonoBehaviour
                 if (quality >= 0 && quality < 4)
                 {
                     hasModifiedQuality = true;
+                    QualitySettings.SetQualityLevel(quality);
                 }
             }
             if (hasModifiedQuality == false)

@@ -46,7 +46,7 @@ namespace UnityEngine
             fullScreen = fullscreen;
         }
 
-        // Restores the defaults (Application.Reset calls it): 1920x1080 at 60 Hz, cursor shown.
+        // Restores the defaults (Application.Reset calls it): 1920x1080 at 60 Hz, quality level 3, cursor shown.
         internal static void Reset()
         {
             s_Resolutions = new[] { new Resolution(1280, 720, 60), new Resolution(1600, 900, 60), new Resolution(1920, 1080, 60) };
@@ -54,6 +54,7 @@ namespace UnityEngine
             width = 1920;
             height = 1080;
             fullScreen = true;
+            QualitySettings.Reset();
             Cursor.visible = true;
         }
     }
@@ -61,13 +62,13 @@ namespace UnityEngine
     public sealed class QualitySettings : Object
     {
         const int HighestLevel = 3;
+        static int s_Level = HighestLevel;
 
-        // Kept with the player's preferences, as a Unity player keeps it, so the next run starts at it.
-        const string PrefsKey = "QualitySettings";
+        public static int GetQualityLevel() { return s_Level; }
 
-        public static int GetQualityLevel() { return PlayerPrefs.GetInt(PrefsKey, HighestLevel); }
+        public static void SetQualityLevel(int index) { s_Level = System.Math.Clamp(index, 0, HighestLevel); }
 
-        public static void SetQualityLevel(int index) { PlayerPrefs.SetInt(PrefsKey, System.Math.Clamp(index, 0, HighestLevel)); }
+        internal static void Reset() { s_Level = HighestLevel; }
     }
 
     public class Cursor

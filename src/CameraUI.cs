@@ -261,11 +261,9 @@ public class CameraUI : MonoBehaviour
         var currentLanguage = LanguageManager.Instance.currentLanguage;
         //chat window
         nameText.font = LanguageManager.Instance.Languages[currentLanguage].mainTmpFont;
-        // RoundToInt turns the language's scale into a whole number before multiplying, so a scale
-        // like 1.2 has no effect and 1.6 doubles the size.
-        nameText.fontSize *= Mathf.RoundToInt(LanguageManager.Instance.Languages[currentLanguage].adjustMainFontSize);
+        nameText.fontSize *= LanguageManager.Instance.Languages[currentLanguage].adjustMainFontSize;
         chatText.font = LanguageManager.Instance.Languages[currentLanguage].mainTmpFont;
-        chatText.fontSize *= Mathf.RoundToInt(LanguageManager.Instance.Languages[currentLanguage].adjustMainFontSize);
+        chatText.fontSize *= LanguageManager.Instance.Languages[currentLanguage].adjustMainFontSize;
 
 
 

@@ -110,6 +110,17 @@ public class LanguageTests : GameTest
     }
 
     [Fact]
+    public void ALevelStartedInFrenchShowsTheChatInFrenchFontAtHalfSize()
+    {
+        PlayerPrefs.SetInt("Language", 1);
+        TestLevel.LoadLevelScene(1, 1, level => { });
+        Application.Step(1f / 60f);
+        CameraUI ui = CameraUI.Instance;
+        Assert.Same(Lang(1).mainTmpFont, ui.chatText.font);
+        Assert.Equal(new[] { 18f, 18f }, new[] { ui.nameText.fontSize, ui.chatText.fontSize });
+    }
+
+    [Fact]
     public void ALanguageThatIsNotIncludedIsRefused()
     {
         Application.systemLanguage = SystemLanguage.Italian;

@@ -100,7 +100,7 @@ public class SlideToNext : MonoBehaviour
         canvasAnimator.SetBool("Dragging", false);
 
         // If the last drag movement was toward the target menu.
-        if (previousPercent <= slidePercent)
+        if (previousPercent < slidePercent)
         {
             mainMenuManager.SwitchMenuState(targetState);
         }

@@ -241,6 +241,15 @@ public class HelperTests : GameTest
         slider.forward = true;
         BootScene.Wake(slider);
 
+        // A drag to the right, away from the target, stays on the main menu and plays the clip back
+        Input.mousePosition = new Vector3(1500f, 500f, 0f);
+        slider.StartDrag();
+        Input.mousePosition = new Vector3(1600f, 500f, 0f);
+        slider.Dragging();
+        slider.EndDrag();
+        Assert.Equal(MainMenuManager.MenuStates.MainMenu, menu.MenuState);
+        Assert.Equal(-1f, canvas.GetFloat("Speed"));
+
         // Its event trigger's begin drag, drag and end drag as the mouse moves left a quarter of the screen
         Input.mousePosition = new Vector3(1500f, 500f, 0f);
         slider.StartDrag();

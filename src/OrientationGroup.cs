@@ -181,12 +181,11 @@ public class OrientationGroup : MonoBehaviour {
                 }
                 // localScaleX
                 if (adjustScaleX) {
-                    // localScale is given a Vector2, which sets z to 0.
-                    orientRect.localScale = new Vector2(scaleXLandscape, orientRect.localScale.y);
+                    orientRect.localScale = new Vector3(scaleXLandscape, orientRect.localScale.y, orientRect.localScale.z);
                 }
                 // localScaleY
                 if (adjustScaleY) {
-                    orientRect.localScale = new Vector2(orientRect.localScale.x, scaleYLandscape);
+                    orientRect.localScale = new Vector3(orientRect.localScale.x, scaleYLandscape, orientRect.localScale.z);
                 }
                 // width
                 if (adjustWidth) {
@@ -224,11 +223,11 @@ public class OrientationGroup : MonoBehaviour {
                 }
                 // localScaleX
                 if (adjustScaleX) {
-                    orientRect.localScale = new Vector2(scaleXPortrait, orientRect.localScale.y);
+                    orientRect.localScale = new Vector3(scaleXPortrait, orientRect.localScale.y, orientRect.localScale.z);
                 }
                 // localScaleY
                 if (adjustScaleY) {
-                    orientRect.localScale = new Vector2(orientRect.localScale.x, scaleYPortrait);
+                    orientRect.localScale = new Vector3(orientRect.localScale.x, scaleYPortrait, orientRect.localScale.z);
                 }
                 // width
                 if (adjustWidth) {

@@ -48,17 +48,20 @@ public class HelperTests : GameTest
     {
         Camera camera = new GameObject("Camera").AddComponent<Camera>();
         OrientationGroup group = Helper<OrientationGroup>(("cam", camera), ("adjustAnchoredX", true), ("anchoredXPortrait", 10),
-            ("anchoredXLandscape", 40), ("adjustWidth", true), ("widthPortrait", 300f), ("widthLandscape", 500f));
+            ("anchoredXLandscape", 40), ("adjustWidth", true), ("widthPortrait", 300f), ("widthLandscape", 500f),
+            ("adjustScaleX", true), ("scaleXPortrait", 1f), ("scaleXLandscape", 0.5f));
         RectTransform rect = group.gameObject.AddComponent<RectTransform>();
         BootScene.SetField(group, "orientRect", rect);
         BootScene.Wake(group);
         Step();
         Assert.Equal(new Vector2(40f, 500f), new Vector2(rect.anchoredPosition.x, rect.sizeDelta.x));
+        Assert.Equal(new Vector3(0.5f, 1f, 1f), rect.localScale);
 
         Screen.width = 1080;
         Screen.height = 1920;
         Step();
         Assert.Equal(new Vector2(10f, 300f), new Vector2(rect.anchoredPosition.x, rect.sizeDelta.x));
+        Assert.Equal(new Vector3(1f, 1f, 1f), rect.localScale);
     }
 
     [Fact]

@@ -117,18 +117,17 @@ public class OrientationGroup : MonoBehaviour {
         // Without a RectTransform only cam and orientRect are set, and the per-orientation values
         // stay unset.
         if (orientRect) {
-            // These seed values read the x and y components across from the names used when
-            // applying them: right and left read y, top and bottom read x. For example, right is
-            // applied to offsetMax.x but seeded from offsetMax.y.
-            rightPortrait = Mathf.RoundToInt(orientRect.offsetMax.y);
+            // Seeded as AdjustForResolution applies them: right and top are insets, negated in
+            // offsetMax.
+            rightPortrait = Mathf.RoundToInt(-orientRect.offsetMax.x);
             // Each landscape value starts equal to its portrait value, so the rect stays the same
             // until they are edited.
             rightLandscape = rightPortrait;
-            leftPortrait = Mathf.RoundToInt(orientRect.offsetMin.y);
+            leftPortrait = Mathf.RoundToInt(orientRect.offsetMin.x);
             leftLandscape = leftPortrait;
-            topPortrait = Mathf.RoundToInt(orientRect.offsetMax.x);
+            topPortrait = Mathf.RoundToInt(-orientRect.offsetMax.y);
             topLandscape = topPortrait;
-            bottomPortrait = Mathf.RoundToInt(orientRect.offsetMin.x);
+            bottomPortrait = Mathf.RoundToInt(orientRect.offsetMin.y);
             bottomLandscape = bottomPortrait;
             anchoredXPortrait = Mathf.RoundToInt(orientRect.anchoredPosition.x);
             anchoredXLandscape = anchoredXPortrait;

@@ -191,6 +191,7 @@ public class Parallax : MonoBehaviour
 					canScroll = false;
 					startTime = animTime;
 					touchDownY = pointerEventData.position.y;
+					previousY = touchDownY;
 					// Near the end the dead zone grows to 20% of screen height so a tap on the end
 					// button is less likely to scrub.
 					if (animTime > 0.95f)

@@ -304,6 +304,7 @@ public class Parallax : MonoBehaviour
 				StartDrag();
 				break;
 			case TouchPhase.Ended:
+			case TouchPhase.Canceled:
 				EndDrag();
 				break;
 			}

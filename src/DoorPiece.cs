@@ -136,11 +136,11 @@ public class DoorPiece : MonoBehaviour
 
         foreach(Channel cn in channels)
         {
+            // Each channel needs its owning piece, used by FindPower to check if that piece is
+            // mid-rotation and by Update to read a sender's stone colour, even with no connectors.
+            cn.doorPiece = this;
             foreach (DoorConnector dc in cn.doorConnectors)
             {
-                // Each channel needs its owning piece, used by FindPower to check if that piece is
-                // mid-rotation.
-                cn.doorPiece = this;
                 dc.MyChannel = cn;
             }
             cn.powerLerp = new Lerp();

@@ -85,4 +85,16 @@ public class DoorTests : GameTest
         Assert.False(Channel(east, 0).powered);
         Assert.False(Channel(source, 1).powered);
     }
+
+    [Fact]
+    public void ASourceWhoseFilledChannelHasNoConnectorsLightsItInItsStonesColour()
+    {
+        DoorPiece stone = TestLevel.NewDoorPiece(door, level.tiles[(2, 1)], new Vector3(1f, 0f, 3f), true);
+        stone.stoneColor = 3;
+
+        OpenTheDoorAndTurnTheEastPiece();
+
+        Assert.Equal(1f, Channel(stone, 0).currentPower);
+        Assert.Equal(3, Channel(stone, 0).targetStoneColor);
+    }
 }

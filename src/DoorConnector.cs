@@ -27,12 +27,9 @@ public class DoorConnector : MonoBehaviour
         if (other.gameObject.tag == "DoorConnector")
         {
             var newChannel = other.GetComponent<DoorConnector>().MyChannel;
-            // Duplicate check keeps a channel listed once when several of its connectors overlap
-            // this one.
-            if (!connected.Contains(newChannel))
-            {
-                connected.Add(newChannel);
-            }
+            // A channel is listed once for each of its connectors overlapping this one, so it stays
+            // connected until the last of them leaves (FindPower skips the repeats).
+            connected.Add(newChannel);
         }
         else
         {

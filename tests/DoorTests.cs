@@ -97,4 +97,25 @@ public class DoorTests : GameTest
         Assert.Equal(1f, Channel(stone, 0).currentPower);
         Assert.Equal(3, Channel(stone, 0).targetStoneColor);
     }
+
+    [Fact]
+    public void AChannelStaysConnectedWhileOneOfItsTwoConnectorsOnAnotherStillTouchesIt()
+    {
+        // A second stone at (2,4) reaches down to (2,3) with two connectors of its filled channel, at
+        // x 2 and 2.18; the piece at (2,3) has one connector at x 2.06 touching both, which half a
+        // turn takes to x 1.94, away from the second only
+        TestLevel.NewDoorPiece(door, level.tiles[(2, 1)], new Vector3(2f, 0f, 4f), true,
+            new[] { new Vector3(0f, 0f, -1f), new Vector3(0.18f, 0f, -1f) });
+        DoorPiece piece = TestLevel.NewDoorPiece(door, level.tiles[(2, 1)], new Vector3(2f, 0f, 3f), false,
+            new[] { new Vector3(0.06f, 0f, 0f) });
+        OpenTheDoorAndTurnTheEastPiece();
+        Assert.True(Channel(piece, 0).fullPower);
+
+        level.Click(piece);
+        Run(0.6f);
+        level.Click(piece);
+        Run(0.6f);
+
+        Assert.True(Channel(piece, 0).fullPower);
+    }
 }

@@ -53,9 +53,12 @@ public class Lever : Waypoint
                 }
                 else
                 {
-                    // This path does not null-check activatedAnimator.
-                    activatedAnimator.SetBool("Activate", activate);
-                    activatedAnimator.Play("Pull", 0, 1);
+                    // A lever with no animator has no pose to snap; its targets are still switched.
+                    if (activatedAnimator != null)
+                    {
+                        activatedAnimator.SetBool("Activate", activate);
+                        activatedAnimator.Play("Pull", 0, 1);
+                    }
                 }
             }
 

@@ -530,3 +530,28 @@ public class MultiButtonEventTests : MechanicsTest
         Assert.True(CameraUI.Instance.undoButton.interactable);
     }
 }
+
+/// <summary>
+/// Parts as the level puts them back: a lever on (1,-1), and moveables driven by a button on (3,0)
+/// that any character presses.
+/// </summary>
+public class RestoredMechanicsTests : MechanicsTest
+{
+    [Fact]
+    public void ALeverWithoutAnAnimatorIsRestoredPulledWithItsTargetsOnLoad()
+    {
+        var bridge = new GameObject("Bridge");
+        bridge.SetActive(false);
+        LeverControlled controlled = TestLevel.Part<LeverControlled>(c => c.enableObjects = new[] { bridge });
+        Lever lever = TestLevel.Lever(1, -1, Playing, controlled);
+        lever.activatedAnimator = null;
+        // The level is loaded past the lever's checkpoint, which its Start completes; the characters
+        // start on that checkpoint's tiles
+        Playing.waypoints = new[] { Tile(0, 1), Tile(2, 1), Tile(4, 1) };
+        GameManager.Instance.CurrentCheckpoint = 2;
+        StartLevel();
+
+        Assert.True(lever.activated);
+        Assert.True(bridge.activeSelf);
+    }
+}

@@ -45,6 +45,8 @@ public class MoveableSpinner : Moveable
                 spin.localRotation = Quaternion.Euler(0, 0, currentRotation);
                 break;
         }
+        // With start and end equal, LerpActions holds this angle and counter-turns the platforms.
+        LerpActions();
     }
 
     protected override void LerpActions()

@@ -537,6 +537,16 @@ public class MultiButtonEventTests : MechanicsTest
 /// </summary>
 public class RestoredMechanicsTests : MechanicsTest
 {
+    GroundButtonMoveable ButtonFor(GroundButtonMoveable.ControlledByGroundButton controlled)
+    {
+        return TestLevel.Button<GroundButtonMoveable>(Tile(3, 0), button =>
+        {
+            button.player = 0;
+            button.myCheckpoint = Playing;
+            button.controlledByMe = new[] { controlled };
+        });
+    }
+
     [Fact]
     public void ALeverWithoutAnAnimatorIsRestoredPulledWithItsTargetsOnLoad()
     {
@@ -553,5 +563,20 @@ public class RestoredMechanicsTests : MechanicsTest
 
         Assert.True(lever.activated);
         Assert.True(bridge.activeSelf);
+    }
+
+    [Fact]
+    public void ASpinnerSetToItsStartStepHasItsPlatformsCounterTurned()
+    {
+        MoveableSpinner spinner = TestLevel.Part<MoveableSpinner>(s =>
+        {
+            s.lerpAdjuster = TestLevel.Linear();
+            s.platforms = new[] { BootScene.Child(s.spin.gameObject, "Platform").AddComponent<SpinnerPlatform>() };
+        });
+        ButtonFor(new GroundButtonMoveable.ControlledByGroundButton { moveable = spinner, moveDirection = true, offsetOnStart = 1 });
+        StartLevel();
+
+        Assert.Equal(120f, spinner.spin.localEulerAngles.z, 2);
+        Assert.True(Vector3.Distance(new Vector3(0f, 1f, 0f), spinner.platforms[0].transform.up) < 0.001f);
     }
 }

@@ -193,6 +193,9 @@ public class Moveable : MonoBehaviour
                 // This should only be changed when the moveable reaches either end of the lerp
                 useLerp = false; // Stop lerping.  Allows lerps over a period of time instead of immediate action (icicle example where it breaks from the weight of player and waits a second to start falling)
                 lerpPercent = 1.0f; // Set lerpPercent to one just to be safe. 
+                // A reversal's extra half second ends with its move; subclasses set their own time
+                // for each move in StartLerp.
+                lerpTime = moveSpeed;
                 if (triggersCamShake > 0)
                 {
                     CameraMaster.Instance.Shake = 0;

@@ -579,4 +579,32 @@ public class RestoredMechanicsTests : MechanicsTest
         Assert.Equal(120f, spinner.spin.localEulerAngles.z, 2);
         Assert.True(Vector3.Distance(new Vector3(0f, 1f, 0f), spinner.platforms[0].transform.up) < 0.001f);
     }
+
+    [Fact]
+    public void AReversalSlowsOnlyTheMoveItReverses()
+    {
+        // A plain moveable of 4 s a move, whose end shows a gate 2.85 s in (at 80% of its eased way)
+        var gate = new GameObject("Gate");
+        gate.SetActive(false);
+        Moveable mover = TestLevel.Part<Moveable>(m =>
+        {
+            m.moveableType = Moveable.MoveableTypes.Mover;
+            m.lerpAdjuster = TestLevel.Linear();
+            m.moveSpeed = 4f;
+            m.EndActions = new[] { new Moveable.MoveableAction { gameObject = gate, turnOnOrOff = true, activeState = true } };
+        });
+        ButtonFor(new GroundButtonMoveable.ControlledByGroundButton { moveable = mover, moveDirection = true });
+        StartLevel();
+        Player walker = Character(2);
+
+        // Pressed, then released while it moves: it turns back, half a second slower
+        Go(walker, Tile(3, 0));
+        Go(walker, Tile(2, 0));
+        Run(5f);
+        Assert.Equal(0, mover.currentMoveablePosition);
+
+        Go(walker, Tile(3, 0));
+        Run(3f);
+        Assert.True(gate.activeSelf);
+    }
 }

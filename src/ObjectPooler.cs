@@ -23,11 +23,12 @@ public class ObjectPooler : MonoBehaviour
         }
 
         pooledObjects = new List<GameObject>();
-        // Prewarmed instances count as free only while inactive. Copies of an active prefab are
-        // not handed out until something deactivates them.
+        // Prewarmed instances count as free only while inactive, so each starts inactive even when
+        // the prefab is saved active.
         for (int i = 0; i < pooledAmount; i++)
         {
             GameObject obj = (GameObject)Instantiate(pooledObject);
+            obj.SetActive(false);
             if (createContainer)
             {
                 obj.transform.SetParent(container.transform, false);

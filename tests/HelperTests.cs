@@ -266,4 +266,22 @@ public class HelperTests : GameTest
         Assert.Equal(MainMenuManager.MenuStates.LevelSelect, menu.MenuState);
         Assert.True(canvas.GetBool("Levels"));
     }
+
+    [Fact]
+    public void APoolOfAPrefabSavedActiveHandsOutItsPrewarmedCopies()
+    {
+        var prefab = new GameObject("Glow");
+        ObjectPooler pool = Helper<ObjectPooler>(("pooledObject", prefab), ("pooledAmount", 2));
+        BootScene.Wake(pool);
+        Run(0.5f);
+
+        // Two callers each take one and show it
+        GameObject first = pool.GetPooledObject();
+        first.SetActive(true);
+        GameObject second = pool.GetPooledObject();
+        second.SetActive(true);
+
+        Assert.Equal(2, pool.transform.GetChild(0).childCount);
+        Assert.NotSame(first, second);
+    }
 }

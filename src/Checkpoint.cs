@@ -257,13 +257,15 @@ public class Checkpoint : MonoBehaviour
                         }
 
                         // The old tile is cleared after the new one is claimed, unless another
-                        // player was restored onto it. Its button drops back to highlighted unless
-                        // it is inactive.
+                        // player was restored onto it. Only a cleared tile's button drops back to
+                        // highlighted, unless it is inactive.
                         if (oldW.globals.PlayerUsing == playerStore.player.playerNumber)
-                            oldW.globals.PlayerUsing = 0;
-                        if (oldW.globals.myButton != null && oldW.globals.myButton.currentState != GroundButton.ButtonStates.inactive)
                         {
-                            oldW.globals.myButton.SwitchButtonState(GroundButton.ButtonStates.highlighted, true);
+                            oldW.globals.PlayerUsing = 0;
+                            if (oldW.globals.myButton != null && oldW.globals.myButton.currentState != GroundButton.ButtonStates.inactive)
+                            {
+                                oldW.globals.myButton.SwitchButtonState(GroundButton.ButtonStates.highlighted, true);
+                            }
                         }
 
                         // Pick the resting state after the teleport. A non-active player on a

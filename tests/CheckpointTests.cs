@@ -101,6 +101,9 @@ public class CheckpointTests : GameTest
     [Fact]
     public void MovesOfTwoCharactersOntoEachOthersTilesInOneRestorePointAreUndoneRight()
     {
+        // A button for any character on (2,0), lit as its checkpoint does
+        GroundButton button = TestLevel.Button<GroundButton>(level.tiles[(2, 0)], b => { b.player = 0; b.myCheckpoint = Checkpoints[1]; });
+        button.SwitchButtonState(GroundButton.ButtonStates.highlighted);
         // Character 2 walks off to (0,2); while it walks, character 3 takes its tile (2,0)
         level.Click(level.tiles[(0, 2)]);
         Run(0.35f);
@@ -116,6 +119,7 @@ public class CheckpointTests : GameTest
         Assert.Equal(2, level.tiles[(2, 0)].globals.PlayerUsing);
         Assert.Equal(3, level.tiles[(4, 0)].globals.PlayerUsing);
         Assert.Equal(0, level.tiles[(0, 2)].globals.PlayerUsing);
+        Assert.Equal(GroundButton.ButtonStates.active, button.currentState);
     }
 
     [Fact]

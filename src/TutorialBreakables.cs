@@ -89,6 +89,10 @@ public class TutorialBreakables : MonoBehaviour
             if (!breakableMessages[0].dismiss)
             {
                 breakPotsMessage.dismiss = true;
+                for (int i = 0; i < breakableMessages.Length; i++)
+                {
+                    breakableMessages[i].dismiss = true;
+                }
             }
             if (getToDoor.addedToMessageList)
             {

@@ -141,3 +141,37 @@ public class MessageTests : GameTest
         Assert.True(AchievementManager.Instance.AchievementUnlocked((int)AchievementTypes.UndoPressed));
     }
 }
+
+/// <summary>
+/// The breakables tutorial of a level with five checkpoints after the first, continued at checkpoint 4
+/// with characters 1, 2 and 3 on (0,1), (2,1) and (4,1), and a pot holding the level's collectable.
+/// </summary>
+public class TutorialBreakablesTests : GameTest
+{
+    [Fact]
+    public void ReachingCheckpointFiveDismissesTheMessagesOfTheBrokenPot()
+    {
+        TestLevel level = TestLevel.Build(TestLevel.Rows(2), new[] { (0, 1), (2, 1), (4, 1) }, l => TestLevel.Checkpoints(5));
+        Checkpoint[] checkpoints = CheckpointManager.Instance.checkpoints;
+        // The characters start on the tiles of the checkpoint the level continues from
+        checkpoints[3].waypoints = checkpoints[0].waypoints;
+        GameManager.Instance.CurrentCheckpoint = 4;
+        UIMessage Hint() { return TestLevel.Message(UIMessage.MessageTypes.Hint, "Hint"); }
+        TutorialBreakables tutorial = BootScene.Inactive<TutorialBreakables>("TutorialBreakables");
+        tutorial.breakPotsMessage = Hint();
+        tutorial.breakableMessages = new[] { Hint(), Hint() };
+        tutorial.getToDoor = Hint();
+        tutorial.targetBreakable = TestLevel.NewBreakable(new Vector3(6f, 0.5f, 1f), 0);
+        tutorial.previousCheckpoint = checkpoints[3];
+        BootScene.Wake(tutorial);
+        Run(3f);
+        level.Click(tutorial.targetBreakable);
+        Run(1f);
+        Assert.True(tutorial.targetBreakable.Broken);
+        Assert.True(tutorial.breakableMessages[0].OnScreen);
+
+        GameManager.Instance.CurrentCheckpoint = 5; // as the level's next checkpoint is reached
+        Run(1f);
+        Assert.Empty(CameraUI.Instance.messages);
+    }
+}

@@ -317,6 +317,12 @@ public class TestLevel
         return checkpoint;
     }
 
+    /// <summary>Plain checkpoints after the first, for a level that goes on further.</summary>
+    public static Checkpoint[] Checkpoints(int count)
+    {
+        return Enumerable.Range(1, count).Select(i => NewCheckpoint("Checkpoint " + i, new Waypoint[0])).ToArray();
+    }
+
     /// <summary>A character: the root follows its tile, the movement transform walks, with its animator,
     /// joints, ground button, walk target and appearance.</summary>
     static Player NewPlayer(int number)

@@ -101,8 +101,8 @@ public class GettingStuck_Tutorial : MonoBehaviour
 							}
 						}
 					}
-					// The must-be result overwrites the cant-be result when it sets stuck, so the
-					// cant-be check only ever adds to it.
+					// The must-be check only adds to the cant-be result: with "or" it runs only
+					// while stuck is still false and there are must-be sets to check.
 					if (MustBeOperator == Operators.and) {
 						foreach (PlayerAndWaypoints set in WhereOtherPlayersMustBe) {
 							if (!set.AtCorrectPosition) {
@@ -110,7 +110,7 @@ public class GettingStuck_Tutorial : MonoBehaviour
 								break;
 							}
 						}
-					} else if (MustBeOperator == Operators.or) {
+					} else if (MustBeOperator == Operators.or && !stuck && WhereOtherPlayersMustBe.Length > 0) {
 						stuck = true;
 						foreach (PlayerAndWaypoints set in WhereOtherPlayersMustBe) {
 							if (set.AtCorrectPosition) {

@@ -140,6 +140,31 @@ public class MessageTests : GameTest
         Assert.False(undo.GetBool("Stuck"));
         Assert.True(AchievementManager.Instance.AchievementUnlocked((int)AchievementTypes.UndoPressed));
     }
+
+    GettingStuck_Tutorial.PlayerAndWaypoints Set(int player, (int x, int z) tile)
+    {
+        return new GettingStuck_Tutorial.PlayerAndWaypoints { Player = player, Waypoints = new[] { level.tiles[tile].globals } };
+    }
+
+    /// <summary>Must-be sets joined by "or" only add to the cant-be sets: character 3 on its cant-be
+    /// tile keeps the hint up though character 1 is on its must-be tile, and with no must-be set and
+    /// character 3 off its cant-be tile, nothing brings the hint up.</summary>
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void MustBeSetsJoinedByOrOnlyAddToTheCantBeSets(bool mustBeSet)
+    {
+        GettingStuck_Tutorial stuck = BootScene.Inactive<GettingStuck_Tutorial>("GettingStuck");
+        BootScene.SetField(stuck, "myCheckpoint", CheckpointManager.Instance.checkpoints[1]);
+        BootScene.SetField(stuck, "StuckPlayer", Set(2, (2, 1)));
+        BootScene.SetField(stuck, "WhereOtherPlayersCantBe", new[] { Set(3, mustBeSet ? (4, 1) : (3, 1)) });
+        BootScene.SetField(stuck, "MustBeOperator", GettingStuck_Tutorial.Operators.or);
+        BootScene.SetField(stuck, "WhereOtherPlayersMustBe", mustBeSet ? new[] { Set(1, (0, 1)) } : new GettingStuck_Tutorial.PlayerAndWaypoints[0]);
+        BootScene.Wake(stuck);
+        Run(1f);
+
+        Assert.Equal(mustBeSet, ui.Part<Animator>("undoAnim").GetBool("Stuck"));
+    }
 }
 
 /// <summary>

@@ -258,6 +258,6 @@ public class ColorManager : MonoBehaviour
     {
         PlayerColors pc = Instance.playerColors[pnum];
         
-        pc.ActiveProfile++;
+        pc.ActiveProfile = index;
     }
 }

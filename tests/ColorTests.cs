@@ -89,4 +89,15 @@ public class ColorTests : GameTest
         Assert.Equal(0, PlayerPrefs.GetInt("Player1_Colors"));
         Assert.True(highlights[0].gameObject.activeSelf);
     }
+
+    [Fact]
+    public void LoadColorProfileSetsAndSavesTheProfileAskedFor()
+    {
+        BootScene.Managers();
+
+        ColorManager.Instance.LoadColorProfile(1, 2);
+
+        Assert.Equal(2, ColorManager.Instance.playerColors[1].ActiveProfile);
+        Assert.Equal(2, PlayerPrefs.GetInt("Player1_Colors"));
+    }
 }

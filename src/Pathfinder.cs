@@ -422,13 +422,10 @@ public class Pathfinder : MonoBehaviour
     int GetDistance(Waypoint waypointA, Waypoint waypointB)
     {
         int xDistance = Mathf.RoundToInt((waypointA.gameObject.transform.position.x - waypointB.gameObject.transform.position.x));
-        int yDistance = Mathf.RoundToInt((waypointA.gameObject.transform.position.y - waypointB.gameObject.transform.position.y));
+        int yDistance = Mathf.Abs(Mathf.RoundToInt((waypointA.gameObject.transform.position.y - waypointB.gameObject.transform.position.y)));
         int zDistance = Mathf.RoundToInt((waypointA.gameObject.transform.position.z - waypointB.gameObject.transform.position.z));
 
-        // Each unit of height difference costs 20, twice a flat step. Because the difference is
-        // signed, a step downward gives a negative term, so descending is cheaper than walking
-        // flat. For example, a neighbour one tile lower and one tile across costs -20 + 10 = -10
-        // before any penalties.
+        // Each unit of height difference, up or down, costs 20, twice a flat step.
         int pathCost = 20 * yDistance;
 
         int playerInPathCost = 0;

@@ -101,6 +101,23 @@ public class BoostLadderPortalTests : MechanicsTest
         Assert.Equal(Player.PlayerStates.LadderDown1, bottom.moveMethod);
     }
 
+    [Fact]
+    public void AFlatWayRoundBeatsAClimbOverAHillOfLadders()
+    {
+        // Up from (5,0) to (6,0) and down from (7,0) to (8,0), a level higher; the way round is on row -1
+        Waypoint foot = Kind(5, 0, 0f, Waypoint.TileType.LadderBottom), top = Kind(6, 0, 1f, Waypoint.TileType.LadderTop);
+        Waypoint otherTop = Kind(7, 0, 1f, Waypoint.TileType.LadderTop), otherFoot = Kind(8, 0, 0f, Waypoint.TileType.LadderBottom);
+        TestLevel.Link(foot, top);
+        TestLevel.Link(top, foot);
+        TestLevel.Link(otherTop, otherFoot);
+        TestLevel.Link(otherFoot, otherTop);
+        Waypoint[] round = { TestLevel.Tile(5, -1), TestLevel.Tile(6, -1), TestLevel.Tile(7, -1), TestLevel.Tile(8, -1) };
+        StartLevel();
+
+        // Over the hill costs 70 (30 for each climb of a level), round it 50
+        Assert.Equal(new[] { foot }.Concat(round).Concat(new[] { otherFoot }), Go(Character(2), otherFoot).Skip(4));
+    }
+
     /// <summary>A portal node at (x,0): the first child of its PortalDoor tile, which links to it.</summary>
     static Waypoint Node(Waypoint door, int x)
     {

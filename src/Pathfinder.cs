@@ -421,9 +421,9 @@ public class Pathfinder : MonoBehaviour
     
     int GetDistance(Waypoint waypointA, Waypoint waypointB)
     {
-        int xDistance = Mathf.RoundToInt((waypointA.gameObject.transform.position.x - waypointB.gameObject.transform.position.x));
+        int xDistance = Mathf.Abs(Mathf.RoundToInt((waypointA.gameObject.transform.position.x - waypointB.gameObject.transform.position.x)));
         int yDistance = Mathf.Abs(Mathf.RoundToInt((waypointA.gameObject.transform.position.y - waypointB.gameObject.transform.position.y)));
-        int zDistance = Mathf.RoundToInt((waypointA.gameObject.transform.position.z - waypointB.gameObject.transform.position.z));
+        int zDistance = Mathf.Abs(Mathf.RoundToInt((waypointA.gameObject.transform.position.z - waypointB.gameObject.transform.position.z)));
 
         // Each unit of height difference, up or down, costs 20, twice a flat step.
         int pathCost = 20 * yDistance;
@@ -440,14 +440,13 @@ public class Pathfinder : MonoBehaviour
         if (waypointA.globals.PlayerUsing != 0)
             playerInPathCost = 30;
 
-        // The flat part is 10 times the gap between the signed x and z offsets, not their sum. For
-        // example, an offset of x=1, z=0 gives 10, but x=1, z=1 gives 0, and x=-1, z=0 also gives
-        // 10 through the else branch. Costs therefore depend on direction and sign, so gCost is
-        // not a true distance.
+        // The flat part is the grid distance: 14 for each diagonal unit and 10 for each straight
+        // one. For example, an offset of x=1, z=0 gives 10, x=1, z=1 gives 14 and x=-3, z=1 gives
+        // 14 + 20 = 34.
         if (xDistance > zDistance)
-            return (pathCost + playerInPathCost + elevatorPenalty + (10 * (xDistance - zDistance)));
+            return (pathCost + playerInPathCost + elevatorPenalty + (14 * zDistance) + (10 * (xDistance - zDistance)));
         else
-            return (pathCost + playerInPathCost + elevatorPenalty + (10 * (zDistance - xDistance)));
+            return (pathCost + playerInPathCost + elevatorPenalty + (14 * xDistance) + (10 * (zDistance - xDistance)));
     }
 
     void GetGenericNeighbours(Waypoint waypoint, int pNum)

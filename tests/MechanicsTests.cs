@@ -118,10 +118,10 @@ public class BoostLadderPortalTests : MechanicsTest
         Assert.Equal(new[] { foot }.Concat(round).Concat(new[] { otherFoot }), Go(Character(2), otherFoot).Skip(4));
     }
 
-    /// <summary>A portal node at (x,0): the first child of its PortalDoor tile, which links to it.</summary>
-    static Waypoint Node(Waypoint door, int x)
+    /// <summary>A portal node at (x,z): the first child of its PortalDoor tile, which links to it.</summary>
+    static Waypoint Node(Waypoint door, int x, int z = 0)
     {
-        Waypoint node = Kind(x, 0, 0f, Waypoint.TileType.Portal);
+        Waypoint node = Kind(x, z, 0f, Waypoint.TileType.Portal);
         node.transform.SetParent(door.transform);
         TestLevel.Link(door, node);
         return node;
@@ -145,6 +145,21 @@ public class BoostLadderPortalTests : MechanicsTest
         Assert.Equal(new[] { near, exit, far }, Go(walker, entry));
         Assert.Equal(Player.PlayerStates.Teleport, exit.moveMethod);
         AssertAt(far, walker.playerMovement);
+    }
+
+    [Fact]
+    public void AShorterWalkBeatsAPortalWhoseExitLiesDiagonallyAway()
+    {
+        // A walk from door (5,0) by (5,2) to door (7,2), and a portal from node (6,0) to node (8,2)
+        Waypoint[] walk = { TestLevel.Tile(5, 1), TestLevel.Tile(5, 2), TestLevel.Tile(6, 2) };
+        Waypoint near = Kind(5, 0, 0f, Waypoint.TileType.PortalDoor), far = Kind(7, 2, 0f, Waypoint.TileType.PortalDoor);
+        Waypoint entry = Node(near, 6), exit = Node(far, 8, 2);
+        TestLevel.Link(entry, exit);
+        TestLevel.Link(exit, entry);
+        StartLevel();
+
+        // The walk costs 40 from the door, the portal 48 (its 2 by 2 diagonal jump costs 28)
+        Assert.Equal(new[] { near }.Concat(walk).Concat(new[] { far }), Go(Character(2), far).Skip(4));
     }
 
     [Fact]

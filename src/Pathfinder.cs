@@ -62,13 +62,11 @@ public class Pathfinder : MonoBehaviour
             //Get the best waypoint in the OpenSet to work with 
             for (int i = 1; i < OpenSet.Count; i++)
             {
-                // A waypoint replaces the current pick only when its fCost is no higher and its
-                // hCost is strictly lower. A lower fCost with an equal or higher hCost never wins,
-                // so the choice is not a strict lowest-fCost pick. Ties keep the earliest entry in
-                // OpenSet.
-                if (OpenSet[i].globals.fCost <= CurrentWaypoint.globals.fCost)
-                    if (OpenSet[i].globals.hCost < CurrentWaypoint.globals.hCost)
-                        CurrentWaypoint = OpenSet[i];
+                // The lowest fCost wins; on equal fCost the lower hCost wins. Full ties keep the
+                // earliest entry in OpenSet.
+                if (OpenSet[i].globals.fCost < CurrentWaypoint.globals.fCost || OpenSet[i].globals.fCost == CurrentWaypoint.globals.fCost
+                    && OpenSet[i].globals.hCost < CurrentWaypoint.globals.hCost)
+                    CurrentWaypoint = OpenSet[i];
             }
 
             OpenSet.Remove(CurrentWaypoint);
@@ -876,9 +874,9 @@ public class Pathfinder : MonoBehaviour
             //Get the best waypoint in the OpenSet to work with 
             for (int i = 1; i < OpenSet.Count; i++)
             {
-                if (OpenSet[i].globals.fCost <= CurrentWaypoint.globals.fCost)
-                    if (OpenSet[i].globals.hCost < CurrentWaypoint.globals.hCost)
-                        CurrentWaypoint = OpenSet[i];
+                if (OpenSet[i].globals.fCost < CurrentWaypoint.globals.fCost || OpenSet[i].globals.fCost == CurrentWaypoint.globals.fCost
+                    && OpenSet[i].globals.hCost < CurrentWaypoint.globals.hCost)
+                    CurrentWaypoint = OpenSet[i];
             }
 
             OpenSet.Remove(CurrentWaypoint);

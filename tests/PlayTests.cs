@@ -119,3 +119,25 @@ public class PlayTests : GameTest
         Assert.True(level.players[3].anim.GetBool("Nope"));
     }
 }
+
+/// <summary>
+/// Tiles x 0..4 on rows z 0 to 2 but for a gap at (3,1), character 1 on (2,1), 2 (active) on (3,0)
+/// and 3 on (2,0).
+/// </summary>
+public class PathCostTests : GameTest
+{
+    [Fact]
+    public void AClickTakesTheWayThatCostsLeastOverAHopAndAWayRound()
+    {
+        List<(int x, int z)> spots = TestLevel.Rows(3);
+        spots.Remove((3, 1));
+        TestLevel level = TestLevel.Build(spots, (2, 1), (3, 0), (2, 0));
+        Run(1f);
+
+        level.Click(level.tiles[(0, 2)]);
+
+        // Over character 3 it costs five steps and 30 for the hop, more than seven steps round the gap
+        var round = new[] { (3, 0), (4, 0), (4, 1), (4, 2), (3, 2), (2, 2), (1, 2), (0, 2) };
+        Assert.Equal(round.Select(spot => level.tiles[spot]), TestLevel.Walk(level.players[2]));
+    }
+}

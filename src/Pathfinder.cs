@@ -1015,10 +1015,9 @@ public class Pathfinder : MonoBehaviour
                     {
                         if (yDiff == -1)
                         {
-                            // These branches are reversed from FindPath. An occupied lower tile
-                            // gives LadderDown1 unless it is an unactivated Lever, and a free
-                            // lower tile gives BoostDown.
-                            if (Neighbour.globals.PlayerUsing != 0 && Neighbour.globals.PlayerUsing != pNum)
+                            // As in FindPath, a free lower tile gives LadderDown1 unless it is an
+                            // unactivated Lever, and an occupied lower tile gives BoostDown.
+                            if (Neighbour.globals.PlayerUsing == 0 || Neighbour.globals.PlayerUsing == pNum)
                             {
                                 if (Neighbour.tileOption == Waypoint.TileType.Lever && !Neighbour.activated)
                                     Neighbour.pathfinderMoveMethod = Player.PlayerStates.BoostDown;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -46,6 +47,32 @@ public class LaserTests : GameTest
         Run(1f);
         Assert.Equal(level.tiles[(2, 0)], level.players[2].currentWaypoint);
         Assert.Equal(1, TestLevel.Played("event:/SFX/InGame/Path Fail"));
+    }
+
+    [Fact]
+    public void ACharacterStoppedOnAnotherAtALadderTopClimbsDownTheLadderToGetOff()
+    {
+        // Character 3's tile (4,0) is the top of a ladder down to (5,0), a level lower
+        Waypoint top = level.tiles[(4, 0)], bottom = TestLevel.Tile<Waypoint>(5, 0, -1f, tile => tile.tileOption = Waypoint.TileType.LadderBottom);
+        top.tileOption = Waypoint.TileType.LadderTop;
+        TestLevel.Link(top, bottom);
+        TestLevel.Link(bottom, top);
+        level.Move(2, (3, 0));
+        Player walker = level.players[1];
+
+        // Character 1 heads for the ladder's foot over characters 2 and 3; an undo as it jumps from
+        // 2 onto 3 stops it on 3, and as 2 holds (3,0) the nearest free tile is the ladder's foot
+        level.Click(walker.currentWaypoint);
+        level.Click(bottom);
+        List<Waypoint> visited = TestLevel.Walk(walker, tile =>
+        {
+            if (tile == level.tiles[(3, 0)])
+                CheckpointManager.Instance.CurrentCheckpoint.LoadRestorePoint();
+        });
+
+        Assert.Equal(new[] { level.tiles[(3, 0)], top, bottom }, visited.Skip(visited.Count - 3));
+        Assert.Equal(Player.PlayerStates.LadderDown1, bottom.moveMethod);
+        Assert.True(Vector3.Distance(walker.playerMovement.position, bottom.transform.position) < 0.05f);
     }
 
     [Fact]

@@ -623,8 +623,8 @@ public class Player : MonoBehaviour
                     else
                     {
                         // For a drop, directionV3.y is negative, so this ray points up from the
-                        // target tile with a negative length.
-                        if (Physics.Raycast(target, new Vector3(0, -directionV3.y, 0), directionV3.y, Pathfinder.Instance.waypointBlockMask))
+                        // target tile over the height of the drop.
+                        if (Physics.Raycast(target, new Vector3(0, -directionV3.y, 0), -directionV3.y, Pathfinder.Instance.waypointBlockMask))
                         {
                             return false;
                         }

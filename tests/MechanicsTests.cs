@@ -97,6 +97,14 @@ public class BoostLadderPortalTests : MechanicsTest
         Assert.False(walker.anim.GetBool("UseLadder"));
         AssertAt(top, walker.playerMovement);
 
+        // Something over the ladder's foot keeps the character at the top until it is gone
+        var blocker = new GameObject("Blocker") { layer = BootScene.BlockLayer };
+        blocker.transform.position = new Vector3(5f, 0.7f, 0f);
+        blocker.AddComponent<BoxCollider>().size = new Vector3(0.5f, 0.6f, 0.5f);
+        Assert.Equal(new[] { top }, Go(walker, Tile(4, 0)));
+        AssertAt(top, walker.playerMovement);
+        blocker.SetActive(false);
+
         Assert.Equal(new[] { top, bottom, Tile(4, 0) }, Go(walker, Tile(4, 0)));
         Assert.Equal(Player.PlayerStates.LadderDown1, bottom.moveMethod);
     }

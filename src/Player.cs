@@ -613,7 +613,7 @@ public class Player : MonoBehaviour
                         }
                     }
                 }
-                else if (directionV3.y < 0.6f)
+                else if (directionV3.y < -0.6f)
                 {
                     // Moving Down
                     if (Physics.Raycast(origin, new Vector3(directionV3.x, 0, directionV3.z), 1, Pathfinder.Instance.waypointBlockMask))

@@ -1154,6 +1154,8 @@ public class Player : MonoBehaviour
     /// </summary>
     public IEnumerator TileAction(PlayerStates option)
     {
+        // The handle this action was started under; a next step's action replaces it.
+        IEnumerator myCoroutine = tileActionCoroutine;
         if (playerState == PlayerStates.AtDoor_InGame)
         {
             anim.SetBool("DoorMode", false);
@@ -1441,7 +1443,10 @@ public class Player : MonoBehaviour
             anim.SetBool("Walk", true);
         }
 
-        tileActionCoroutine = null;
+        // Only this action's own handle is cleared, so one started for the next step keeps running
+        // under its handle.
+        if (tileActionCoroutine == myCoroutine)
+            tileActionCoroutine = null;
     }
     /// <summary>
     /// Waits at least one frame, then until the current clip on layer 0 passes the given normalized

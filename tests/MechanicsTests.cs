@@ -182,6 +182,27 @@ public class BoostLadderPortalTests : MechanicsTest
         Assert.Equal(Tile(2, 1), Character(2).currentWaypoint);
         Assert.True(TestLevel.Played("event:/SFX/InGame/Path Fail") > 0);
     }
+
+    [Fact]
+    public void StopLevelStopsABoostThatFollowsAHop()
+    {
+        Waypoint high = TestLevel.Tile<Waypoint>(4, 2, 1f);
+        StartLevel();
+        Player walker = Character(2);
+        Waypoint under = Tile(4, 1);
+
+        // The boost off character 3 starts as the hop onto it ends; the level is stopped then, as a
+        // restart stops it
+        level.Click(high);
+        for (int frame = 0; frame < 300 && walker.currentWaypoint != under; frame++)
+            Application.Step(1f / 60f);
+        Assert.Equal(Player.PlayerStates.BoostUp, walker.playerState);
+        PlayerManager.Instance.StopLevel();
+        Run(3f);
+
+        Assert.Null(walker.Master);
+        Assert.Equal(under, walker.currentWaypoint);
+    }
 }
 
 /// <summary>A button on (3,0) that any character presses, driving a moveable.</summary>

@@ -26,6 +26,17 @@ public abstract class MechanicsTest : GameTest
 
     protected static void StartLevel() { Run(1f); }
 
+    /// <summary>A button on (3,0) that any character presses, driving the controlled entry.</summary>
+    protected GroundButtonMoveable ButtonFor(GroundButtonMoveable.ControlledByGroundButton controlled)
+    {
+        return TestLevel.Button<GroundButtonMoveable>(Tile(3, 0), button =>
+        {
+            button.player = 0;
+            button.myCheckpoint = Playing;
+            button.controlledByMe = new[] { controlled };
+        });
+    }
+
     /// <summary>Walks the character to the tile by a click.</summary>
     protected List<Waypoint> Go(Player player, Waypoint tile, System.Action<Waypoint> step = null)
     {
@@ -210,15 +221,7 @@ public class GroundButtonTests : MechanicsTest
 {
     GroundButtonMoveable ButtonFor(Moveable moveable, float delay, Animator animator = null)
     {
-        return TestLevel.Button<GroundButtonMoveable>(Tile(3, 0), button =>
-        {
-            button.player = 0;
-            button.myCheckpoint = Playing;
-            button.controlledByMe = new[]
-            {
-                new GroundButtonMoveable.ControlledByGroundButton { moveable = moveable, moveDirection = true, animator = animator, onDelay = delay, offDelay = delay },
-            };
-        });
+        return ButtonFor(new GroundButtonMoveable.ControlledByGroundButton { moveable = moveable, moveDirection = true, animator = animator, onDelay = delay, offDelay = delay });
     }
 
     /// <summary>A slider whose platform moves three units between its two stops in 1.5 s.</summary>
@@ -598,16 +601,6 @@ public class MultiButtonEventTests : MechanicsTest
 /// </summary>
 public class RestoredMechanicsTests : MechanicsTest
 {
-    GroundButtonMoveable ButtonFor(GroundButtonMoveable.ControlledByGroundButton controlled)
-    {
-        return TestLevel.Button<GroundButtonMoveable>(Tile(3, 0), button =>
-        {
-            button.player = 0;
-            button.myCheckpoint = Playing;
-            button.controlledByMe = new[] { controlled };
-        });
-    }
-
     [Fact]
     public void ALeverWithoutAnAnimatorIsRestoredPulledWithItsTargetsOnLoad()
     {

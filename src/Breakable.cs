@@ -94,15 +94,15 @@ public class Breakable : MonoBehaviour
                 if (hasCollectable)
                 {
                     // Get the current level
-                    LevelManager.Level checkpointLevel = LevelManager.Instance.CurrentLevel;
+                    LevelManager.Level currentLevel = LevelManager.Instance.CurrentLevel;
                     // If there is room for another collectable (preventing crashes)
-                    if (checkpointLevel.collectablesFound.Length > ID)
+                    if (currentLevel.collectablesFound.Length > ID)
                     {
                         // If it isn't already been found
-                        if (checkpointLevel.collectablesFound[ID] == false)
+                        if (currentLevel.collectablesFound[ID] == false)
                         {
                             // Flag the item as found
-                            checkpointLevel.collectablesFound[ID] = true;
+                            currentLevel.collectablesFound[ID] = true;
                             // Add it to the visual counter
                             LevelManager.Instance.IncrementCollectableCount();
                             // Update the saves
@@ -130,7 +130,7 @@ public class Breakable : MonoBehaviour
     private void Start()
     {
         // Get the material from the normal model
-        var itemMaterial = normalObject.transform.GetChild(0).GetComponent<MeshRenderer>().sharedMaterials;
+        var itemMaterials = normalObject.transform.GetChild(0).GetComponent<MeshRenderer>().sharedMaterials;
 
         // Give every piece of the smashed object the material of the normal model
         foreach (Transform pieceTransform in smashedObject.transform)
@@ -139,7 +139,7 @@ public class Breakable : MonoBehaviour
             {
                 // Shared materials are assigned, so the pieces use the same material assets
                 // instead of per-renderer copies.
-                pieceTransform.GetComponent<MeshRenderer>().sharedMaterials = itemMaterial;
+                pieceTransform.GetComponent<MeshRenderer>().sharedMaterials = itemMaterials;
             }
         }
     }

@@ -326,7 +326,7 @@ public class Checkpoint : MonoBehaviour
     {
         get
         {
-            int tempNumber = 0;
+            int count = 0;
 
             for (int i = 0; i < waypoints.Length; i++)
             {
@@ -338,17 +338,17 @@ public class Checkpoint : MonoBehaviour
                         {
                             if (waypoints[i].globals.myButton.currentState != GroundButton.ButtonStates.inactive)
                             {
-                                tempNumber++;
+                                count++;
                             }
                         }
                     }
                     else if (checkpointMode == CheckpointModes.exitDoor)
                     {
-                        tempNumber++;
+                        count++;
                     }
                 }
             }
-            return tempNumber;
+            return count;
         }
     }
 

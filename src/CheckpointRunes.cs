@@ -5,7 +5,7 @@ public class CheckpointRunes : Checkpoint
 {
     [Header("Rune Specific")]
     public Rune[] runes;
-    int moveFinished;
+    int movesFinished;
     [EventRef]
     public string checkpointComplete;
 
@@ -55,9 +55,9 @@ public class CheckpointRunes : Checkpoint
     /// </summary>
     public void MoveFinished()
     {
-        moveFinished++;
+        movesFinished++;
         PlayerManager.Instance.checkpoint_canMovePlayers = true;
-        if (moveFinished == 1)
+        if (movesFinished == 1)
         {
             SwitchCheckpointState(CheckpointStates.complete);
             // NextCheckpoint is dereferenced here without a null check.

@@ -65,7 +65,7 @@ public class PlayerAppearance : MonoBehaviour
     {
         // Children are collected here and destroyed after the loop, because destroying them while
         // enumerating the transform would change the child list during iteration.
-        List<GameObject> objs = new List<GameObject>();
+        List<GameObject> objectsToDestroy = new List<GameObject>();
         // Loop through the player's child objects.
         foreach (Transform child in transform.GetChild(0))
         {
@@ -76,19 +76,19 @@ public class PlayerAppearance : MonoBehaviour
                 if (child.name.Contains("_1"))
                 {
                     if (pNum != 1)
-                        objs.Add(child.gameObject);
+                        objectsToDestroy.Add(child.gameObject);
                 }
                 // If its player 2 and not the number 2.
                 else if (child.name.Contains("_2"))
                 {
                     if (pNum != 2)
-                        objs.Add(child.gameObject);
+                        objectsToDestroy.Add(child.gameObject);
                 }
                 // If its player 3 and not the number 3.
                 else if (child.name.Contains("_3"))
                 {
                     if (pNum != 3)
-                        objs.Add(child.gameObject);
+                        objectsToDestroy.Add(child.gameObject);
                 }
                 else
                 {
@@ -99,10 +99,10 @@ public class PlayerAppearance : MonoBehaviour
         }
 
         // Destroy the objects from the list.
-        while (objs.Count != 0)
+        while (objectsToDestroy.Count != 0)
         {
-            GameObject removeObj = objs[0];
-            objs.Remove(removeObj);
+            GameObject removeObj = objectsToDestroy[0];
+            objectsToDestroy.Remove(removeObj);
             // DestroyImmediate removes them at once, so later code in the same frame no longer
             // finds the other players' clothes.
             DestroyImmediate(removeObj);

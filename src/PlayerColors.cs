@@ -88,7 +88,7 @@ public class PlayerColors : MonoBehaviour
     public Animator anim;
 
     private int playerNumber;
-    private string prayerPrefKey;
+    private string playerPrefKey;
 
     #region MEMBER FUNCTIONS
 
@@ -100,11 +100,11 @@ public class PlayerColors : MonoBehaviour
         // Figure out which player number you are...
         playerNumber = transform.GetSiblingIndex();
         
-        prayerPrefKey = "Player" + playerNumber + "_Colors";
+        playerPrefKey = "Player" + playerNumber + "_Colors";
 
         // Retrieve the previously stored profile index and activate it.
         // If nothing exists yet set it as 0.
-        ActiveProfile = PlayerPrefs.GetInt(prayerPrefKey, 0);
+        ActiveProfile = PlayerPrefs.GetInt(playerPrefKey, 0);
     }
 
     #endregion

@@ -267,18 +267,18 @@ public class PlayerManager : MonoBehaviour
         }
     }
 
-    public void SwitchInputMode(InputModes targetTapMode)
+    public void SwitchInputMode(InputModes targetMode)
     {
-        inputMode = targetTapMode;
+        inputMode = targetMode;
     }
 
-    void SwitchInputMode(InputModes targetTapMode, float waitTime)
+    void SwitchInputMode(InputModes targetMode, float waitTime)
     {
         // Runs as a coroutine on this object, so it stops if the object is disabled before the
         // wait ends, leaving input at justBreakables.
-        StartCoroutine(WaitAndSwitchInputMode(targetTapMode, waitTime));
+        StartCoroutine(WaitAndSwitchInputMode(targetMode, waitTime));
     }
-    IEnumerator WaitAndSwitchInputMode(InputModes targetTapMode, float waitTime)
+    IEnumerator WaitAndSwitchInputMode(InputModes targetMode, float waitTime)
     {
         // Switch to exiting mode
         inputMode = InputModes.justBreakables;
@@ -286,7 +286,7 @@ public class PlayerManager : MonoBehaviour
         // Wait for condition to be met
         yield return new WaitForSeconds(waitTime);
 
-        inputMode = targetTapMode;
+        inputMode = targetMode;
     }
 
     // Switch the current player

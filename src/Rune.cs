@@ -15,7 +15,7 @@ public class Rune : MonoBehaviour {
     private Color startColor;
     public float glow;
     public float spinSpeed;
-    private float glowDelta;
+    private float lastGlow;
     private Vector3 eulerRotations;
     private Transform runeSpinner;
     public Transform runeTarget;
@@ -50,18 +50,18 @@ public class Rune : MonoBehaviour {
         spinSpeed = 0;
         colorChangersLength = colorChangers.Length;
         startColor = ColorManager.Instance.standardShaderAdjusters[10].color;
-        glowDelta = 0f;
+        lastGlow = 0f;
         UpdateColor(startColor);
     }
 
     void Update() {
         // Colour is pushed to the vertex colour changers only when glow has changed since the last
         // frame, not every frame.
-        if (glow != glowDelta) {
+        if (glow != lastGlow) {
             // Glow of 1 gives a halfway blend toward the player's accent colour; reaching the full
             // accent needs a glow of 2.
             UpdateColor(Color.Lerp(startColor, ColorManager.Instance.playerColors[player].CurrentProfile.accent, glow * 0.5f));
-            glowDelta = glow;
+            lastGlow = glow;
         }
         if (!GameManager.Instance.Pause) {
             if (spinSpeed > 0) {

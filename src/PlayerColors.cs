@@ -93,7 +93,7 @@ public class PlayerColors : MonoBehaviour
     #region MEMBER FUNCTIONS
 
     /// <summary>
-    /// Do initialization stuff like connect up to the prayer prefs that store the kept track profile index.
+    /// Do initialization stuff like connect up to the player prefs that store the kept track profile index.
     /// </summary>
     private void Awake()
     {

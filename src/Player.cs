@@ -65,10 +65,10 @@ public class Player : MonoBehaviour
             // Master is re-parented by moving this root onto the new waypoint, so the world
             // positions of the walking transform, the button and the walk target are captured
             // first and put back afterwards; without that they would jump with the root.
-            Vector3 walkTargetTransform = walkTarget.transform.position;
-            Vector3 buttonTransform = button.transform.position;
+            Vector3 walkTargetPosition = walkTarget.transform.position;
+            Vector3 buttonPosition = button.transform.position;
             Quaternion buttonRotation = button.transform.rotation;
-            Vector3 pmTransform = playerMovement.position;
+            Vector3 movementPosition = playerMovement.position;
 
             // offsetRot is set to the waypoint's own rotation, so the rotation applied on the next
             // line is always identity; Update keeps that relation as the waypoint turns.
@@ -78,10 +78,10 @@ public class Player : MonoBehaviour
             transform.rotation = value.transform.rotation * Quaternion.Inverse(offsetRot);
             transform.position = value.transform.position;
 
-            playerMovement.position = pmTransform;
-            button.transform.position = buttonTransform;
+            playerMovement.position = movementPosition;
+            button.transform.position = buttonPosition;
             button.transform.rotation = buttonRotation;
-            walkTarget.transform.position = walkTargetTransform;
+            walkTarget.transform.position = walkTargetPosition;
             // Scale is copied from the waypoint to the walking transform, while position and
             // rotation are preserved in world space.
             playerMovement.transform.localScale = value.transform.localScale;
@@ -450,19 +450,19 @@ public class Player : MonoBehaviour
                             if (PlayerManager.Instance.playersMoving == 0 && Time.timeSinceLevelLoad > 1.0f 
                                 && PlayerManager.Instance.inputMode != PlayerManager.InputModes.door)
                             {
-                                Checkpoint tempCheckpoint = CheckpointManager.Instance.NextCheckpoint;
+                                Checkpoint nextCheckpoint = CheckpointManager.Instance.NextCheckpoint;
                                 // All three characters on the next checkpoint completes it, by
                                 // runes or by opening its door; otherwise the position is saved as
                                 // a restore point.
-                                if (tempCheckpoint.PlayersOnCheckpoint == 3)
+                                if (nextCheckpoint.PlayersOnCheckpoint == 3)
                                 {
-                                    if (tempCheckpoint.checkpointMode == Checkpoint.CheckpointModes.runes)
+                                    if (nextCheckpoint.checkpointMode == Checkpoint.CheckpointModes.runes)
                                     {
                                         StartCoroutine(PlayerManager.Instance.CheckpointReachedRune());
                                     }
-                                    else if (tempCheckpoint.checkpointMode == Checkpoint.CheckpointModes.exitDoor)
+                                    else if (nextCheckpoint.checkpointMode == Checkpoint.CheckpointModes.exitDoor)
                                     {
-                                        StartCoroutine(tempCheckpoint.transform.GetComponent<Door>().OpenDoor());
+                                        StartCoroutine(nextCheckpoint.transform.GetComponent<Door>().OpenDoor());
                                         //Open Door
                                     }
                                 }
@@ -589,9 +589,9 @@ public class Player : MonoBehaviour
         {
             if (thePath[0].moveMethod != PlayerStates.Teleport)
             {
-                float tileSize = .25f;
-                Vector3 origin = currentWaypoint.transform.position + new Vector3(0, tileSize, 0);
-                Vector3 target = thePath[0].transform.position + new Vector3(0, tileSize, 0);
+                float rayHeight = .25f;
+                Vector3 origin = currentWaypoint.transform.position + new Vector3(0, rayHeight, 0);
+                Vector3 target = thePath[0].transform.position + new Vector3(0, rayHeight, 0);
                 float distance = Vector3.Distance(origin, target);
                 Vector3 directionV3 = target - origin;
 
@@ -693,15 +693,15 @@ public class Player : MonoBehaviour
     /// </summary>
     bool CheckPathDistance()
     {
-        float tileSize = .25f;
+        float tolerance = .25f;
         if (thePath.Count > 0)
         {
             // For example an offset of (1, 0, 0) against a stored (1, 0.3, 0) fails on Y.
             Vector3 directionV3 = thePath[0].transform.position - currentWaypoint.transform.position;
             Vector3 nextDirection = thePath[0].nextTilePosition;
-            if (Mathf.Abs(directionV3.x - nextDirection.x) > tileSize
-                || Mathf.Abs(directionV3.y - nextDirection.y) > tileSize
-                || Mathf.Abs(directionV3.z - nextDirection.z) > tileSize)
+            if (Mathf.Abs(directionV3.x - nextDirection.x) > tolerance
+                || Mathf.Abs(directionV3.y - nextDirection.y) > tolerance
+                || Mathf.Abs(directionV3.z - nextDirection.z) > tolerance)
             {
                 return false;
             }
@@ -941,15 +941,14 @@ public class Player : MonoBehaviour
     public void StopCurrentMove(bool immediate, bool attemptAltPath = false)
     {
         int pathCount = thePath.Count;
-        int fixerValue = 1;
+        int keepCount = 1;
         if (immediate == true && tileActionCoroutine == null)
-            fixerValue = 0;
-        // For example with four tiles and fixerValue 1, indices 3 down to 1 are removed and
+            keepCount = 0;
+        // For example with four tiles and keepCount 1, indices 3 down to 1 are removed and
         // thePath[0] remains.
-        if (pathCount > 0 && pathCount > fixerValue)
+        if (pathCount > 0 && pathCount > keepCount)
         {
-            Waypoint finalWaypoint = thePath[pathCount - 1];
-            for (int i = pathCount - 1; i >= fixerValue; i--)
+            for (int i = pathCount - 1; i >= keepCount; i--)
             {
                 Waypoint theWaypoint = thePath[i];
                 theWaypoint.globals.playerPathUsing = 0;
@@ -1123,19 +1122,19 @@ public class Player : MonoBehaviour
                 break;
             case MovementTypes.stopAtCurrentTile:
                 {
-                    Vector3 targetTransform = currentWaypoint.transform.position + desiredOffset;
-                    if (playerMovement.position != targetTransform)
+                    Vector3 targetPosition = currentWaypoint.transform.position + desiredOffset;
+                    if (playerMovement.position != targetPosition)
                         playerMovement.position = Vector3.MoveTowards(playerMovement.position,
-                            targetTransform, moveSpeed);
+                            targetPosition, moveSpeed);
                 }
                 break;
             case MovementTypes.stopAtNextTile:
                 {
-                    Vector3 targetTransform = nextWaypoint.transform.position + desiredOffset;
-                    if (playerMovement.position != targetTransform)
+                    Vector3 targetPosition = nextWaypoint.transform.position + desiredOffset;
+                    if (playerMovement.position != targetPosition)
                     {
                         playerMovement.position = Vector3.MoveTowards(playerMovement.position,
-                            targetTransform, moveSpeed);
+                            targetPosition, moveSpeed);
                     }
                     float distanceFromTarget = Vector3.Distance(playerMovement.position,
                         nextWaypoint.transform.position);
@@ -1497,13 +1496,13 @@ public class Player : MonoBehaviour
             bool unlockValid = true;
             if (currentWaypoint.globals.playerPathUsing != 0)
             {
-                Player tPlayer = PlayerManager.Instance.player[currentWaypoint.globals.playerPathUsing];
+                Player pathOwner = PlayerManager.Instance.player[currentWaypoint.globals.playerPathUsing];
 
-                if (tPlayer.thePath.Count > 1)
+                if (pathOwner.thePath.Count > 1)
                 {
-                    for (int i = 1; i < tPlayer.thePath.Count; i++)
+                    for (int i = 1; i < pathOwner.thePath.Count; i++)
                     {
-                        if (currentWaypoint == tPlayer.thePath[i])
+                        if (currentWaypoint == pathOwner.thePath[i])
                         {
                             unlockValid = false;
                             break;

@@ -113,11 +113,11 @@ public class WalkTarget : MonoBehaviour {
     }
 
     public void ConfirmTarget() {
-        Player player = PlayerManager.Instance.ActivePlayer;
+        Player activePlayer = PlayerManager.Instance.ActivePlayer;
         if (followWaypoint != null) {
             // No path is requested when the cursor already sits on the player's own waypoint.
-            if (followWaypoint != player.currentWaypoint) {
-                player.PathRequest(followWaypoint, false);
+            if (followWaypoint != activePlayer.currentWaypoint) {
+                activePlayer.PathRequest(followWaypoint, false);
             }
         }
     }

@@ -69,15 +69,15 @@ public class Waypoint : MonoBehaviour {
     public void EnablePortals(bool enabled) {
         // Other tile types are left unchanged.
         if ((tileOption == TileType.Portal) || (tileOption == TileType.PortalDoor)) {
-            Waypoint linkedWaypointThis = this;
+            Waypoint portalWaypoint = this;
             if (tileOption == TileType.PortalDoor) {
                 // A portal door uses the waypoint on its first child, and the state is set on both
                 // ends of that link.
-                linkedWaypointThis = transform.GetChild(0).GetComponent<Waypoint>(); // the waypoint on portal node 0
+                portalWaypoint = transform.GetChild(0).GetComponent<Waypoint>(); // the waypoint on portal node 0
             }
-            linkedWaypointThis.linkActive = enabled;
+            portalWaypoint.linkActive = enabled;
             // Needs linkedWaypoint to be assigned on the chosen waypoint.
-            linkedWaypointThis.linkedWaypoint.linkActive = enabled;
+            portalWaypoint.linkedWaypoint.linkActive = enabled;
         }
     }
 

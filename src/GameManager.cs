@@ -96,12 +96,12 @@ public class GameManager : MonoBehaviour
     {
         get 
         {
-            int i = loadedLevel;
+            int totalLevel = loadedLevel;
             for (int w = 1; w < loadedWorld; w++)
             {
-                i += LevelManager.Instance.WorldList[w - 1].MaxLevel;
+                totalLevel += LevelManager.Instance.WorldList[w - 1].MaxLevel;
             }
-            return i;
+            return totalLevel;
         }
     }
     public int CurrentCheckpoint = 0;
@@ -208,7 +208,7 @@ public class GameManager : MonoBehaviour
             }
 
             quality = value;
-            QualitySettings.SetQualityLevel((int)value);
+            QualitySettings.SetQualityLevel(value);
             PlayerPrefs.SetInt("Quality", value);
             SwitchQuality = true;
             hasModifiedQuality = true;
@@ -389,7 +389,7 @@ public class GameManager : MonoBehaviour
             {
                 // If no listed resolution matches the current screen size, the last entry, usually
                 // the largest, is used.
-                int currentChecker = resolutions.Length - 1;
+                int currentResolutionIndex = resolutions.Length - 1;
 
                 for (int i = 0; i < resolutions.Length; i++)
                 {
@@ -405,11 +405,11 @@ public class GameManager : MonoBehaviour
                     {
                         if (resolutions[i].height == Screen.currentResolution.height)
                         {
-                            currentChecker = i;
+                            currentResolutionIndex = i;
                         }
                     }
                 }
-                resolution = currentChecker;
+                resolution = currentResolutionIndex;
             }
 
             //Get quality from settings, else pick own

@@ -203,12 +203,12 @@ public class LanguageManager : MonoBehaviour
             // saved choice.
             PlayerPrefs.SetInt("Language", target);
             //Replace all the texts in the stringReplacer list with the new language
-            foreach (var sR in Instance.stringReplacers)
+            foreach (var replacer in Instance.stringReplacers)
             {
                 // Destroyed replacers compare equal to null through Unity's overloaded operator
                 // and are skipped until PruneList removes them.
-                if (sR != null)
-                    sR.SwitchText(target);
+                if (replacer != null)
+                    replacer.SwitchText(target);
             }
         }
     }
@@ -218,7 +218,7 @@ public class LanguageManager : MonoBehaviour
      */
     public void PruneList()
     {
-        Instance.stringReplacers.RemoveAll((StringReplace) => StringReplace == null);
+        Instance.stringReplacers.RemoveAll((replacer) => replacer == null);
     }
 
     public string GetLocalizedValue(string key)

@@ -20,13 +20,13 @@ public class ResetManager : MonoBehaviour
     void Start ()
     {
         // Prevent the Input Manager from resetting if it's there
-        bool startInputManager = true;
+        bool resetInputManager = true;
         // A freshly created InputHelper is taken to be in its initial state and skips
         // ResetSettings; only one carried over from an earlier scene gets reset.
         if (InputHelper.Instance == null)
         {
             Instantiate(InputManager);
-            startInputManager = false;
+            resetInputManager = false;
         }
 
         // Reset transferrable scripts from last level. The others are not needed
@@ -38,7 +38,7 @@ public class ResetManager : MonoBehaviour
             GameManager.Instance.GameState = gameState;
             GameManager.Instance.ResetGameManager();
         }
-        if (startInputManager)
+        if (resetInputManager)
         {
             InputHelper.Instance.ResetSettings();
         }

@@ -19,7 +19,7 @@ public class ResetManager : MonoBehaviour
 
     void Start ()
     {
-        // Prevent the Input Manager from resetting if it's there
+        // Reset the Input Manager only if it's already there
         bool resetInputManager = true;
         // A freshly created InputHelper is taken to be in its initial state and skips
         // ResetSettings; only one carried over from an earlier scene gets reset.

@@ -28,7 +28,7 @@ public class AchievementTests : GameTest
     }
 
     [Fact]
-    public void J6_ASecretTileUnlocksItsAchievementAfterItsDelayWithPopupSoundSteamAndFile()
+    public void ASecretTileUnlocksItsAchievementAfterItsDelayWithPopupSoundSteamAndFile()
     {
         // Character 2 (active) on (1,0) steps onto the secret tile (1,1), which it claims as it sets off
         TestLevel level = TestLevel.Build(new[] { (0, 0), (1, 0), (2, 0), (1, 1) }, (0, 0), (1, 0), (2, 0));
@@ -62,7 +62,7 @@ public class AchievementTests : GameTest
     }
 
     [Fact]
-    public void J6_TwelveLevelsCompletedWithoutUndoUnlockAchievement7AtALevelStart()
+    public void TwelveLevelsCompletedWithoutUndoUnlockAchievement7AtALevelStart()
     {
         BootScene.AddScenes(name => { if (name.StartsWith("Level1_")) TestLevel.Scene(TestLevel.Row, TestLevel.Row); });
         // Start, runes A on row 1, runes B on row 2 and the exit door on row 3, played with no undo

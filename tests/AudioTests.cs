@@ -20,7 +20,7 @@ public class AudioTests : GameTest
     }
 
     [Fact]
-    public void J9_ALevelPlaysItsSongAPausePausesTheBusesAndAFootstepPlaysItsSurface()
+    public void ALevelPlaysItsSongAPausePausesTheBusesAndAFootstepPlaysItsSurface()
     {
         TestLevel.LoadLevelScene(1, 1, built => level = built);
         Run(0.5f);

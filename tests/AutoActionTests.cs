@@ -5,7 +5,7 @@ using Xunit;
 public class AutoActionTests : GameTest
 {
     [Fact]
-    public void J31_AScriptSwitchesWalksAdvancesTheCameraAndTurnsADoorPieceOneStepPerWait()
+    public void AScriptSwitchesWalksAdvancesTheCameraAndTurnsADoorPieceOneStepPerWait()
     {
         // Characters on row 0, the door's tiles on row 1; character 1 is scripted onto (0,1) and turns its piece
         TestLevel level = TestLevel.Build(new[] { (0, 0), (1, 0), (2, 0), (0, 1), (1, 1), (2, 1) }, new[] { (0, 0), (1, 0), (2, 0) },

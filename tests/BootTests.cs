@@ -5,7 +5,7 @@ using Xunit;
 public class BootTests : GameTest
 {
     [Fact]
-    public void J1_SplashFadesAfterThreeSecondsThenTheMainMenuLoadsWithTheManagersKept()
+    public void SplashFadesAfterThreeSecondsThenTheMainMenuLoadsWithTheManagersKept()
     {
         BootScene.AddScenes();
         SceneManager.LoadScene(0);

@@ -19,7 +19,7 @@ public class BreakableTests : GameTest
     }
 
     [Fact]
-    public void J23_ATapBreaksItCountsAndSavesItsCollectableAndShowsItOnTheUI()
+    public void ATapBreaksItCountsAndSavesItsCollectableAndShowsItOnTheUI()
     {
         StartLevel();
         level.Click(pot);

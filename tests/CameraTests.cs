@@ -31,7 +31,7 @@ public class CameraTests : GameTest
     }
 
     [Fact]
-    public void J25_TheCameraGlidesToTheNextViewpointThenAWheelZoomsAndReleases()
+    public void TheCameraGlidesToTheNextViewpointThenAWheelZoomsAndReleases()
     {
         Run(2.1f);
         Assert.Equal(1, GameManager.Instance.CurrentCheckpoint);

@@ -25,7 +25,7 @@ public class CheckpointTests : GameTest
     static int Undos { get { return TestLevel.Played("event:/SFX/UI/Undo"); } }
 
     [Fact]
-    public void J20_ThreeCharactersOnTheRuneButtonsSolveTheCheckpointOpenTheNextAndSaveTheStats()
+    public void ThreeCharactersOnTheRuneButtonsSolveTheCheckpointOpenTheNextAndSaveTheStats()
     {
         level.Move(1, (0, 1));
         level.Move(3, (4, 1));
@@ -69,7 +69,7 @@ public class CheckpointTests : GameTest
     }
 
     [Fact]
-    public void J21_TwoMovesAreUndoneOneByOneByBackAndByTheUndoButton()
+    public void TwoMovesAreUndoneOneByOneByBackAndByTheUndoButton()
     {
         Player walker = level.players[2];
         Waypoint start = walker.currentWaypoint, button = level.tiles[(2, 1)];
@@ -91,7 +91,7 @@ public class CheckpointTests : GameTest
         Assert.Equal(start.transform.position, walker.playerMovement.position);
         Assert.Equal(2, start.globals.PlayerUsing);
         Assert.Equal(0, button.globals.PlayerUsing);
-        Assert.Equal(global::Player.PlayerStates.Idle, walker.playerState);
+        Assert.Equal(Player.PlayerStates.Idle, walker.playerState);
         Assert.Equal(GroundButton.ButtonStates.highlighted, button.globals.myButton.currentState);
         Assert.Single(Checkpoints[0].restorePoints);
         Assert.False(CameraUI.Instance.undoButton.interactable);

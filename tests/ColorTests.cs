@@ -40,7 +40,7 @@ public class ColorTests : GameTest
     }
 
     [Fact]
-    public void J8_AProfileChosenWithTheButtonRecoloursTheCharacterAndIsReadBackAfterARestart()
+    public void AProfileChosenWithTheButtonRecoloursTheCharacterAndIsReadBackAfterARestart()
     {
         Mesh body = null;
         TestLevel.LoadLevelScene(1, 1, level => body = Body(level));

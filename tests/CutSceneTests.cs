@@ -71,7 +71,7 @@ public class CutSceneTests : GameTest
     }
 
     [Fact]
-    public void J30_TheIntroScrubbedToItsEndOpensTheDoorAndItsEventsLoadLevel1_1()
+    public void TheIntroScrubbedToItsEndOpensTheDoorAndItsEventsLoadLevel1_1()
     {
         Play("Intro");
         Rewired.Player input = ReInput.players.GetPlayer(0);

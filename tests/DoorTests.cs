@@ -50,7 +50,7 @@ public class DoorTests : GameTest
     }
 
     [Fact]
-    public void J22_TheCharactersOpenTheDoorAndTapsTurnItsPiecesUntilPoweredWhichUnlocksIt()
+    public void TheCharactersOpenTheDoorAndTapsTurnItsPiecesUntilPoweredWhichUnlocksIt()
     {
         OpenTheDoorAndTurnTheEastPiece();
         Assert.True(Channel(source, 1).fullPower);

@@ -30,7 +30,7 @@ public class FlowTests : GameTest
     }
 
     [Fact]
-    public void J28_ALevelCompleteLoadsTheNextLevelWithProgressSaved()
+    public void ALevelCompleteLoadsTheNextLevelWithProgressSaved()
     {
         Level(1, 1);
         TestLevel.PanelEvent("LoadNextLevel");
@@ -79,7 +79,7 @@ public class FlowTests : GameTest
     }
 
     [Fact]
-    public void J29_TheExpoCapLoadsDemoEndWhichResetsSettingsAndProgressAndReturnsToSceneOne()
+    public void TheExpoCapLoadsDemoEndWhichResetsSettingsAndProgressAndReturnsToSceneOne()
     {
         Level(1, 2, GameManager.GameModes.Exhibitor);
         // The last visitor's settings

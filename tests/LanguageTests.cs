@@ -37,7 +37,7 @@ public class LanguageTests : GameTest
     static Language Lang(int index) { return LanguageManager.Instance.Languages[index]; }
 
     [Fact]
-    public void J7_ALanguageButtonTranslatesEveryTextAndTheChoiceIsReadBackAfterARestart()
+    public void ALanguageButtonTranslatesEveryTextAndTheChoiceIsReadBackAfterARestart()
     {
         BootScene.Managers();
         new GameObject("EventSystem").AddComponent<EventSystem>();

@@ -31,7 +31,7 @@ public class LaserTests : GameTest
     }
 
     [Fact]
-    public void J24_SwitchingOpensTheNewCharactersPlatformsAndClosesTheOldOnesWhichOthersCannotCross()
+    public void SwitchingOpensTheNewCharactersPlatformsAndClosesTheOldOnesWhichOthersCannotCross()
     {
         level.Click(level.players[1].currentWaypoint);
         Run(0.5f);

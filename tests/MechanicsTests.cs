@@ -61,7 +61,7 @@ public class BoostLadderPortalTests : MechanicsTest
     }
 
     [Fact]
-    public void J14_ACharacterHopsOverAnotherAndBoostsUpOffIt()
+    public void ACharacterHopsOverAnotherAndBoostsUpOffIt()
     {
         Waypoint beyond = TestLevel.Tile(5, 1), high = TestLevel.Tile<Waypoint>(4, 2, 1f);
         StartLevel();
@@ -237,7 +237,7 @@ public class GroundButtonTests : MechanicsTest
     }
 
     [Fact]
-    public void J16_APressMovesASliderToItsStopAndTheReleaseBringsItBack()
+    public void APressMovesASliderToItsStopAndTheReleaseBringsItBack()
     {
         MoveableSlider slider = Slider();
         Animator gate = new GameObject("Gate").AddComponent<Animator>();
@@ -368,7 +368,7 @@ public class WeightedPlatformTests : MechanicsTest
     }
 
     [Fact]
-    public void J17_ACharacterOntoOneSideMovesBothPlatformsAndCountsOneUse()
+    public void ACharacterOntoOneSideMovesBothPlatformsAndCountsOneUse()
     {
         Go(Character(2), onLeft);
         Run(1.5f);
@@ -471,7 +471,7 @@ public class LeverTests : MechanicsTest
     }
 
     [Fact]
-    public void J18_APullSwitchesTheControlledPartsAfterTheirDelaysAndOpensAWay()
+    public void APullSwitchesTheControlledPartsAfterTheirDelaysAndOpensAWay()
     {
         Pull();
 
@@ -559,7 +559,7 @@ public class MultiButtonEventTests : MechanicsTest
     }
 
     [Fact]
-    public void J19_TwoPressedButtonsRunTheActionsInOrderAfterTheirWaitsAndClearUndo()
+    public void TwoPressedButtonsRunTheActionsInOrderAfterTheirWaitsAndClearUndo()
     {
         Go(Character(2), Tile(3, 0));
         level.Click(Tile(0, 1));

@@ -67,7 +67,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J10_MenuStatesFollowHandlersAndRewiredActionsAndUICancelGoesBack()
+    public void MenuStatesFollowHandlersAndRewiredActionsAndUICancelGoesBack()
     {
         MainMenuManager menu = TestMenu.Build();
         Animator anim = menu.Part<Animator>("anim");
@@ -105,7 +105,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J11_TheMenuShowsSavedProgressAndAChosenLevelLoadsItsScene()
+    public void TheMenuShowsSavedProgressAndAChosenLevelLoadsItsScene()
     {
         SaveProgress();
         MainMenuManager menu = TestMenu.Build();

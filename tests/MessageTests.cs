@@ -34,7 +34,7 @@ public class MessageTests : GameTest
     }
 
     [Fact]
-    public void J27_AChatIsTypedOutSkippedAndDismissedThenATutorialGatesMovesUntilDone()
+    public void AChatIsTypedOutSkippedAndDismissedThenATutorialGatesMovesUntilDone()
     {
         UIMessage chat = TestLevel.Message(UIMessage.MessageTypes.Chat, "Woo");
         chat.player = 1;

@@ -29,7 +29,7 @@ public class PauseTests : GameTest
     static bool Paused(string bus) { return FMODUnity.RuntimeManager.Buses[bus].paused; }
 
     [Fact]
-    public void J26_StartPausesUICancelResumesAndQuitToMenuLoadsTheMenu()
+    public void StartPausesUICancelResumesAndQuitToMenuLoadsTheMenu()
     {
         Press("Start");
         Assert.Equal(CameraUI.UIStates.pauseMenu, ui.UIState);

@@ -25,7 +25,7 @@ public class PlayTests : GameTest
     static bool PathFailPlayed { get { return TestLevel.Played("event:/SFX/InGame/Path Fail") > 0; } }
 
     [Fact]
-    public void J12_AClickWalksTheActiveCharacterTileByTileAndAnUnreachableTileFails()
+    public void AClickWalksTheActiveCharacterTileByTileAndAnUnreachableTileFails()
     {
         Player walker = level.players[2];
         Assert.Equal(2, PlayerManager.Instance.activePlayer);
@@ -50,7 +50,7 @@ public class PlayTests : GameTest
     }
 
     [Fact]
-    public void J13_AClickOnAnotherCharactersTileSwitchesToItAndATabSwitchesToTheNext()
+    public void AClickOnAnotherCharactersTileSwitchesToItAndATabSwitchesToTheNext()
     {
         level.Click(Tile(0, 1));
         Run(0.5f);
@@ -59,7 +59,7 @@ public class PlayTests : GameTest
         Assert.True(level.players[1].playerAppearance.selected);
         Assert.False(level.players[2].playerAppearance.selected);
         Assert.True(ColorManager.Instance.playerColors[1].anim.GetBool("Selected"));
-        Assert.Equal(global::Player.PlayerStates.Sitting, level.players[2].playerState);
+        Assert.Equal(Player.PlayerStates.Sitting, level.players[2].playerState);
         Assert.True(level.players[2].anim.GetBool("Sitting"));
         Assert.Equal(Tile(2, 1), level.players[2].currentWaypoint);
 
@@ -72,7 +72,7 @@ public class PlayTests : GameTest
     }
 
     [Fact]
-    public void J15_AGamepadPushMovesTheWalkTargetOneTileAndSubmitWalksThere()
+    public void AGamepadPushMovesTheWalkTargetOneTileAndSubmitWalksThere()
     {
         Player walker = level.players[2];
         WalkTarget target = walker.walkTarget;

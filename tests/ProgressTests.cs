@@ -31,7 +31,7 @@ public class ProgressTests : GameTest
     }
 
     [Fact]
-    public void J5_ALevelCompletedInPlayIsSavedAndReadBackOnTheNextRun()
+    public void ALevelCompletedInPlayIsSavedAndReadBackOnTheNextRun()
     {
         PlayLevelUntilPanelEvent("LoadNextLevel");
         Assert.Equal("Level1_2", SceneManager.GetActiveScene().name);

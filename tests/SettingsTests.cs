@@ -66,7 +66,7 @@ public class SettingsTests : GameTest
     }
 
     [Fact]
-    public void J2_SettingsChangedOnTheSettingsScreenAreSavedAndShownAgainAfterARestart()
+    public void SettingsChangedOnTheSettingsScreenAreSavedAndShownAgainAfterARestart()
     {
         StartLevel();
         ChangeSettings();
@@ -155,7 +155,7 @@ public class SettingsTests : GameTest
     }
 
     [Fact]
-    public void J3_AtFiveFramesASecondQualityAndResolutionDropAndTheNoticeShowsLow()
+    public void AtFiveFramesASecondQualityAndResolutionDropAndTheNoticeShowsLow()
     {
         SetDisplay();
         StartLevel(1f / 5f);
@@ -231,7 +231,7 @@ public class SettingsTests : GameTest
     }
 
     [Fact]
-    public void J4_GamepadThenMouseKeyboardAndTouchAreDetectedAndInputSwapFollows()
+    public void GamepadThenMouseKeyboardAndTouchAreDetectedAndInputSwapFollows()
     {
         StartLevel();
         GameObject[] swapped = TestLevel.InputSwap();

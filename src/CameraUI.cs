@@ -97,7 +97,7 @@ public class CameraUI : MonoBehaviour
     private Coroutine waitAndChange;
 
     [Tooltip("Speed of Typewriter")]
-    private float typingPopUpDelay;
+    private float typingStartTime;
     private float wordRevealTimeElapsed;
     private int messageCharacterCount;
 
@@ -231,7 +231,7 @@ public class CameraUI : MonoBehaviour
     /// that dismissed or opened a popup does not also move or switch a player. Starting this again
     /// stops any earlier run, so only the latest rights are applied.
     /// </summary>
-    private IEnumerator WaitAndChangeMovement(bool move, Players chat_canSwitchPlayers)
+    private IEnumerator WaitAndChangeMovement(bool canMovePlayers, Players canSwitchPlayers)
     {
 
 
@@ -239,8 +239,8 @@ public class CameraUI : MonoBehaviour
         PlayerManager.Instance.popup_canSwitchPlayers = Players.None;
 
         yield return new WaitForSeconds(.25f);
-        PlayerManager.Instance.popup_canMovePlayers = move;
-        PlayerManager.Instance.popup_canSwitchPlayers = chat_canSwitchPlayers;
+        PlayerManager.Instance.popup_canMovePlayers = canMovePlayers;
+        PlayerManager.Instance.popup_canSwitchPlayers = canSwitchPlayers;
 
     }
 
@@ -641,7 +641,7 @@ public class CameraUI : MonoBehaviour
             nameText.color = ColorManager.Instance.playerColors[currentMessage.player].CurrentProfile.GUI;
             chatWindow.SetActive(true);
             typing = true;
-            typingPopUpDelay = Time.time + .3f;
+            typingStartTime = Time.time + .3f;
             currentChatText = LanguageManager.Instance.GetLocalizedValue(currentMessage.messageKey);
 
             if (currentMessage.messageKey == "Woo")
@@ -907,7 +907,7 @@ public class CameraUI : MonoBehaviour
                 //typewriting text anim
                 if (typing)
                 {
-                    if (Time.time > typingPopUpDelay)
+                    if (Time.time > typingStartTime)
                     {
                         currentMessage.StartSoundEffect();
                         wordRevealTimeElapsed += Time.deltaTime;

@@ -57,19 +57,19 @@ public class OrientationGroup3D : MonoBehaviour
 	private void Reset()
 	{
 		cam = Camera.main;
-		positionPortrait = base.transform.localPosition;
-		positionLandscape = base.transform.localPosition;
-		rotationPortrait = base.transform.localRotation.eulerAngles;
-		rotationLandscape = base.transform.localRotation.eulerAngles;
-		scalePortrait = base.transform.localScale;
-		scaleLandscape = base.transform.localScale;
+		positionPortrait = transform.localPosition;
+		positionLandscape = transform.localPosition;
+		rotationPortrait = transform.localRotation.eulerAngles;
+		rotationLandscape = transform.localRotation.eulerAngles;
+		scalePortrait = transform.localScale;
+		scaleLandscape = transform.localScale;
 	}
 
 	private void AdjustForResolution()
 	{
 		// With no camera the transform is left untouched; Start and Update still read the camera
 		// directly.
-		if (!(cam != null))
+		if (cam == null)
 		{
 			return;
 		}
@@ -77,30 +77,30 @@ public class OrientationGroup3D : MonoBehaviour
 		{
 			if (adjustPosition)
 			{
-				base.transform.localPosition = positionLandscape;
+				transform.localPosition = positionLandscape;
 			}
 			if (adjustRotation)
 			{
-				base.transform.localRotation = Quaternion.Euler(rotationLandscape);
+				transform.localRotation = Quaternion.Euler(rotationLandscape);
 			}
 			if (adjustScale)
 			{
-				base.transform.localScale = scaleLandscape;
+				transform.localScale = scaleLandscape;
 			}
 		}
 		else
 		{
 			if (adjustPosition)
 			{
-				base.transform.localPosition = positionPortrait;
+				transform.localPosition = positionPortrait;
 			}
 			if (adjustRotation)
 			{
-				base.transform.localRotation = Quaternion.Euler(rotationPortrait);
+				transform.localRotation = Quaternion.Euler(rotationPortrait);
 			}
 			if (adjustScale)
 			{
-				base.transform.localScale = scalePortrait;
+				transform.localScale = scalePortrait;
 			}
 		}
 	}

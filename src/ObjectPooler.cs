@@ -27,17 +27,17 @@ public class ObjectPooler : MonoBehaviour
         // the prefab is saved active.
         for (int i = 0; i < pooledAmount; i++)
         {
-            GameObject obj = (GameObject)Instantiate(pooledObject);
-            obj.SetActive(false);
+            GameObject newObject = Instantiate(pooledObject);
+            newObject.SetActive(false);
             if (createContainer)
             {
-                obj.transform.SetParent(container.transform, false);
+                newObject.transform.SetParent(container.transform, false);
             }
             else
             {
-                obj.transform.SetParent(transform, false);
+                newObject.transform.SetParent(transform, false);
             }
-            pooledObjects.Add(obj);
+            pooledObjects.Add(newObject);
         }
     }
 
@@ -55,17 +55,17 @@ public class ObjectPooler : MonoBehaviour
 
         if (willGrow)
         {
-            GameObject obj = (GameObject)Instantiate(pooledObject);
-            pooledObjects.Add(obj);
+            GameObject newObject = Instantiate(pooledObject);
+            pooledObjects.Add(newObject);
             if (createContainer)
             {
-                obj.transform.SetParent(container.transform, false);
+                newObject.transform.SetParent(container.transform, false);
             }
             else
             {
-                obj.transform.SetParent(transform, false);
+                newObject.transform.SetParent(transform, false);
             }
-            return obj;
+            return newObject;
         }
 
         // Reached when every object is in use and willGrow is off.

@@ -21,7 +21,7 @@ public class Dim : MonoBehaviour
 	{
 		if (rewiredPlayer.GetButtonDown (action)) {
 			// Blends 20% toward opaque black, so white becomes 0.8 grey.
-			image.color = Color.Lerp (startColor, new Color (0, 0, 0, 1), 0.2f);
+			image.color = Color.Lerp (startColor, Color.black, 0.2f);
 		}
 		if (rewiredPlayer.GetButtonUp (action)) {
 			image.color = startColor;

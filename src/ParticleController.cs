@@ -40,7 +40,7 @@ public class ParticleController : MonoBehaviour
 			}
 			else
 			{
-				base.gameObject.SetActive(false);
+				gameObject.SetActive(false);
 			}
 		}
 	}
@@ -78,6 +78,6 @@ public class ParticleController : MonoBehaviour
 	private IEnumerator Deactivate(float time)
 	{
 		yield return new WaitForSeconds(time);
-		base.gameObject.SetActive(false);
+		gameObject.SetActive(false);
 	}
 }

@@ -308,14 +308,14 @@ public class Moveable : MonoBehaviour
     }
 
     //step 7 set lerping off/on
-    public virtual void SetTargetPosition(bool isPlayerAdded, bool reset)
+    public virtual void SetTargetPosition(bool moveForward, bool reset)
     {
         bool directionChanged = false;
 
-        if (forward != isPlayerAdded)
+        if (forward != moveForward)
         {
             directionChanged = true;
-            forward = isPlayerAdded;
+            forward = moveForward;
         }
 
         if (forward)
@@ -339,7 +339,7 @@ public class Moveable : MonoBehaviour
             }
         }
 
-        previousDirection = isPlayerAdded;
+        previousDirection = moveForward;
     }
 
     /// <summary>
@@ -457,14 +457,14 @@ public class Moveable : MonoBehaviour
         }
     }
 
-    void TriggerActions(MoveableAction[] links)
+    void TriggerActions(MoveableAction[] actions)
     {
-        int maxLinks = links.Length;
-        for (int i = 0; i < maxLinks; i++)
+        int actionCount = actions.Length;
+        for (int i = 0; i < actionCount; i++)
         {
-            if (links[i] != null)
+            if (actions[i] != null)
             {
-                links[i].PerformAction();
+                actions[i].PerformAction();
             }
         }
     }

@@ -43,13 +43,13 @@ public class LeverControlled : MonoBehaviour
             StartCoroutine(EnableLink(w, immediate, on));
         }
 
-        foreach (ControlledAnimator animator in controlledAnimators)
+        foreach (ControlledAnimator controlledAnimator in controlledAnimators)
         {
-            StartCoroutine(SetBool(animator, immediate, on));
+            StartCoroutine(SetBool(controlledAnimator, immediate, on));
         }
     }
 
-    IEnumerator EnableGameObject(GameObject gameObject, bool immediate, bool on)
+    IEnumerator EnableGameObject(GameObject target, bool immediate, bool on)
     {
         float timeToDelayBy = enableDelay;
 
@@ -77,7 +77,7 @@ public class LeverControlled : MonoBehaviour
 
         if (pullOrPushed)
         {
-            gameObject.SetActive(on);
+            target.SetActive(on);
         }
     }
 

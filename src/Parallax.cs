@@ -169,13 +169,13 @@ public class Parallax : MonoBehaviour
 		{
 			pointerEventData.position = rewiredMouse.screenPosition;
 		}
-		List<RaycastResult> list = new List<RaycastResult>();
-		EventSystem.current.RaycastAll(pointerEventData, list);
-		if (list.Count > 0)
+		List<RaycastResult> raycastResults = new List<RaycastResult>();
+		EventSystem.current.RaycastAll(pointerEventData, raycastResults);
+		if (raycastResults.Count > 0)
 		{
-			foreach (RaycastResult item in list)
+			foreach (RaycastResult result in raycastResults)
 			{
-				if (item.gameObject.name == "Parallax")
+				if (result.gameObject.name == "Parallax")
 				{
 					dragging = true;
 					// Continuing needs the press to begin within the last 2% of the timeline;
@@ -215,7 +215,7 @@ public class Parallax : MonoBehaviour
 		{
 			return;
 		}
-		bool flag = true;
+		bool shouldFling = true;
 		// Release at the end over a named button hands over to the intro or outro and skips the
 		// fling.
 		if (animTime > 0.97f && canContinue)
@@ -229,30 +229,30 @@ public class Parallax : MonoBehaviour
 			{
 				pointerEventData.position = rewiredMouse.screenPosition;
 			}
-			List<RaycastResult> list = new List<RaycastResult>();
-			EventSystem.current.RaycastAll(pointerEventData, list);
-			if (list.Count > 0)
+			List<RaycastResult> raycastResults = new List<RaycastResult>();
+			EventSystem.current.RaycastAll(pointerEventData, raycastResults);
+			if (raycastResults.Count > 0)
 			{
-				foreach (RaycastResult item in list)
+				foreach (RaycastResult result in raycastResults)
 				{
-					if (item.gameObject.name == "06-DoorButton" && intro != null)
+					if (result.gameObject.name == "06-DoorButton" && intro != null)
 					{
 						triggeredNextScene = true;
 						intro.DoorButtonPressed();
-						flag = false;
+						shouldFling = false;
 						break;
 					}
-					if (item.gameObject.name == "06-LantriButton" && outro != null)
+					if (result.gameObject.name == "06-LantriButton" && outro != null)
 					{
 						outro.LantriPressed();
 						triggeredNextScene = true;
-						flag = false;
+						shouldFling = false;
 						break;
 					}
 				}
 			}
 		}
-		if (!flag)
+		if (!shouldFling)
 		{
 			return;
 		}
@@ -263,14 +263,14 @@ public class Parallax : MonoBehaviour
 		{
 			averageVelocity += previousVelocity[i];
 		}
-		averageVelocity /= (float)previousVelocityCount;
+		averageVelocity /= previousVelocityCount;
 		if (averageVelocity > maxVelocity)
 		{
 			averageVelocity = maxVelocity;
 		}
-		else if (averageVelocity < 0f - maxVelocity)
+		else if (averageVelocity < -maxVelocity)
 		{
-			averageVelocity = 0f - maxVelocity;
+			averageVelocity = -maxVelocity;
 		}
 		lerpTime = Mathf.Abs(averageVelocity) * 0.025f;
 		if (lerpTime < lerpTimes.x)
@@ -317,27 +317,27 @@ public class Parallax : MonoBehaviour
 			{
 				// Wheel is weighted four times the other axes; signs are negated so upward input
 				// moves backwards unless invert is set.
-				float num = 0f - (rewiredPlayer.GetAxis("MouseWheel") * 4f) - rewiredPlayer.GetAxis("UIVertical") - rewiredPlayer.GetAxis("Scroll");
+				float scrollInput = -(rewiredPlayer.GetAxis("MouseWheel") * 4f) - rewiredPlayer.GetAxis("UIVertical") - rewiredPlayer.GetAxis("Scroll");
 				if (!InputHelper.Instance.UsingCursor)
 				{
-					num -= rewiredPlayer.GetAxis("MouseY");
+					scrollInput -= rewiredPlayer.GetAxis("MouseY");
 				}
 				if (invert)
 				{
-					num *= -1f;
+					scrollInput *= -1f;
 				}
-				float num2 = scrollModifierWheelArrows;
+				float scrollSpeed = scrollModifierWheelArrows;
 				if (rewiredPlayer.GetButton("MouseSpeedUp"))
 				{
-					num2 *= 2f;
+					scrollSpeed *= 2f;
 				}
 				if (rewiredPlayer.GetButton("MouseSlowDown"))
 				{
-					num2 *= 0.5f;
+					scrollSpeed *= 0.5f;
 				}
 				// Submit at the end acts like pressing the end button when no scroll input is
 				// present this frame.
-				if (num == 0f)
+				if (scrollInput == 0f)
 				{
 					if (animTime > 0.98f && rewiredPlayer.GetButtonDown("UISubmit"))
 					{
@@ -360,10 +360,10 @@ public class Parallax : MonoBehaviour
 						useLerp = false;
 					}
 					startLerp = animTime;
-					// Each frame of axis input restarts an eased glide; e.g. num 1 with modifier
+					// Each frame of axis input restarts an eased glide; e.g. scrollInput 1 with modifier
 					// 0.01 aims 0.01 ahead over 0.15 s.
-					stopLerp = Mathf.Clamp01(animTime + num * num2);
-					lerpTime = Mathf.Abs(num) * 0.15f;
+					stopLerp = Mathf.Clamp01(animTime + scrollInput * scrollSpeed);
+					lerpTime = Mathf.Abs(scrollInput) * 0.15f;
 					currentLerpTime = 0f;
 					useLerp = true;
 				}
@@ -386,42 +386,41 @@ public class Parallax : MonoBehaviour
 				useLerp = false;
 			}
 			// Sine ease-out: fast start, slowing to the target.
-			float num3 = currentLerpTime / lerpTime;
-			num3 = Mathf.Sin(num3 * Mathf.PI * 0.5f);
-			AnimTime = Mathf.Lerp(startLerp, stopLerp, num3);
+			float progress = currentLerpTime / lerpTime;
+			progress = Mathf.Sin(progress * Mathf.PI * 0.5f);
+			AnimTime = Mathf.Lerp(startLerp, stopLerp, progress);
 		}
 		if (!dragging || (gameManager.InputMethod != GameManager.InputMethods.Mouse && gameManager.InputMethod != GameManager.InputMethods.Touch))
 		{
 			return;
 		}
-		float num4 = 0f;
-		num4 = ((gameManager.InputMethod != GameManager.InputMethods.Touch) ? rewiredMouse.screenPosition.y : Input.GetTouch(0).position.y);
-		float num5 = touchDownY - num4;
-		float num6 = num5 / (float)Screen.height;
+		float pointerY = (gameManager.InputMethod != GameManager.InputMethods.Touch) ? rewiredMouse.screenPosition.y : Input.GetTouch(0).position.y;
+		float dragDistance = touchDownY - pointerY;
+		float dragPercent = dragDistance / Screen.height;
 		// Movement under the dead zone is dropped; once passed, the threshold distance is
 		// subtracted so the scene does not jump.
 		if (!canScroll)
 		{
-			if (Mathf.Abs(num6) > minimumDragPercentAdjusted)
+			if (Mathf.Abs(dragPercent) > minimumDragPercentAdjusted)
 			{
 				canScroll = true;
-				scrollModifier = num5;
+				scrollModifier = dragDistance;
 				canContinue = false;
 			}
-			num5 = 0f;
+			dragDistance = 0f;
 		}
 		else
 		{
-			num5 -= scrollModifier;
+			dragDistance -= scrollModifier;
 		}
-		num6 = num5 / (float)Screen.height;
+		dragPercent = dragDistance / Screen.height;
 		// A full screen-height drag moves the timeline by dampPercent; dragging up advances it.
-		float num7 = num6 * dampPercent;
-		AnimTime = startTime - num7;
-		float item = num4 - previousY;
+		float dampedPercent = dragPercent * dampPercent;
+		AnimTime = startTime - dampedPercent;
+		float velocity = pointerY - previousY;
 		// Keeps the window at previousVelocityCount by adding the newest and dropping the oldest.
-		previousVelocity.Add(item);
+		previousVelocity.Add(velocity);
 		previousVelocity.RemoveAt(0);
-		previousY = num4;
+		previousY = pointerY;
 	}
 }

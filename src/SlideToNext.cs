@@ -65,16 +65,16 @@ public class SlideToNext : MonoBehaviour
             // The distance is divided by screen width, so a drag across the whole screen is 1. On
             // a 1920-wide screen, 480 px gives 0.25. forward counts leftward movement.
             if (forward)
-                slidePercent = (float)(xStart - Input.GetTouch(0).position.x) / Screen.width;
+                slidePercent = (xStart - Input.GetTouch(0).position.x) / Screen.width;
             else
-                slidePercent = (float)(Input.GetTouch(0).position.x - xStart) / Screen.width;
+                slidePercent = (Input.GetTouch(0).position.x - xStart) / Screen.width;
         }
         else
         {
             if (forward)
-                slidePercent = (float)(xStart - Input.mousePosition.x) / Screen.width;
+                slidePercent = (xStart - Input.mousePosition.x) / Screen.width;
             else
-                slidePercent = (float)(Input.mousePosition.x - xStart) / Screen.width;
+                slidePercent = (Input.mousePosition.x - xStart) / Screen.width;
         }
 
         // Clamp the value for safety.

@@ -152,26 +152,26 @@ public class LevelButton : MonoBehaviour, ISelectHandler
      */
     public void UpdateCollectables()
     {
-        int buttonCount = collectables.Length;
+        int imageCount = collectables.Length;
         // With 3 collectables and 5 images, images 0 and 2 shrink to 0.8, images 3 and 4 hide, and
         // any found one grows to 1.3.
-        int levelCount = level.collectablesFound.Length;
+        int collectableCount = level.collectablesFound.Length;
 
         // Check the image arrays
-        for (int i = 0; i < buttonCount; i++)
+        for (int i = 0; i < imageCount; i++)
         {
             // Set the edge collectables to a smaller scale if there is multiple to show
-            if (i == 0 || i == levelCount - 1)
+            if (i == 0 || i == collectableCount - 1)
             {
                 // A single collectable is never shrunk, since it is both the first and last edge.
-                if (levelCount > 1)
+                if (collectableCount > 1)
                 {
                     collectables[i].rectTransform.localScale = new Vector3(.8f, .8f, 1);
                 }
             }
 
             // If this is a valid level
-            if (i < levelCount)
+            if (i < collectableCount)
             {
                 // Show the new picture if found
                 if (level.collectablesFound[i])

@@ -53,12 +53,12 @@ public class WinScreen : MonoBehaviour
         StartCoroutine(LoadMenuActions("Level2_1"));
     }
 
-    IEnumerator LoadMenuActions(string Level)
+    IEnumerator LoadMenuActions(string sceneName)
     {
         InputHelper.Instance.FadeAnimator.SetTrigger("FadeOut");
         // WaitForSeconds uses scaled time, so the load never starts while timeScale is 0.
         yield return new WaitForSeconds(1f);
-        ao = SceneManager.LoadSceneAsync(Level);
+        ao = SceneManager.LoadSceneAsync(sceneName);
         // Unity holds progress at 0.9 while activation is blocked, and isDone stays false until
         // activation. Allowing it at 0.9 switches scenes as soon as loading finishes.
         ao.allowSceneActivation = false;

@@ -296,7 +296,7 @@ public class MainMenuManager : MonoBehaviour
         if (agreeToggle.isOn)
         {
             hasAgreed = true;
-            SwitchMenuState(0);
+            SwitchMenuState((int)MenuStates.MainMenu);
         }
         else
         {
@@ -1549,7 +1549,7 @@ public class MainMenuManager : MonoBehaviour
     public void AmuletPressed(int player)
     {
         // Pitch rises by 0.1 per amulet number, so amulet 3 plays at pitch parameter 0.3.
-        AudioManager.Instance.PlaySoundEffect(amuletPressedSound, "Pitch", (float)player * 0.1f);
+        AudioManager.Instance.PlaySoundEffect(amuletPressedSound, "Pitch", player * 0.1f);
         amuletTimeOut = Time.time + amuletTimeOutInterval;
 
         // Each press appends the amulet number as a digit. For example, presses 1, 3, 2 build
@@ -2005,17 +2005,17 @@ public class MainMenuManager : MonoBehaviour
     }
 
     /// <summary>
-    /// checkpointNoZero is a zero-based checkpoint index into the stat arrays. An index beyond an
+    /// checkpointIndex is a zero-based checkpoint index into the stat arrays. An index beyond an
     /// array's length hides that stat rather than throwing.
     /// </summary>
-    public void UpdateCheckpointStats(LevelManager.Level level, int checkpointNoZero)
+    public void UpdateCheckpointStats(LevelManager.Level level, int checkpointIndex)
     {
         string noStat = "";
         if (level.complete)
         {
             #region BestTime
             // Check if the array is too small
-            if (level.bestTime.Length <= checkpointNoZero)
+            if (level.bestTime.Length <= checkpointIndex)
             {
                 BestTimeContainer.SetActive(false);
                 BestTime.text = noStat;
@@ -2023,7 +2023,7 @@ public class MainMenuManager : MonoBehaviour
             else
             {
                 // Check if the time is Empty
-                if (level.bestTime[checkpointNoZero] <= 0)
+                if (level.bestTime[checkpointIndex] <= 0)
                 {
                     BestTimeContainer.SetActive(false);
                     BestTime.text = noStat;
@@ -2031,7 +2031,7 @@ public class MainMenuManager : MonoBehaviour
                 else
                 {
                     BestTimeContainer.SetActive(true);
-                    System.TimeSpan span = System.TimeSpan.FromSeconds(level.bestTime[checkpointNoZero]);
+                    System.TimeSpan span = System.TimeSpan.FromSeconds(level.bestTime[checkpointIndex]);
                     BestTime.text = string.Format("{0:00}:{1:00}", span.Minutes, span.Seconds);
                 }
             }
@@ -2039,7 +2039,7 @@ public class MainMenuManager : MonoBehaviour
 
             #region BestMoves
             // Check if the array is too small
-            if (level.bestMoveCount.Length <= checkpointNoZero)
+            if (level.bestMoveCount.Length <= checkpointIndex)
             {
                 BestMoveContainer.SetActive(false);
                 BestMoveCount.text = noStat;
@@ -2047,7 +2047,7 @@ public class MainMenuManager : MonoBehaviour
             else
             {
                 // Check if the moves are 0 or less
-                if (level.bestMoveCount[checkpointNoZero] <= 0)
+                if (level.bestMoveCount[checkpointIndex] <= 0)
                 {
                     BestMoveContainer.SetActive(false);
                     BestMoveCount.text = noStat;
@@ -2055,7 +2055,7 @@ public class MainMenuManager : MonoBehaviour
                 else
                 {
                     BestMoveContainer.SetActive(true);
-                    BestMoveCount.text = level.bestMoveCount[checkpointNoZero].ToString();
+                    BestMoveCount.text = level.bestMoveCount[checkpointIndex].ToString();
                 }
             }
             #endregion
@@ -2063,7 +2063,7 @@ public class MainMenuManager : MonoBehaviour
             #region BestUndos
 
             // Check if the array is too small
-            if (level.undoCount.Length <= checkpointNoZero)
+            if (level.undoCount.Length <= checkpointIndex)
             {
                 BestUndoContainer.SetActive(false);
                 BestUndo.text = noStat;
@@ -2071,7 +2071,7 @@ public class MainMenuManager : MonoBehaviour
             else
             {
                 // Check if the undos is -1 or less
-                if (level.undoCount[checkpointNoZero] < 0)
+                if (level.undoCount[checkpointIndex] < 0)
                 {
                     BestUndoContainer.SetActive(false);
                     BestUndo.text = noStat;
@@ -2079,7 +2079,7 @@ public class MainMenuManager : MonoBehaviour
                 else
                 {
                     BestUndoContainer.SetActive(true);
-                    BestUndo.text = level.undoCount[checkpointNoZero].ToString();
+                    BestUndo.text = level.undoCount[checkpointIndex].ToString();
                 }
             }
             #endregion

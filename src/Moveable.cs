@@ -347,7 +347,7 @@ public class Moveable : MonoBehaviour
     /// </summary>
     public virtual void StartLerp(bool moveStopped, bool reset)
     {
-        //step 8 use on/off method to allow movement of lerp once oveSpeed has landed and lerped up
+        //step 8 use on/off method to allow movement of lerp once moveSpeed has landed and lerped up
         if (canTriggerLerp)
         {
             if (moveStopped)

@@ -133,7 +133,7 @@ public class Parallax : MonoBehaviour
 		gameManager = GameManager.Instance;
 		rewiredPlayer = ReInput.players.GetPlayer(0);
 		rewiredMouse = InputHelper.Instance.mouse;
-		animator = base.transform.root.GetComponent<Animator>();
+		animator = transform.root.GetComponent<Animator>();
 		center = GetComponent<RectTransform>();
 		// Four samples of per-frame vertical movement are averaged for the release velocity.
 		previousVelocityCount = 4;

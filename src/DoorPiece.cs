@@ -154,14 +154,12 @@ public class DoorPiece : MonoBehaviour
             if(i == fillChamber -1 && powerSource)
             {
                 channels[i].fullPower = true;
-                channels[i].fullPower = true;
                 channels[i].powerSource = true;
                 // Source channels start fully powered so they can seed the search in FindPower.
                 UpdateFillColor(channels[i], colorManager.playerColors[stoneColor].CurrentProfile.primary);
             }
             else
             {
-                channels[i].fullPower = false;
                 channels[i].fullPower = false;
                 UpdateFillColor(channels[i], myDoor.unlitColor);
             }

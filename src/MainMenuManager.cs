@@ -568,7 +568,6 @@ public class MainMenuManager : MonoBehaviour
                 // realLevelNum runs across all worlds while lvlNum restarts at 1 per world. The
                 // displayed number is therefore global, but names and myLevel are per-world.
                 button.LevelText.text = realLevelNum.ToString();
-                RectTransform Rto = clone.GetComponent<RectTransform>();
 
                 // Object name follows the same "Level{world}_{level}" pattern as the scene names
                 // loaded in WaitAndLoadLevel, for example "Level2_3".

@@ -198,7 +198,6 @@ public class Player : MonoBehaviour
                         lookTarget = null;
                     if (lookTarget != null)
                     {
-                        Vector3PlayerY(lookTarget.position);
                         // The target is flattened to the character's height so the turn only yaws;
                         // a random offset of up to 50 degrees either way keeps the characters from
                         // all facing the camera identically.

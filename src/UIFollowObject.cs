@@ -52,6 +52,11 @@ public class UIFollowObject : MonoBehaviour
                 camMaster = CameraMaster.Instance;
             }
 
+            if (audioManager == null)
+            {
+                audioManager = AudioManager.Instance;
+            }
+
             if (animator != null)
             {
                 // Resets the animator so the show animation replays from its start.

@@ -71,7 +71,7 @@ public class HelperTests : GameTest
         var prefab = new GameObject("ChatBubble");
         prefab.SetActive(false);
         prefab.AddComponent<RectTransform>();
-        prefab.AddComponent<UIFollowObject>();
+        prefab.AddComponent<UIFollowObject>().audioClipName = "event:/SFX/UI/Bubble";
         ObjectPooler pool = Helper<ObjectPooler>(("pooledObject", prefab), ("pooledAmount", 2));
         BootScene.Wake(pool);
         Run(0.5f);
@@ -82,6 +82,7 @@ public class HelperTests : GameTest
         bubble.FollowObject = head;
         bubble.gameObject.SetActive(true);
         Assert.Equal((Vector2)level.camera.WorldToViewportPoint(head.position), bubble.GetComponent<RectTransform>().anchorMin);
+        Assert.Equal(1, TestLevel.Played("event:/SFX/UI/Bubble"));
         Run(0.1f);
         Assert.True(bubble.gameObject.activeInHierarchy);
         Assert.NotEqual(bubble.gameObject, pool.GetPooledObject());

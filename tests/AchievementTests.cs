@@ -14,12 +14,6 @@ public class AchievementTests : GameTest
 {
     static bool Unlocked(int id) { return AchievementManager.Instance.Achievements[id].Unlocked; }
 
-    static bool OnSteam(string id)
-    {
-        SteamUserStats.GetAchievement(id, out bool achieved);
-        return achieved;
-    }
-
     static void Boot()
     {
         BootScene.AddScenes();

@@ -1,5 +1,4 @@
 using Rewired;
-using Steamworks;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -62,14 +61,6 @@ public class CutSceneTests : GameTest
         }
     }
 
-    static string ActiveScene { get { return SceneManager.GetActiveScene().name; } }
-
-    static bool Unlocked(string achievement)
-    {
-        SteamUserStats.GetAchievement(achievement, out bool unlocked);
-        return unlocked;
-    }
-
     [Fact]
     public void TheIntroScrubbedToItsEndOpensTheDoorAndItsEventsLoadLevel1_1()
     {
@@ -106,9 +97,9 @@ public class CutSceneTests : GameTest
         outro.gameObject.SendMessage("StartVictory");
         Assert.True(victorySound.activeSelf);
         Run(1.9f);
-        Assert.False(Unlocked("achievement_09"));
+        Assert.False(OnSteam("achievement_09"));
         Run(0.2f);
-        Assert.True(Unlocked("achievement_09"));
+        Assert.True(OnSteam("achievement_09"));
 
         outro.gameObject.SendMessage("ToggleFade");
         outro.gameObject.SendMessage("LoadCredits");
@@ -167,7 +158,7 @@ public class CutSceneTests : GameTest
         gold.gameObject.SendMessage("ToggleFade");
         Run(1.6f);
 
-        Assert.True(Unlocked("achievement_11"));
+        Assert.True(OnSteam("achievement_11"));
         Assert.Equal("LevelManager", ActiveScene);
         Assert.Equal((1, 1, 0), (GameManager.Instance.loadedWorld, GameManager.Instance.loadedLevel, GameManager.Instance.CurrentCheckpoint));
     }

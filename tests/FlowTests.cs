@@ -1,8 +1,6 @@
 using System.Linq;
 using Rewired;
-using Steamworks;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>
@@ -21,8 +19,6 @@ public class FlowTests : GameTest
         });
         Run(1f);
     }
-
-    static string ActiveScene { get { return SceneManager.GetActiveScene().name; } }
 
     static bool Song(string path, bool stopped)
     {
@@ -69,9 +65,9 @@ public class FlowTests : GameTest
         Level(3, 4);
         TestLevel.PanelEvent("LoadNextLevel");
         Run(0.5f);
-        SteamUserStats.GetAchievement("achievement_13", out bool early);
+        bool early = OnSteam("achievement_13");
         Run(1f);
-        SteamUserStats.GetAchievement("achievement_13", out bool unlocked);
+        bool unlocked = OnSteam("achievement_13");
 
         Assert.Equal("LevelManager", ActiveScene);
         Assert.False(early);

@@ -1,6 +1,9 @@
 using System;
 using System.IO;
+using Rewired;
+using Steamworks;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 // The engine stand-in is static, so tests run one at a time.
@@ -26,6 +29,21 @@ public abstract class GameTest : IDisposable
         int frames = Mathf.RoundToInt(seconds * 60f);
         for (int i = 0; i < frames; i++)
             Application.Step(1f / 60f);
+    }
+
+    /// <summary>Presses a Rewired action on the gamepad (see TestLevel.Press).</summary>
+    protected static void Press(string action)
+    {
+        TestLevel.Press(action, ControllerType.Joystick);
+    }
+
+    protected static string ActiveScene { get { return SceneManager.GetActiveScene().name; } }
+
+    /// <summary>Whether Steam holds the achievement.</summary>
+    protected static bool OnSteam(string id)
+    {
+        SteamUserStats.GetAchievement(id, out bool achieved);
+        return achieved;
     }
 
     /// <summary>The next run of the game: an empty engine on the same data folder.</summary>

@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using Rewired;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -13,11 +12,6 @@ using Xunit;
 /// </summary>
 public class MenuTests : GameTest
 {
-    static void Press(string action)
-    {
-        TestLevel.Press(action, ControllerType.Joystick);
-    }
-
     /// <summary>Presses the amulets of the code's digits, one after another.</summary>
     static void Enter(string code, float pause = 0f)
     {

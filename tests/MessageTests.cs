@@ -20,11 +20,6 @@ public class MessageTests : GameTest
         ui = CameraUI.Instance;
     }
 
-    static void Press(string action)
-    {
-        TestLevel.Press(action, ControllerType.Joystick);
-    }
-
     void Push(float horizontal)
     {
         input.SetAxis("UIHorizontal", horizontal, ControllerType.Joystick);

@@ -1,5 +1,4 @@
 using System.IO;
-using Rewired;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -19,11 +18,6 @@ public class PauseTests : GameTest
         TestLevel.LoadLevelScene(1, 1, built => levelsBuilt++);
         ui = CameraUI.Instance;
         Run(1f);
-    }
-
-    static void Press(string action)
-    {
-        TestLevel.Press(action, ControllerType.Joystick);
     }
 
     static bool Paused(string bus) { return FMODUnity.RuntimeManager.Buses[bus].paused; }

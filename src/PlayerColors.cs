@@ -46,7 +46,7 @@ public class PlayerColors : MonoBehaviour
             }
 
             // Store the profile index to the player prefs
-            PlayerPrefs.SetInt("Player" + transform.GetSiblingIndex() + "_Colors", activeProfile);
+            PlayerPrefs.SetInt(PlayerPrefKey, activeProfile);
         }
     }
 
@@ -88,7 +88,9 @@ public class PlayerColors : MonoBehaviour
     public Animator anim;
 
     private int playerNumber;
-    private string playerPrefKey;
+    // Formed from the sibling index, so it holds before Awake (a level's ColorManager hands over
+    // the chosen profiles first).
+    private string PlayerPrefKey => "Player" + transform.GetSiblingIndex() + "_Colors";
 
     #region MEMBER FUNCTIONS
 
@@ -99,12 +101,10 @@ public class PlayerColors : MonoBehaviour
     {
         // Figure out which player number you are...
         playerNumber = transform.GetSiblingIndex();
-        
-        playerPrefKey = "Player" + playerNumber + "_Colors";
 
         // Retrieve the previously stored profile index and activate it.
         // If nothing exists yet set it as 0.
-        ActiveProfile = PlayerPrefs.GetInt(playerPrefKey, 0);
+        ActiveProfile = PlayerPrefs.GetInt(PlayerPrefKey, 0);
     }
 
     #endregion

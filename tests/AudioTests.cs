@@ -3,7 +3,6 @@ using System.Linq;
 using FMOD.Studio;
 using FMODUnity;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -57,7 +56,7 @@ public class AudioTests : GameTest
 
         TestLevel.PanelEvent("LoadNextLevel");
         Run(0.5f);
-        Assert.Equal("Level1_2", SceneManager.GetActiveScene().name);
+        Assert.Equal("Level1_2", ActiveScene);
         Assert.True(song.isStopped && song.isReleased);
         Assert.Single(Started("event:/Music/World1_2"));
     }

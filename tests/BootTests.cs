@@ -11,7 +11,7 @@ public class BootTests : GameTest
         SceneManager.LoadScene(0);
 
         Run(2.9f);
-        Assert.Equal("Boot", SceneManager.GetActiveScene().name);
+        Assert.Equal("Boot", ActiveScene);
         Animator fade = InputHelper.Instance.FadeAnimator;
         Assert.False(fade.GetBool("FadeOut"));
 
@@ -19,7 +19,7 @@ public class BootTests : GameTest
         Assert.True(fade.GetBool("FadeOut"));
 
         Run(1f);
-        Assert.Equal("LevelManager", SceneManager.GetActiveScene().name);
+        Assert.Equal("LevelManager", ActiveScene);
         Assert.True(GameManager.Instance && LevelManager.Instance && LanguageManager.Instance && AudioManager.Instance);
         Assert.True(AchievementManager.Instance && ColorManager.Instance && PlayerManager.Instance && Pathfinder.Instance);
         Assert.True(InputHelper.Instance);

@@ -3,7 +3,6 @@ using System.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -134,9 +133,9 @@ public class MenuTests : GameTest
         Assert.Equal(1, LevelManager.Instance.LastLevelOpened);
         Assert.True(InputHelper.Instance.FadeAnimator.GetBool("FadeOutQuick"));
         Run(0.5f);
-        Assert.Equal("LevelManager", SceneManager.GetActiveScene().name);
+        Assert.Equal("LevelManager", ActiveScene);
         Run(0.2f);
-        Assert.Equal("Level3_1", SceneManager.GetActiveScene().name);
+        Assert.Equal("Level3_1", ActiveScene);
     }
 
     [Fact]
@@ -158,7 +157,7 @@ public class MenuTests : GameTest
         checkpoints[1].GetComponent<LevelCheckpointButton>().LoadLevelFromCheckpoint();
         Assert.Equal(2, GameManager.Instance.CurrentCheckpoint);
         Run(0.7f);
-        Assert.Equal("Level2_2", SceneManager.GetActiveScene().name);
+        Assert.Equal("Level2_2", ActiveScene);
     }
 
     [Fact]
@@ -175,7 +174,7 @@ public class MenuTests : GameTest
         Assert.True(Played("event:/SFX/UI/Locked"));
         Run(1f);
         Assert.Equal(MainMenuManager.MenuStates.LevelSelect, menu.MenuState);
-        Assert.Equal("LevelManager", SceneManager.GetActiveScene().name);
+        Assert.Equal("LevelManager", ActiveScene);
     }
 
     [Fact]
@@ -187,7 +186,7 @@ public class MenuTests : GameTest
         Assert.Equal(1, GameManager.Instance.loadedLevel);
         Assert.Equal(0, GameManager.Instance.CurrentCheckpoint);
         Run(0.7f);
-        Assert.Equal("Intro", SceneManager.GetActiveScene().name);
+        Assert.Equal("Intro", ActiveScene);
     }
 
     [Fact]

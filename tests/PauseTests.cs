@@ -1,7 +1,6 @@
 using System.IO;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -51,7 +50,7 @@ public class PauseTests : GameTest
         Assert.True(ui.demoPopUp.GetBool("MainMenu"));
         TestLevel.PanelEvent("LoadMainMenu");
         Application.Step(1f / 60f);
-        Assert.Equal("LevelManager", SceneManager.GetActiveScene().name);
+        Assert.Equal("LevelManager", ActiveScene);
         Assert.True(CameraUI.Instance == null);
     }
 
@@ -66,7 +65,7 @@ public class PauseTests : GameTest
         TestLevel.PanelEvent("RestartCheckpoint");
         Application.Step(1f / 60f);
 
-        Assert.Equal("Level1_1", SceneManager.GetActiveScene().name);
+        Assert.Equal("Level1_1", ActiveScene);
         Assert.Equal(2, levelsBuilt);
         Assert.False(ui);
     }

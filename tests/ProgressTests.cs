@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>Saved progress: SavedProgress.dat written in play and read back by LevelManager on the next run.</summary>
@@ -34,7 +33,7 @@ public class ProgressTests : GameTest
     public void ALevelCompletedInPlayIsSavedAndReadBackOnTheNextRun()
     {
         PlayLevelUntilPanelEvent("LoadNextLevel");
-        Assert.Equal("Level1_2", SceneManager.GetActiveScene().name);
+        Assert.Equal("Level1_2", ActiveScene);
 
         Restart();
         BootScene.Managers();
@@ -55,7 +54,7 @@ public class ProgressTests : GameTest
         // The target of the settings' reset-confirm button
         LevelManager.Instance.ResetProgress();
         Run(0.1f);
-        Assert.Equal("LevelManager", SceneManager.GetActiveScene().name);
+        Assert.Equal("LevelManager", ActiveScene);
         Assert.Equal(0, LevelManager.Instance.CollectablesFound);
 
         Restart();
